@@ -1,0 +1,75 @@
+using Microsoft.UI.Dispatching;
+using Microsoft.UI.Xaml;
+using Microsoft.UI.Xaml.Controls;
+using TackNote;
+
+namespace Board
+{
+    internal sealed partial class NoteCard : Grid
+    {
+        // A locked note keeps its format bar hidden; the choice is still remembered.
+        void SetFormatBarVisible(bool on)
+        {
+            _formatOn = on;
+            if (!AppLock.IsNoteLocked(Note))
+                _formatBar.Visibility = on ? Visibility.Visible : Visibility.Collapsed;
+        }
+
+        void SetFloatOnTop(bool on)
+        {
+            // The flag is set before notifying and refreshing the pill, so both read the new
+            // value.
+            Note.FloatOnTop = on;
+            NotifyNoteChanged();
+            UpdatePillText();
+            _host.Restore(Note);
+        }
+
+        void ApplyPinState(bool on)
+        {
+            // The on value is passed to the host unchanged, so true and false both go through
+            // SetLocked.
+            _host.SetLocked(Note, on);
+        }
+
+        void ApplyHostFlag(bool on)
+        {
+            _host.SetPinned(Note, on);
+            // The pill is refreshed after the host call so it shows the updated state.
+            UpdatePillText();
+        }
+
+        void ArchiveNote()
+        {
+            _host.Unlock(Note);
+            UpdatePillText();
+        }
+
+        void SyncNoteWithHost()
+        {
+            _host.Trash2(Note);
+        }
+
+        void SyncNoteFromHost()
+        {
+            _host.Export(Note);
+        }
+
+        async void RunRefreshAsync()
+        {
+            // As async void, callers cannot await this, and an exception from ConfirmDiscardAsync
+            // is not returned to them.
+            await ConfirmDiscardAsync();
+        }
+
+        void OnPrimaryTimerTick(DispatcherQueueTimer timer, object args)
+        {
+            UpdateMemoChips();
+        }
+
+        void OnSecondaryTimerTick(DispatcherQueueTimer timer, object args)
+        {
+            RebuildMediaRow();
+        }
+    }
+}
