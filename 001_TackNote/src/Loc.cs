@@ -8,7 +8,7 @@ using System.Text.Json;
 
 namespace TackNote;
 
-/// <summary>The user's saved settings, read from settings.json in the data folder.</summary>
+/// <summary>The user's saved settings, read from prefs.json, where the app saves them, in the data folder.</summary>
 internal sealed class Prefs
 {
     /// <summary>Loaded once per process, so every window reads the same snapshot.</summary>
@@ -20,7 +20,7 @@ internal sealed class Prefs
     {
         try
         {
-            var path = Path.Combine(Widget.Card.DataDir, "settings.json");
+            var path = Path.Combine(Widget.Card.DataDir, "prefs.json");
             // No settings file yet is the normal first run, so it gives empty preferences.
             if (!File.Exists(path)) return new();
             using var doc = JsonDocument.Parse(File.ReadAllText(path));
