@@ -1,4 +1,5 @@
 using System.Diagnostics;
+using App.Resources;
 using Microsoft.UI.Dispatching;
 using Microsoft.UI.Windowing;
 using Microsoft.UI.Xaml;
@@ -45,7 +46,7 @@ internal sealed class ActivationWindow
 
         _window = new Window { Title = Loc.Localize(LicenseStrings.Title) };
         _hwnd = WindowNative.GetWindowHandle(_window);
-        _window.AppWindow.SetIcon(Path_.Combine(AppContext.BaseDirectory, LorsatroAssets.IconFile));
+        _window.AppWindow.SetIcon(Path_.Combine(AppContext.BaseDirectory, StringTable.CachedString318()));
         // Once closed, IsOpen turns false; callers should create a new window rather than reuse
         // this one.
         _window.Closed += (_, _) => { _closed = true; Licensing.Changed -= Refresh; };
@@ -56,7 +57,7 @@ internal sealed class ActivationWindow
 
         var purchase = new Controls.Button { Content = Loc.Localize(LicenseStrings.PurchaseOnline) };
         purchase.Click += (_, __) => Process.Start(new ProcessStartInfo(
-            LicenseStrings.PurchaseUrl) { UseShellExecute = true });
+            Licensing.BuyUrl) { UseShellExecute = true });
         _deactivate.Click += async (_, __) => await DoDeactivate();
         _checkIn.Click += async (_, __) => await DoCheckIn();
 
@@ -99,7 +100,7 @@ internal sealed class ActivationWindow
 
         // WorkArea is in physical pixels, so the 520x460 design size is multiplied by the window's
         // scale, e.g. 1.5 gives 780x690, then centred on the primary display.
-        var scale = WindowInterop.J(_hwnd);
+        var scale = WindowInterop.GetDpiScale(_hwnd);
         var work = DisplayArea.Primary.WorkArea;
         var w = (int)(520 * scale);
         var h = (int)(460 * scale);
@@ -115,7 +116,7 @@ internal sealed class ActivationWindow
     public void BringToFront()
     {
         _window.Activate();
-        WindowInterop.i(_hwnd);
+        WindowInterop.ForceForeground(_hwnd);
     }
 
     /// <summary>

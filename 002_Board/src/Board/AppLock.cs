@@ -48,7 +48,7 @@ internal static class AppLock
             {
                 // Hello unavailable: fall back to the Windows credential prompt.
                 Logger.WriteLine($"Security.Unlock: Hello {availability} — trying credential prompt");
-                if (!await CredentialPrompt.Show(WindowInterop.MainWindowHandle(), message)) return false;
+                if (!await CredentialPrompt.PromptForCredentialsAsync(WindowInterop.MainWindowHandle(), message)) return false;
             }
         }
         catch (Exception ex) { Logger.WriteLine("Security.Unlock: " + ex.Message); return false; }

@@ -16,7 +16,7 @@ internal static class BackupManager
     private const int Keep = 12;
     private static readonly string[] StoreFiles =
         [NoteStore.File, "local.json", TackNote.Prefs.File];
-    private static readonly string[] MediaDirs = [TackNote.Media.Dir, TackNote.Attachments.Dir];
+    private static readonly string[] MediaDirs = [Path.GetFileName(ProjectFiles.ImagesDir), Path.GetFileName(ProjectFiles.VoiceDir)];
 
     public static string Dir => Path.Combine(NoteStore.Dir, "versions");
     /// <summary>A restore is queued in this file and applied on the next start, before

@@ -25,7 +25,7 @@ internal sealed partial class BoardCanvas
         {
             // Notes are gathered before any prompt or prefs change, so the list still holds every
             // note of the subfolder whatever is chosen below.
-            var notes = Board._manager.Notes.Where(MatchesProjectSubfolderOther).ToList();
+            var notes = Board._manager.Notes.Where(new SubfolderFilter { SubfolderName = sub, ProjectFilter = new ProjectFilter { ProjectName = project } }.MatchesSubfolder).ToList();
             if (notes.Count > 0)
             {
                 // The second choice (index 1) deletes the notes; any other choice keeps them and
@@ -40,7 +40,7 @@ internal sealed partial class BoardCanvas
                 P.Current.Save();
                 // Kept notes only lose their subfolder; their project stays, so they land at the
                 // project root, and Touch marks each one changed before the store save below.
-                if (pull) Board._manager.RemoveNotes(notes);
+                if (pull) Board._manager.DeleteNotesWithUndo(notes);
                 else foreach (var n in notes) { n.Subfolder = null; n.Touch(); }
             }
             else
@@ -52,7 +52,7 @@ internal sealed partial class BoardCanvas
             }
             // The store is saved on both paths, after either removing notes or clearing their
             // subfolder.
-            Board._manager.Store.Save();
+            Board._manager.Store.SaveAll();
             // A filter still pointing at the removed subfolder would show an empty scope, so it
             // widens to the whole project.
             if (Board._filter is ProjectScope ss && ss.Project == project && ss.Sub == sub) Board._filter = new ProjectScope(project, null);
@@ -107,12 +107,12 @@ internal sealed partial class BoardCanvas
         {
             // Ids with no matching note are dropped by OfType before the move, so stale ids from a
             // drag are ignored.
-            Board.MoveNotesToFolder(ids.Select(Board._manager.FindNote).OfType<Note>().ToList(), Folder.Project, Folder.Sub);
+            Board.MoveNotesToFolder(ids.Select(Board._manager.FindNoteById).OfType<Note>().ToList(), Folder.Project, Folder.Sub);
         }
 
         internal void MoveIdsToRoot(List<Guid> ids)
         {
-            Board.MoveNotesToFolder(ids.Select(Board._manager.FindNote).OfType<Note>().ToList(), null, null);
+            Board.MoveNotesToFolder(ids.Select(Board._manager.FindNoteById).OfType<Note>().ToList(), null, null);
         }
     }
 
@@ -126,14 +126,14 @@ internal sealed partial class BoardCanvas
         /// BoardOf returns null for notes on no board, and null never equals a Guid, so those notes
         /// fail this test.
         /// </summary>
-        internal bool IsOnBoard(Note note) => Board._manager.BoardOf(note, boards) == BoardId;
+        internal bool IsOnBoard(Note note) => Board._manager.GetContainingBoard(note, boards) == BoardId;
 
         /// <summary>
         /// Yields null when the board path is empty, e.g. for a note on no board.
         /// </summary>
-        internal Guid? FirstBoardId(Note note) => Board._manager.BoardPath(Board._manager.BoardOf(note, boards)).FirstOrDefault()?.Id;
+        internal Guid? FirstBoardId(Note note) => Board._manager.GetBoardChain(Board._manager.GetContainingBoard(note, boards)).FirstOrDefault()?.Id;
 
-        internal bool HasNoBoard(Note note) => !Board._manager.BoardOf(note, boards).HasValue;
+        internal bool HasNoBoard(Note note) => !Board._manager.GetContainingBoard(note, boards).HasValue;
     }
 
     private sealed class VisibleNoteFilter
@@ -145,7 +145,7 @@ internal sealed partial class BoardCanvas
         internal bool IsUnboardedVisible(Note note)
         {
             // A note on no board shows only if it is one of the holders or already in view.
-            return !Matcher.Board._manager.BoardOf(note, Matcher.boards).HasValue && (holders.Contains(note.Id) || inView.Contains(note.Id));
+            return !Matcher.Board._manager.GetContainingBoard(note, Matcher.boards).HasValue && (holders.Contains(note.Id) || inView.Contains(note.Id));
         }
     }
 
@@ -172,7 +172,7 @@ internal sealed partial class BoardCanvas
         {
             // A blank or whitespace-only name becomes the localized untitled name; the note goes
             // to the open board, or to no board when none is open.
-            var note = Board._manager.CreateNote(name.Trim().Length == 0 ? L.Localize(StringTable.UntitledNote()) : name.Trim(), Board._currentBoard, Array.Empty<Guid>());
+            var note = Board._manager.CreateBoard(name.Trim().Length == 0 ? L.Localize(StringTable.UntitledNote()) : name.Trim(), Board._currentBoard, Array.Empty<Guid>());
             if (note == null) return;
             // Project and subfolder come from the filter only when no board is open; a note placed
             // on a board keeps the defaults CreateNote gave it.
@@ -181,7 +181,7 @@ internal sealed partial class BoardCanvas
                 note.Project = scope.Project;
                 note.Subfolder = scope.Sub;
                 note.Touch();
-                Board._manager.Store.Save();
+                Board._manager.Store.SaveAll();
             }
         }
     }
@@ -194,7 +194,7 @@ internal sealed partial class BoardCanvas
 
         internal void CreateNoteWithIds()
         {
-            Board._manager.CreateNote(name.Trim().Length == 0 ? L.Localize(StringTable.UntitledNote()) : name.Trim(), Board._currentBoard, ids);
+            Board._manager.CreateBoard(name.Trim().Length == 0 ? L.Localize(StringTable.UntitledNote()) : name.Trim(), Board._currentBoard, ids);
         }
     }
 
@@ -209,7 +209,7 @@ internal sealed partial class BoardCanvas
         /// </summary>
         internal bool IsOtherBoard(Guid id) => !board.HasValue || id != board.Value;
 
-        internal void MoveIds() => View._manager.MoveToBoard(ids, board);
+        internal void MoveIds() => View._manager.AssignBoard(ids, board);
     }
 
     private sealed class DeleteNoteHandler
@@ -233,7 +233,7 @@ internal sealed partial class BoardCanvas
         {
             // Only boards sitting on the current board, and not themselves part of the selection,
             // are offered as move targets, so a card cannot be moved into itself.
-            return note.IsBoard && !ids.Contains(note.Id) && View._manager.BoardOf(note, boards) == View._currentBoard;
+            return note.IsBoard && !ids.Contains(note.Id) && View._manager.GetContainingBoard(note, boards) == View._currentBoard;
         }
 
         internal void Collapse() => View.ArrangeFreeLayout(Id, false);
@@ -265,7 +265,7 @@ internal sealed partial class BoardCanvas
         /// <summary>
         /// Stores the opposite of the captured fold state, so the entry toggles it.
         /// </summary>
-        internal void SetFolded() => Selection.View._manager.SetFolded(Selection.Id, !folded);
+        internal void SetFolded() => Selection.View._manager.SetBranchCollapsed(Selection.Id, !folded);
     }
 
     private sealed class BoardDropHandler
@@ -277,7 +277,7 @@ internal sealed partial class BoardCanvas
 
         internal async void OnDrop(object sender, DragEventArgs e)
         {
-            var ids = await ReadDroppedIdsAsync(e.DataView);
+            var ids = await View.ReadDroppedIdsAsync(e.DataView);
             // An empty drop leaves the cards where they are.
             if (ids.Count > 0) View.MoveCardsToBoard(ids, board);
         }
@@ -343,7 +343,7 @@ internal sealed partial class BoardCanvas
         public HashSet<Guid> boards;
         public Note board;
 
-        internal bool IsOnBoard(Note note) => View._manager.BoardOf(note, boards) == board.Id;
+        internal bool IsOnBoard(Note note) => View._manager.GetContainingBoard(note, boards) == board.Id;
 
         internal void OnDoubleTapped(object sender, DoubleTappedRoutedEventArgs e)
         {
@@ -373,7 +373,7 @@ internal sealed partial class BoardCanvas
             // The highlight is cleared before the await, so it does not stay on while the ids are
             // read.
             View.HighlightBoard(board.Id, false);
-            var ids = await ReadDroppedIdsAsync(e.DataView);
+            var ids = await View.ReadDroppedIdsAsync(e.DataView);
             View.MoveCardsToBoard(ids, board.Id);
         }
     }
@@ -386,7 +386,7 @@ internal sealed partial class BoardCanvas
         internal void OnNoteDoubleTapped(object sender, DoubleTappedRoutedEventArgs e)
         {
             e.Handled = true;
-            View._manager.OpenNote(note);
+            View._manager.Lock(note);
         }
     }
 
@@ -508,15 +508,15 @@ internal sealed partial class BoardCanvas
         /// </summary>
         internal void DeleteLine() => View.ConnectCardsAsync(FromId, ToId);
 
-        internal void SetArrowStart() => View._manager.SetLineArrows(FromId, ToId, true, false);
+        internal void SetArrowStart() => View._manager.SetArrows(FromId, ToId, true, false);
 
-        internal void SetArrowEnd() => View._manager.SetLineArrows(FromId, ToId, false, true);
+        internal void SetArrowEnd() => View._manager.SetArrows(FromId, ToId, false, true);
 
-        internal void SetArrowBoth() => View._manager.SetLineArrows(FromId, ToId, true, true);
+        internal void SetArrowBoth() => View._manager.SetArrows(FromId, ToId, true, true);
 
-        internal void SetArrowNone() => View._manager.SetLineArrows(FromId, ToId, false, false);
+        internal void SetArrowNone() => View._manager.SetArrows(FromId, ToId, false, false);
 
-        internal void SetDashed() => View._manager.SetLineDashed(FromId, ToId, true);
+        internal void SetDashed() => View._manager.RemoveLink(FromId, ToId, true);
     }
 
     private sealed class LineStyleSetter
@@ -530,7 +530,7 @@ internal sealed partial class BoardCanvas
             P.Current.Save();
             // The value from this cached string is stored as null on the line, and it is also kept
             // in prefs as the default for new lines.
-            Line.View._manager.SetLineStyle(Line.FromId, Line.ToId, style == StringTable.CachedString301() ? null : style, true);
+            Line.View._manager.SetLinkStyle(Line.FromId, Line.ToId, style == StringTable.CachedString301() ? null : style, true);
         }
     }
 
@@ -555,7 +555,7 @@ internal sealed partial class BoardCanvas
         internal void OnLineTapped(object sender, TappedRoutedEventArgs e)
         {
             e.Handled = true;
-            Line.View._manager.SetFolded(Id, false);
+            Line.View._manager.SetBranchCollapsed(Id, false);
         }
     }
 

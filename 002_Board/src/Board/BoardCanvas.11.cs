@@ -44,7 +44,7 @@ internal sealed partial class BoardCanvas
                 return;
             }
             e.Handled = true;
-            Owner.View._wireDrag = new DragState(Owner.hcid, anchor, null, e.GetCurrentPoint(Owner.View._wall).Position);
+            Owner.View._wireDrag = new DragState(Owner.hoverCardId, anchor, null, e.GetCurrentPoint(Owner.View._wall).Position);
             Owner.View._wall.CapturePointer(e.Pointer);
             Owner.View.RedrawOverlay();
         }
@@ -75,10 +75,10 @@ internal sealed partial class BoardCanvas
 
     private async Task ConnectCardsAsync(Guid fromId, Guid toId)
     {
-        var label = await DialogPrompts.TextPrompt(Loc.Localize(StringTable.qt()), Loc.Localize(StringTable.qU()), _manager.B(fromId, toId), Loc.Localize(StringTable.qu()));
+        var label = await DialogPrompts.TextPrompt(Loc.Localize(StringTable.qt()), Loc.Localize(StringTable.qU()), _manager.GetLinkLabel(fromId, toId), Loc.Localize(StringTable.qu()));
         // A null label means the prompt was cancelled; an empty label is still applied.
         if (label == null) return;
-        _manager.A(fromId, toId, label, true);
+        _manager.SetLinkLabel(fromId, toId, label, true);
     }
 
     // Count badges drawn at the corner of folded branches in free layout.
@@ -90,12 +90,12 @@ internal sealed partial class BoardCanvas
         }
         foreach (var (id, rect) in _rects)
         {
-            var note = _manager.c(id);
+            var note = _manager.FindNoteById(id);
             if (note == null || !note.BranchCollapsed)
             {
                 continue;
             }
-            var count = _manager.B(id).Count;
+            var count = _manager.GetLinkedNoteIds(id).Count;
             // A folded note with no branch children gets no badge, since a zero count has nothing
             // to show.
             if (count == 0)
@@ -132,11 +132,11 @@ internal sealed partial class BoardCanvas
 
     private async Task ActivateCardAsync(Guid id)
     {
-        var current = _manager.c(id)?.Title ?? StringTable.CachedString117();
+        var current = _manager.FindNoteById(id)?.Title ?? StringTable.CachedString117();
         var title = await DialogPrompts.TextPrompt(Loc.Localize(StringTable.qw()), StringTable.CachedString117(), current, Loc.Localize(StringTable.qX()));
         // Blank or cancelled input keeps the old title rather than clearing it.
         if (string.IsNullOrWhiteSpace(title)) return;
-        _manager.A(id, title.Trim());
+        _manager.RenameBoard(id, title.Trim());
     }
 
     // Handles placed near both ends of a long enough line.

@@ -178,7 +178,7 @@ internal sealed partial class BoardCanvas
         var members = _manager.Notes.Where(handler.IsOnBoard).ToList();
         // The flag is only raised here and never cleared in this method, so a board that holds a
         // private note marks the view while unlocked.
-        if (AppLock.Unlocked && members.Any(CachedDelegates.Instance.IsNotePrivate))
+        if (AppLock.Unlocked && members.Any(CachedDelegates.Instance.IsPrivateNote))
             _privateOnBoardCards = true;
         string title = GetDisplayTitle(handler.board);
         var (width, height) = CardSize;

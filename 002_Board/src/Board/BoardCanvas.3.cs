@@ -107,9 +107,10 @@ internal sealed partial class BoardCanvas
         _wall.AddHandler(UIElement.PointerMovedEvent, new PointerEventHandler(OnPointerMoved), true);
         _wall.AddHandler(UIElement.PointerReleasedEvent, new PointerEventHandler(OnPointerReleased), true);
         _wall.PointerPressed += OnCanvasPressed;
-        _wall.PointerExited += OnWallExit;
-        _wall.DoubleTapped += (_, a) => AddNoteAt(a.GetPosition(_wall));
-        _wall.RightTapped += (_, a) => OnWallRightTap(a);
+        var wallHandler = new WallPointerHandler { View = this, wall = _wall };
+        _wall.PointerExited += wallHandler.OnWallPointerLeft;
+        _wall.DoubleTapped += wallHandler.OnWallDoubleTapped;
+        _wall.RightTapped += wallHandler.OnWallRightTapped;
         ArrangeCards();
     }
 
@@ -138,7 +139,7 @@ internal sealed partial class BoardCanvas
             var isHidden = hidden.Contains(id);
             card.Visibility = isHidden ? Visibility.Collapsed : Visibility.Visible;
             if (isHidden) continue;
-            var note = _manager.GetNote(id);
+            var note = _manager.FindNoteById(id);
             if (note?.BoardX is double bx && note.BoardY is double by)
             {
                 var free = new Windows.Foundation.Rect(bx, by, cardW, cardH);
@@ -168,7 +169,7 @@ internal sealed partial class BoardCanvas
         }
         // Only cards that had no saved spot are written back. On the next arrange they count as
         // free cards and stay put even if the viewport width changes.
-        if (moved.Count > 0) _manager.SaveUiAppearances(moved, false, false);
+        if (moved.Count > 0) _manager.ApplyBoardPositions(moved, false, false);
         // _rects holds only visible cards, and each was looked up in _freeCards above, so this
         // indexer does not miss.
         foreach (var (id, r) in _rects)
@@ -235,7 +236,7 @@ internal sealed partial class BoardCanvas
         }
         // Every card in _order is given a new grid spot here, including ones that had saved spots.
         // ArrangeCards then treats them all as free.
-        _manager.SaveUiAppearances(spots, false, true);
+        _manager.ApplyBoardPositions(spots, false, true);
         ArrangeCards();
     }
 
@@ -264,16 +265,16 @@ internal sealed partial class BoardCanvas
         var copied = new HashSet<Guid>(); // each pair is drawn once
         foreach (var (fromId, fromEdge) in _rects)
         {
-            var fromNote = _manager.GetNote(fromId);
+            var fromNote = _manager.FindNoteById(fromId);
             if (fromNote is null) continue;
-            foreach (var toId in _manager.LinksOut(fromId))
+            foreach (var toId in _manager.GetLinkedNoteIds(fromId))
             {
                 if (copied.Contains(toId) || !_rects.TryGetValue(toId, out var toEdge)) continue;
-                var toNote = _manager.GetNote(toId);
+                var toNote = _manager.FindNoteById(toId);
                 // Links that touch a locked note are neither drawn nor put in _lines, so
                 // FindLineNear can never return them.
                 if (toNote is null || AppLock.IsNoteLocked(fromNote) || AppLock.IsNoteLocked(toNote)) continue;
-                var pts = ConnectorGeometry.BuildConnectorPath(fromEdge, toEdge, _manager.SnapOf(fromId, toId));
+                var pts = ConnectorGeometry.BuildConnectorPath(fromEdge, toEdge, _manager.GetLinkStyle(fromId, toId));
                 // _lines keeps every path in drawing order and is the only source for hit testing.
                 // It is rebuilt here and emptied in ResetBoard.
                 _lines.Add((fromId, toId, pts));
@@ -291,7 +292,7 @@ internal sealed partial class BoardCanvas
                     _lineLayer.Children.Add(CreateArrowHead(pts[n - 1], pts[Math.Max(0, n - 3)], arrowSize, lineBrush));
                 if (n > 1 && _manager.HasArrow(toId, fromId))
                     _lineLayer.Children.Add(CreateArrowHead(pts[0], pts[Math.Min(n - 1, 2)], arrowSize, lineBrush));
-                var style = _manager.StyleOf(fromId, toId);
+                var style = _manager.GetLinkLabel(fromId, toId);
                 if (style.Length > 0) labelSpots.Add((style, ConnectorGeometry.PointAlongPath(pts, 0.5)));
             }
             copied.Add(fromId);
@@ -362,7 +363,7 @@ internal sealed partial class BoardCanvas
     }
 
     /// A point on the link's path: its middle for an unlabelled link, a quarter along otherwise.
-    private Point GetLabelPosition(Guid a, Guid b, List<Point> path) => ConnectorGeometry.PointAlongPath(path, _manager.StyleOf(a, b).Length == 0 ? 0.5 : 0.25);
+    private Point GetLabelPosition(Guid a, Guid b, List<Point> path) => ConnectorGeometry.PointAlongPath(path, _manager.GetLinkLabel(a, b).Length == 0 ? 0.5 : 0.25);
 
     private MenuFlyout BuildLinkMenu(Guid from, Guid to)
     {
@@ -370,27 +371,28 @@ internal sealed partial class BoardCanvas
         var toTitle = GetCardTitle(to);
         var arrFrom = _manager.HasArrow(from, to);
         var arrTo = _manager.HasArrow(to, from);
+        var line = new LineActions { View = this, FromId = from, ToId = to };
         var flyout = new MenuFlyout();
-        flyout.Items.Add(UiHelpers.CreateMenuItem(_manager.StyleOf(from, to).Length == 0 ? Loc.Localize(StringTable.CachedString300()) : Loc.Localize(StringTable.CachedString299()), () => ChangeLinkStyleAsync(from, to), null, true));
+        flyout.Items.Add(UiHelpers.CreateMenuItem(_manager.GetLinkLabel(from, to).Length == 0 ? Loc.Localize(StringTable.CachedString300()) : Loc.Localize(StringTable.CachedString299()), line.DeleteLine, null, true));
         flyout.Items.Add(new MenuFlyoutSeparator());
         // A link with no saved snap shows the first option as selected.
-        var current = _manager.SnapOf(from, to) ?? StringTable.CachedString301();
+        var current = _manager.GetLinkStyle(from, to) ?? StringTable.CachedString301();
         foreach (var (id, label) in new[] { (StringTable.CachedString301(), Loc.Localize(StringTable.CachedString302())), (StringTable.CachedString258(), Loc.Localize(StringTable.CachedString303())), (StringTable.CachedString259(), Loc.Localize(StringTable.CachedString304())) })
-            flyout.Items.Add(UiHelpers.CreateRadioMenuItem(label, StringTable.CachedString305(), current == id, () => SetLinkStyle(from, to, id)));
+            flyout.Items.Add(UiHelpers.CreateRadioMenuItem(label, StringTable.CachedString305(), current == id, new LineStyleSetter { style = id, Line = line }.ApplyStyle));
         flyout.Items.Add(new MenuFlyoutSeparator());
-        flyout.Items.Add(UiHelpers.CreateRadioMenuItem(Loc.Localize(StringTable.CachedString306(), new object[] { toTitle }), StringTable.CachedString307(), arrFrom && !arrTo, () => SetArrowsAsync(from, to, arrFrom: true, arrTo: false)));
-        flyout.Items.Add(UiHelpers.CreateRadioMenuItem(Loc.Localize(StringTable.CachedString306(), new object[] { fromTitle }), StringTable.CachedString307(), arrTo && !arrFrom, () => SetArrowsAsync(from, to, arrFrom: false, arrTo: true)));
-        flyout.Items.Add(UiHelpers.CreateRadioMenuItem(Loc.Localize(StringTable.CachedString308()), StringTable.CachedString307(), arrFrom && arrTo, () => SetArrowsAsync(from, to, arrFrom: true, arrTo: true, copyDirection: true)));
-        flyout.Items.Add(UiHelpers.CreateRadioMenuItem(Loc.Localize(StringTable.CachedString309()), StringTable.CachedString307(), !arrFrom && !arrTo, () => SetArrowsAsync(from, to, arrFrom: false, arrTo: false)));
+        flyout.Items.Add(UiHelpers.CreateRadioMenuItem(Loc.Localize(StringTable.CachedString306(), new object[] { toTitle }), StringTable.CachedString307(), arrFrom && !arrTo, line.SetArrowStart));
+        flyout.Items.Add(UiHelpers.CreateRadioMenuItem(Loc.Localize(StringTable.CachedString306(), new object[] { fromTitle }), StringTable.CachedString307(), arrTo && !arrFrom, line.SetArrowEnd));
+        flyout.Items.Add(UiHelpers.CreateRadioMenuItem(Loc.Localize(StringTable.CachedString308()), StringTable.CachedString307(), arrFrom && arrTo, line.SetArrowBoth));
+        flyout.Items.Add(UiHelpers.CreateRadioMenuItem(Loc.Localize(StringTable.CachedString309()), StringTable.CachedString307(), !arrFrom && !arrTo, line.SetArrowNone));
         flyout.Items.Add(new MenuFlyoutSeparator());
-        flyout.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString310()), () => ReverseLinkAsync(from, to), StringTable.CachedString311(), true));
+        flyout.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString310()), () => _manager.RemoveLink(from, to, true), StringTable.CachedString311(), true));
         return flyout;
     }
 
     /// Display title of a card: its title, else its first non-empty line cut to 40 characters.
     private string GetCardTitle(Guid id)
     {
-        var n = _manager.GetNote(id);
+        var n = _manager.FindNoteById(id);
         if (n is null) return Loc.Localize(StringTable.CachedString312());
         if (AppLock.IsNoteLocked(n)) return Loc.Localize(StringTable.CachedString313());
         if (n.Title.Trim().Length > 0) return n.Title.Trim();

@@ -121,13 +121,8 @@ internal sealed partial class BoardCanvas
 				var end = HandleRadius * 0.85;
 				var grip = new Microsoft.UI.Xaml.Shapes.Ellipse { Width = end * 2, Height = end * 2, Fill = accent, Stroke = new SolidColorBrush(Colors.White), StrokeThickness = wireStroke };
 				var gripContainer = grip;
-				gripContainer.PointerPressed += (s, e) =>
-				{
-					var pos = e.GetCurrentPoint(_wall).Position;
-					_wireDrag = new DragState(eh, pos, et, ethp) { Pointer = pos };
-					_wall!.CapturePointer(e.Pointer);
-					e.Handled = true;
-				};
+				var lineDrag = new LineDragState { captured = (eh, et, ehp, ethp), Owner = new LineHitFilter { View = this, Endpoints = (ph, pt) } };
+				gripContainer.PointerPressed += lineDrag.OnPointerPressed;
 				PlaceOnTopLayer(gripContainer, ehp.X - end, ehp.Y - end);
 			}
 		}
@@ -161,15 +156,6 @@ internal sealed partial class BoardCanvas
 		Canvas.SetLeft(element, x);
 		Canvas.SetTop(element, y);
 		_topLayer!.Children.Add(element);
-	}
-
-	private IEnumerable<(Guid, Guid, Point, Point)> GetLineHandles((Guid, Guid, List<Point>) line)
-	{
-		var points = line.Item3;
-		// A path with fewer than two points has no distinct ends, so no grips are offered.
-		if (points.Count < 2) yield break;
-		yield return (line.Item1, line.Item2, points[points.Count - 1], points[0]);
-		yield return (line.Item2, line.Item1, points[0], points[points.Count - 1]);
 	}
 
 	private Guid? HitTestCard(Point ar, Guid exclude)
@@ -269,7 +255,7 @@ internal sealed partial class BoardCanvas
 		var styleSnapshot = Prefs.Current.BoardLineStyle;
 		if (HitTestCard(ar, from) is { } target)
 		{
-			RunWithHold(() => _manager.Connect(from, target, styleSnapshot));
+			RunWithHold(new ConnectCommand { canvas = this, from = from, target = target, style = styleSnapshot }.Execute);
 			return;
 		}
 		if (FreeLayout && _currentBoard is { } board)
@@ -285,7 +271,7 @@ internal sealed partial class BoardCanvas
 
 	private void InsertCard(Guid board, Guid? parent, Point at, string style)
 	{
-		RunWithHold(() => _manager.CreateConnectedNote(board, parent, at, style));
+		RunWithHold(new NewNoteAction { canvas = this, board = board, parent = parent, location = at, style = style }.Run);
 		_scroll.Focus(FocusState.Programmatic);
 	}
 

@@ -156,7 +156,7 @@ internal sealed partial class BoardCanvas
             Content = Loc.Localize(StringTable.CachedString348())
         };
         ToolTipService.SetToolTip(button3, Loc.Localize(StringTable.CachedString349()));
-        button3.Click += OnRefreshClicked;
+        button3.Click += (_, _) => Refresh();
         Button item = UiHelpers.CreateIconButton(StringTable.CachedString350(), Loc.Localize(StringTable.CachedString351()), 34.0, 15.0);
         item.Click += OnRefreshClicked2;
         item.ContextFlyout = BuildBoardMenu();
@@ -280,7 +280,7 @@ internal sealed partial class BoardCanvas
                 p.Restore();
             }
         }
-        WindowInterop.i(windowHandle);
+        WindowInterop.ForceForeground(windowHandle);
     }
 
     private void CompleteCardDrag(DragSession drag, Point point)
@@ -377,7 +377,7 @@ internal sealed partial class BoardCanvas
         // parent.
         Dictionary<Guid, List<Guid>> kids = new Dictionary<Guid, List<Guid>>();
         HashSet<Guid> visited = new HashSet<Guid> { root };
-        Queue<Guid> queue = new Queue<Guid>(new SingleItemEnumerable<Guid>(root));
+        Queue<Guid> queue = new Queue<Guid>([root]);
         while (queue.Count > 0)
         {
             Guid n = queue.Dequeue();

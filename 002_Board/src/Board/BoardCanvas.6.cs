@@ -29,28 +29,14 @@ internal sealed partial class BoardCanvas
 		// AddHandler(…, handledEventsToo:true) directly on the Border — this is the click-select path for
 		// EVERYTHING inside the card, including buttons that set Handled. Listening on the
 		// outer _content would never see a click the buttons swallowed.
+		var select = new PointerSelectHandler { card = card, Board = this, note = note };
 		card.AddHandler(UIElement.PointerPressedEvent,
-			new PointerEventHandler((_, e) =>
-			{
-				if (IsKeyDown(VirtualKey.Control))
-				{
-					// ToggleSelection deliberately does NOT Focus — a Focus call here would pull
-					// keyboard focus out of the search TextBox.
-					ToggleSelection(note, select: !_selection.Contains(note.Id));
-					e.Handled = true;   // don't trigger note actions (hover buttons, open on double-click…)
-					return;
-				}
-				// Shift keeps the current selection; a plain click clears it before the note is
-				// touched.
-				if (!IsKeyDown(VirtualKey.Shift))
-					ClearSelection();
-				Note.Touch(note);
-			}), handledEventsToo: true);
+			new PointerEventHandler(select.OnPointerPressed), handledEventsToo: true);
 		// Restores the highlight when a card is rebuilt for a note that was already selected.
 		if (_selection.Contains(note.Id)) SetCardSelected(card, true);
 	}
 
-	private static bool IsKeyDown(VirtualKey key) =>
+	internal static bool IsKeyDown(VirtualKey key) =>
 		InputKeyboardSource.GetKeyStateForCurrentThread(key).HasFlag(CoreVirtualKeyStates.Down);
 
 	private static void SetCardSelected(Border card, bool on)
@@ -80,21 +66,22 @@ internal sealed partial class BoardCanvas
 	{
 		_selectionCount = new TextBlock { VerticalAlignment = VerticalAlignment.Center,
 			FontWeight = FontWeights.SemiBold, Margin = new Thickness(4, 0, 8, 0) };
-		var fileBtn = new DropDownButton { Content = Loc.L(S.Files) };
+		var fileBtn = new DropDownButton { Content = Loc.Localize(S.Files) };
 		var fileMenu = new MenuFlyout();
+		var files = new FileMenuBuilder { fileMenu = fileMenu, Board = this };
 		// The Files submenu is rebuilt on each open, so it always reflects the selection at that
 		// moment.
-		fileMenu.Opening += (_, _) => OpenSubs(fileMenu, S.Files, EmailButton.Tray(_manager, SelectedNotes));
+		fileMenu.Opening += files.BuildItems;
 		fileBtn.Flyout = fileMenu;
-		var colorBtn = new DropDownButton { Content = Loc.L(S.Color) };
+		var colorBtn = new DropDownButton { Content = Loc.Localize(S.Color) };
 		var colors = new MenuFlyout();
 		foreach (var (name, hex) in NoteColors.Presets)
-			colors.Items.Add(UiHelpers.CreateMenuItem(name, () => ForEach(n => { n.ColorHex = hex; _manager.Save(n); }), null, true));
+			colors.Items.Add(UiHelpers.CreateMenuItem(name, new ColorChangeHandler { hex = hex, Builder = files }.ApplyColor, null, true));
 		colorBtn.Flyout = colors;
-		var deleteBtn = new Button { Content = Loc.L(S.Delete) };
+		var deleteBtn = new Button { Content = Loc.Localize(S.Delete) };
 		deleteBtn.Click += (_, _) => _manager.DeleteNotesWithUndo(SelectedNotes());
-		var clearBtn = new Button { Content = Loc.L(S.DeselectAll) };
-		clearBtn.Click += (_, _) => DeselectAll();
+		var clearBtn = new Button { Content = Loc.Localize(S.DeselectAll) };
+		clearBtn.Click += files.ClearSelection;
 		var panel = new StackPanel { Orientation = Orientation.Horizontal, Spacing = 8 };
 		panel.Children.Add(_selectionCount);
 		panel.Children.Add(fileBtn);
@@ -112,14 +99,15 @@ internal sealed partial class BoardCanvas
 			Translation = new System.Numerics.Vector3(0, 0, 32),
 			Shadow = new ThemeShadow()
 		};
-		ToolTipService.SetToolTip(_selectionCount, Loc.L(S.BoardPickTip));
+		ToolTipService.SetToolTip(_selectionCount, Loc.Localize(S.BoardPickTip));
 		return _selectionBar;
 	}
 
 	private MenuFlyout BuildCardMenu(Note note)
 	{
 		var menu = new MenuFlyout();
-		menu.Opening += (_, _) => OpenSubs(menu, note);
+		var builder = new NoteContextMenuBuilder { menu = menu, Board = this, note = note };
+		menu.Opening += builder.BuildMenu;
 		return menu;
 	}
 
@@ -127,7 +115,7 @@ internal sealed partial class BoardCanvas
 	{
 		// A private note shows placeholder text until the app lock is open.
 		bool locked = note.IsPrivate && !AppLock.Unlocked;
-		string title = locked ? Loc.L(S.PrivateNote) : note.DisplayTitle;
+		string title = locked ? Loc.Localize(S.PrivateNote) : note.DisplayTitle;
 		// For real task lists the body shows at most the first 5 checkbox items as glyphs, joined
 		// by " · ".
 		string body  = locked ? S.PrivateBody
@@ -148,7 +136,7 @@ internal sealed partial class BoardCanvas
 		var foot = new StackPanel { Orientation = Orientation.Horizontal, Spacing = 8 };
 		foot.Children.Add(new TextBlock
 		{
-			Text = note.Anchorless ? Loc.L(S.Unanchored)
+			Text = note.Anchorless ? Loc.Localize(S.Unanchored)
 				: ((note.IsBrowser ? BrowserUrlReader.ExtractHost(note.Url) : null) ?? note.AppName),
 			FontSize = 11, Opacity = 0.6
 		});
@@ -168,8 +156,8 @@ internal sealed partial class BoardCanvas
 			Translation = new System.Numerics.Vector3(0, 0, 12),
 			Shadow = new ThemeShadow()
 		};
-		ToolTipService.SetToolTip(border, Loc.L(S.OpenCardTip));
-		border.DoubleTapped += (_, _) => Note.Open(note);
+		ToolTipService.SetToolTip(border, Loc.Localize(S.OpenCardTip));
+		border.DoubleTapped += new NoteDoubleTapHandler { Board = this, note = note }.OnDoubleTapped;
 		border.ContextFlyout = BuildCardMenu(note);
 		ApplyChaosTilt(border, note);
 		// AttachCard runs after drag is set up and adds the select handler straight on the border
@@ -187,7 +175,7 @@ internal sealed partial class BoardCanvas
 		{
 			menu.Items.Clear();
 			foreach (var (label, edge) in new[] { (S.EdgeLeft, "left"), (S.EdgeTop, "top"), (S.EdgeBottom, "bottom"), (S.EdgeRight, "right") })
-				menu.Items.Add(UiHelpers.CreateToggleMenuItem(Loc.L(label), Prefs.Current.BoardStashEdge == edge, () =>
+				menu.Items.Add(UiHelpers.CreateToggleMenuItem(Loc.Localize(label), Prefs.Current.BoardStashEdge == edge, _ =>
 				{
 					Prefs.Current.BoardStashEdge = edge;
 					// Only a visible tab is moved at once; an open board picks up the new edge at
@@ -243,7 +231,7 @@ internal sealed partial class BoardCanvas
 		_window.Activate();
 		// Activate alone may not raise an always-on-top window over the foreground app, hence the
 		// explicit bring-to-front.
-		WindowInterop.Front(windowHandle);
+		WindowInterop.ForceForeground(windowHandle);
 	}
 
 	private void Unstash()
@@ -257,7 +245,7 @@ internal sealed partial class BoardCanvas
 		CenterWindowOnDisplay();
 		_window.AppWindow.Show();
 		_window.Activate();
-		WindowInterop.Front(windowHandle);
+		WindowInterop.ForceForeground(windowHandle);
 	}
 
 	private void ShowStashTab()
@@ -266,7 +254,7 @@ internal sealed partial class BoardCanvas
 		// the stash edge changes.
 		if (_tab is null)
 		{
-			_tab = new Window { Title = Loc.L(S.BoardTitle) };
+			_tab = new Window { Title = Loc.Localize(S.BoardTitle) };
 			var presenter = OverlappedPresenter.Create();
 			// The tab is a small borderless always-on-top sliver of the screen edge.
 			presenter.SetBorderAndTitleBar(false, false);
@@ -276,9 +264,9 @@ internal sealed partial class BoardCanvas
 			// Hidden from Alt+Tab and the task switcher, so the tab never shows up as a second app
 			// window.
 			_tab.AppWindow.IsShownInSwitchers = false;
-			var grab = new Grid { Background = UiHelpers.CreateBrush(Prefs.Current.FlagColor ?? ColorPalette.Current.Get(S.BoardTitle)),
+			var grab = new Grid { Background = UiHelpers.CreateBrushFromHex(Prefs.Current.FlagColor ?? ColorPalette.Current.Resolve(App.Resources.StringTable.FlagColorKey())),
 				Children = { new FontIcon { Glyph = "⇱", FontFamily = UiHelpers.IconFont, Foreground = new SolidColorBrush(UiHelpers.InkColor), FontSize = 16 } } };
-			ToolTipService.SetToolTip(grab, Loc.L(S.BoardTabTip));
+			ToolTipService.SetToolTip(grab, Loc.Localize(S.BoardTabTip));
 			grab.PointerEntered += OnPointerPressed;                   // HOVER pops the board open
 			grab.Tapped += OnTapped;                                    // on touch screens there is no hover — a tap pops it too
 			_tab.Content = grab;
@@ -286,7 +274,7 @@ internal sealed partial class BoardCanvas
 		}
 		// Tab size is in DIPs scaled to physical pixels, since MoveAndResize takes pixels: at 150%
 		// a side tab is 33×180 px.
-		double s = WindowInterop.ScaleFactorFor(windowHandle);
+		double s = WindowInterop.GetDpiScale(windowHandle);
 		var area = DisplayArea.Primary.WorkArea;
 		string edge = Prefs.Current.BoardStashEdge;
 		bool horiz   = edge == "top" || edge == "bottom";
@@ -312,7 +300,7 @@ internal sealed partial class BoardCanvas
 		// nothing leaves the area blank.
 		if (_manager.Trash.Count == 0)
 		{
-			_content.Children.Add(BuildEmptyMessage(Loc.L(S.TrashEmpty)));
+			_content.Children.Add(BuildEmptyMessage(Loc.Localize(S.TrashEmpty)));
 			return;
 		}
 		var wrap = new WrapPanel { HorizontalSpacing = 18, VerticalSpacing = 18 };
@@ -323,7 +311,7 @@ internal sealed partial class BoardCanvas
 			grid.RowSpacing = 6;
 			UiHelpers.AddToGrid(grid, new TextBlock
 			{
-				Text = note.IsPrivate ? Loc.L(S.PrivateTitle) : note.DisplayTitle,
+				Text = note.IsPrivate ? Loc.Localize(S.PrivateTitle) : note.DisplayTitle,
 				FontWeight = FontWeights.SemiBold, FontSize = 15, TextTrimming = TextTrimming.CharacterEllipsis
 			}, 0, 0, 1, 1);
 			UiHelpers.AddToGrid(grid, new TextBlock
@@ -340,9 +328,9 @@ internal sealed partial class BoardCanvas
 				Text = note.AppName + S.MetaSeparator + UiHelpers.FormatTimeAgo(note.UpdatedAt),
 				FontSize = 11, Opacity = 0.6, VerticalAlignment = VerticalAlignment.Center
 			}, 0, 0, 1, 1);
-			var restoreBtn = new Button { Content = Loc.L(S.Restore) };
+			var restoreBtn = new Button { Content = Loc.Localize(S.Restore) };
 			restoreBtn.Click += (_, _) => _manager.RestoreFromTrash(note);
-			var deleteBtn = new Button { Content = Loc.L(S.Delete) };
+			var deleteBtn = new Button { Content = Loc.Localize(S.Delete) };
 			// Purge deletes for good; unlike the selection bar's delete there is no undo path.
 			deleteBtn.Click += (_, _) => _manager.PurgeNote(note);
 			UiHelpers.AddToGrid(foot, restoreBtn, 0, 1, 1, 1);

@@ -50,7 +50,7 @@ sealed partial class BoardCanvas
         // the count in needsHome so the filter is not counted twice.
         if (all.Count(n => n.NeedsHome) is var needsHome and > 0)
             AddFilterButton(new QuinaryMenuEntry(), needsHome, Color.FromArgb(255, 194, 90, 20), StringTable.CachedString437());
-        AddSectionHeader(Loc.Localize(StringTable.CachedString438()).ToUpper(CultureInfo.CurrentCulture), SyncAsync);
+        AddSectionHeader(Loc.Localize(StringTable.CachedString438()).ToUpper(CultureInfo.CurrentCulture), OnCreateProject);
         // Projects saved in prefs and projects named only by notes are merged, so a project with
         // no notes still gets a row and a note's unsaved project still shows. Rows follow the
         // prefs order first.
@@ -237,7 +237,7 @@ sealed partial class BoardCanvas
         var mode when mode == StringTable.CachedString333() => items.OrderByDescending(n => n.CreatedAt ?? DateTime.MinValue),
         var mode when mode == StringTable.CachedString334() => items.OrderBy(n => GetNoteTitle(n), StringComparer.CurrentCultureIgnoreCase),
         var mode when mode == StringTable.CachedString335() => items.OrderByDescending(n => n.Priority).ThenByDescending(n => n.UpdatedAt ?? DateTime.MinValue),
-        _ => items.OrderByDescending(n => n.ModifiedAt ?? DateTime.MinValue)
+        _ => items.OrderByDescending(n => n.UpdatedAt ?? DateTime.MinValue)
     };
 
     // Grouping: each group becomes a header, and the sort holds inside every group.

@@ -103,7 +103,7 @@ internal sealed partial class BoardCanvas
             e.Handled = true;
         }
     }
-    void OnTimerTick(DispatcherQueueTimer sender, object args) => ReloadPendingCards();
+    void OnTimerTick(Microsoft.UI.Dispatching.DispatcherQueueTimer sender, object args) => ReloadPendingCards();
     void OnWindowActivated(object sender, WindowActivatedEventArgs e)
     {
         // Losing focus re-hides the window only if it is stashed and merely peeking out.

@@ -127,7 +127,7 @@ internal sealed partial class BoardCanvas
             List<Note> notes = Board.SelectedNotes();
             // The selection is cleared before deleting so no selected id refers to a removed note.
             Board._selection.Clear();
-            Board._manager.DeleteNotes(notes);
+            Board._manager.DeleteNotesWithUndo(notes);
         }
 
         internal void ClearSelection(object sender, RoutedEventArgs e)
@@ -173,7 +173,7 @@ internal sealed partial class BoardCanvas
                 note.Touch();
             }
             // The store is saved once after all selected notes are recoloured, not once per note.
-            Builder.Board._manager.Store.Save();
+            Builder.Board._manager.Store.SaveAll();
             Builder.Board._manager.NotifyChanged();
             Builder.Board.RebuildBoard();
         }
@@ -201,17 +201,17 @@ internal sealed partial class BoardCanvas
             menu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString415()), RunLast, StringTable.CachedString311(), true));
         }
 
-        internal void RunPrimary() => Board._manager.OpenNote(note);
+        internal void RunPrimary() => Board._manager.Lock(note);
 
-        internal void RunSecondary() => Board._manager.RenameNote(note);
+        internal void RunSecondary() => Board._manager.Share(note);
 
-        internal void RunAnchorless() => Board._manager.Anchor(note);
+        internal void RunAnchorless() => Board._manager.RestickNote(note);
 
-        internal void RunHome() => Board._manager.Rehome(note);
+        internal void RunHome() => Board._manager.Trash2(note);
 
-        internal void RunBoardOnly() => Board._manager.Rehome(note);
+        internal void RunBoardOnly() => Board._manager.Trash2(note);
 
-        internal void RunLast() => Board._manager.DeleteNote(note);
+        internal void RunLast() => Board._manager.Pin(note);
     }
 
     private sealed class NoteDoubleTapHandler
@@ -221,7 +221,7 @@ internal sealed partial class BoardCanvas
 
         internal void OnDoubleTapped(object sender, DoubleTappedRoutedEventArgs e)
         {
-            Board._manager.OpenNote(note);
+            Board._manager.Lock(note);
         }
     }
 
@@ -269,12 +269,12 @@ internal sealed partial class BoardCanvas
 
         internal void OnFirstClick(object sender, RoutedEventArgs e)
         {
-            Board._manager.RunPrimaryAction(note);
+            Board._manager.Lock(note);
         }
 
         internal void OnSecondClick(object sender, RoutedEventArgs e)
         {
-            Board._manager.RunSecondaryAction(note);
+            Board._manager.Share(note);
         }
     }
 
@@ -339,7 +339,7 @@ internal sealed partial class BoardCanvas
                 note.Project = name;
                 note.Touch();
             }
-            Board._manager.Store.Save();
+            Board._manager.Store.SaveAll();
             // A filter on the old project is redirected to the new name, keeping its subfolder, so
             // the board keeps showing the same notes.
             if (Board._filter is ProjectScope scope && scope.Project == project) Board._filter = new ProjectScope(name, scope.Sub);
@@ -369,7 +369,7 @@ internal sealed partial class BoardCanvas
             Prefs.Current.Save();
             if (deleteNotes)
             {
-                Board._manager.DeleteNotes(notes);
+                Board._manager.DeleteNotesWithUndo(notes);
             }
             else
             {
@@ -382,7 +382,7 @@ internal sealed partial class BoardCanvas
                     note.Touch();
                 }
             }
-            Board._manager.Store.Save();
+            Board._manager.Store.SaveAll();
             // A filter on the removed project falls back to the default view.
             if (Board._filter is ProjectScope scope && scope.Project == project) Board._filter = new PrimaryMenuEntry();
             Board.RebuildBoard();
@@ -425,7 +425,7 @@ internal sealed partial class BoardCanvas
                 note.Subfolder = name;
                 note.Touch();
             }
-            Board._manager.Store.Save();
+            Board._manager.Store.SaveAll();
             // The filter is redirected only when it points at this exact project and subfolder.
             if (Board._filter is ProjectScope scope && scope.Project == project && scope.Sub == sub) Board._filter = new ProjectScope(project, name);
             Board.RebuildBoard();

@@ -25,6 +25,28 @@ internal sealed partial class BoardCanvas
 {
 private sealed partial class CachedDelegates
 {
+public static readonly CachedDelegates Instance = new CachedDelegates();
+
+internal Guid ParseGuid(string s)
+{
+return BoardCanvas.ParseGuid(s);
+}
+
+internal bool IsNotEmptyGuid(Guid g)
+{
+return BoardCanvas.IsNotEmptyGuid(g);
+}
+
+internal void OpenDataFolder()
+{
+BoardCanvas.OpenDataFolder();
+}
+
+internal void ShowVersionDialog()
+{
+BoardCanvas.ShowVersionDialog();
+}
+
 internal void OpenUrl()
 {
 // UseShellExecute hands the target to the shell's default handler. Without it .NET tries to run it

@@ -34,9 +34,9 @@ internal sealed partial class BoardCanvas
 		var file = new MenuBarItem { Title = Loc.Localize(StringTable.CachedString363()) };
 		file.Items.Add(AddKeyboardAccelerator(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString364()), ReloadNotes, StringTable.CachedString365(), true), VirtualKey.N));
 		file.Items.Add(new MenuFlyoutSeparator());
-		file.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString366()), LoadBoardAsync, null, true));
-		file.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString367()), SaveBoardAsync, null, true));
-		file.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString368()), RefreshViewAsync, null, true));
+		file.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString366()), PickProjectFile, null, true));
+		file.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString367()), PickProjectFiles, null, true));
+		file.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString368()), PickProjectFolder, null, true));
 		file.Items.Add(new MenuFlyoutSeparator());
 		file.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString369()), CachedDelegates.Instance.OpenDataFolder, null, true));
 		file.Items.Add(AddKeyboardAccelerator(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString370()), CloseWindow, null, true), VirtualKey.W));
@@ -65,9 +65,9 @@ internal sealed partial class BoardCanvas
 		noteMenu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString387()), Stash, StringTable.CachedString350(), true));
 		noteMenu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString388()), MinimizeWindow, null, true));
 		noteMenu.Items.Add(new MenuFlyoutSeparator());
-		noteMenu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString389()), _manager.ShowAllNotes, null, true));
-		noteMenu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString390()), _manager.HideAllNotes, null, true));
-		noteMenu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString391()), _manager.BringAllToFront, StringTable.CachedString392(), true));
+		noteMenu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString389()), _manager.RecenterFloatingWindows, null, true));
+		noteMenu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString390()), _manager.RefreshFloatingWindows, null, true));
+		noteMenu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString391()), _manager.LockPrivate, StringTable.CachedString392(), true));
 
 		var help = new MenuBarItem { Title = Loc.Localize(StringTable.CachedString393()) };
 		help.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString394()), CachedDelegates.Instance.OpenUrl, null, true));
@@ -158,7 +158,7 @@ internal sealed partial class BoardCanvas
 			_window.AppWindow.MoveAndResize(new RectInt32(rect[0], rect[1], rect[2], rect[3]));
 		else {
 			// Fit 1180x800 logical pixels, at the window's scale, into the primary work area.
-			var scale = WindowInterop.GetScaleFactor(windowHandle);
+			var scale = WindowInterop.GetDpiScale(windowHandle);
 			var area = DisplayArea.Primary.WorkArea;
 			// Width and height are each capped at 90% of the work area, so a high scale on a small
 			// display still leaves a margin. Example: scale 1.5 on a 1920x1040 work area gives
@@ -235,7 +235,7 @@ internal sealed partial class BoardCanvas
 		_privateOnBoardCards = false;
 		// A board that no longer exists is dropped before the sidebar and cards are built, so
 		// neither refers to it.
-		if (_currentBoard is { } b && !_manager.Boards().Contains(b)) _currentBoard = null;
+		if (_currentBoard is { } b && !_manager.GetBoardIds().Contains(b)) _currentBoard = null;
 		RebuildSidebar();
 		// All card maps are cleared together with the content so lookups by id never reach cards
 		// from a previous rebuild.
@@ -264,7 +264,7 @@ internal sealed partial class BoardCanvas
 			if (_manager.Trash.Count > 0) {
 				var emptyTrash = new Button { Content = Loc.Localize(StringTable.CachedString396()) };
 				ToolTipService.SetToolTip(emptyTrash, Loc.Localize(StringTable.CachedString397()));
-				emptyTrash.Click += HandleClickAsync;
+				emptyTrash.Click += (_, _) => OnEmptyTrash();
 				UiHelpers.AddToGrid(render, emptyTrash, 0, 1, 1, 1);
 			}
 			RenderTrash();
@@ -284,7 +284,7 @@ internal sealed partial class BoardCanvas
 			return;
 		}
 		// Free layout places cards itself and skips the grouped wrap panels.
-		if (FreeLayout) { ProcessIdsAsync(notes); return; }
+		if (FreeLayout) { ShowWall(notes); return; }
 		foreach (var (label, cards) in GroupNotes(notes)) {
 			// Groups with a null label are rendered without a heading.
 			if (label is { } name) _content.Children.Add(new TextBlock {
@@ -367,7 +367,7 @@ internal sealed partial class BoardCanvas
 		// announced or rebuilt.
 		if (moving.Count == 0) return;
 		foreach (var n in moving) { n.Project = project; n.Subfolder = subfolder; n.Touch(); }
-		_manager.Store.Write();
+		_manager.Store.SaveAll();
 		// A null project means the notes were moved out of every folder; otherwise the toast names
 		// the subfolder, or the project when there is none.
 		ToastPopup.Show(project == null ? Loc.Plural(StringTable.CachedString407(), moving.Count) : Loc.Plural(StringTable.CachedString406(), moving.Count, subfolder ?? project), null, null, 3);

@@ -1,3 +1,4 @@
+using App.Resources;
 using TackNote;
 using Windows.Foundation;
 
@@ -53,9 +54,9 @@ internal static class ConnectorGeometry
         var (p0, p1, p2, p3) = GetConnectorAnchors(a, b);
         switch (style)
         {
-            case NoteLink.StraightStyle:
+            case var s when s == NoteLink.StraightStyle:
                 return [p0, p3];
-            case NoteLink.OrthogonalStyle:
+            case var s when s == NoteLink.OrthogonalStyle:
                 // The handle direction shows which side the connector leaves from; the elbow turns
                 // at the midpoint between the ends on that axis.
                 if (Math.Abs(p1.X - p0.X) > Math.Abs(p1.Y - p0.Y))
@@ -185,4 +186,12 @@ internal static class ConnectorGeometry
     /// </summary>
     public static bool Intersects(Rect a, Rect b) =>
         a.X < b.Right && b.X < a.Right && a.Y < b.Bottom && b.Y < a.Bottom;
+}
+
+/// <summary>The link styles a note stores for a line (the board's line-style menu ids); a
+/// curved line stores none.</summary>
+internal static class NoteLink
+{
+    public static string StraightStyle => StringTable.CachedString258();
+    public static string OrthogonalStyle => StringTable.CachedString259();
 }

@@ -449,10 +449,10 @@ internal static class DialogPrompts
 
        // AppWindow sizes are physical pixels, so the logical size is scaled.
        nint hWnd = WinRT.Interop.WindowNative.GetWindowHandle(window);
-       double scale = WindowInterop.J(hWnd);
+       double scale = WindowInterop.GetDpiScale(hWnd);
        WindowInterop.MonitorWorkArea cursor;
 
-       WindowInterop.A(out cursor);
+       WindowInterop.GetCursorPos(out cursor);
 
        int w = (int)(width * scale);
        int h = (int)(height * scale);
@@ -489,7 +489,7 @@ internal static class DialogPrompts
 
        window.Activate();
 
-       WindowInterop.i(hWnd);
+       WindowInterop.ForceForeground(hWnd);
 
        if (focus is not null)
        {

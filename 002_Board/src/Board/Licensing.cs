@@ -261,7 +261,7 @@ static class Licensing
     {
         try
         {
-            await Http.PostAsJsonAsync(StringTable.rT(), new ValuePair<string, string>(Version, StringTable.Nq()));
+            await Http.PostAsJsonAsync(StringTable.rT(), (Version, StringTable.Nq()));
         }
         catch { }
     }
@@ -593,7 +593,7 @@ static class Licensing
         try
         {
             using var response = await Http.PostAsync(StringTable.rR(),
-                new StringContent(JsonSerializer.Serialize(new KeyRecord<string>(key)), Encoding.UTF8, StringTable.rr()));
+                new StringContent(JsonSerializer.Serialize(new { key }), Encoding.UTF8, StringTable.rr()));
             using var document = JsonDocument.Parse(await response.Content.ReadAsStringAsync());
             var root = document.RootElement;
             if (!root.TryGetProperty(StringTable.rS(), out var ok) || ok.ValueKind != JsonValueKind.True)

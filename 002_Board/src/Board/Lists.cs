@@ -388,7 +388,7 @@ internal sealed class TransparentBackdrop : SystemBackdrop {
         // A Compositor needs a DispatcherQueue on the current thread; one is created only if the
         // thread has none and none was created before.
         if (
-            DispatcherQueue.GetForCurrentThread() == null
+            Windows.System.DispatcherQueue.GetForCurrentThread() == null
             && _queueController == nint.Zero
         )
             CreateDispatcherQueueController(

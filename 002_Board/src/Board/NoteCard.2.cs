@@ -19,19 +19,19 @@ internal sealed partial class NoteCard : Grid
     /// Horizontal row of photo and voice memo chips; it is the content of the media ScrollViewer
     /// built in the constructor.
     /// </summary>
-    private StackPanel _mediaRow = new() { Orientation = Orientation.Horizontal, Spacing = 6 };
+    private readonly StackPanel _mediaRow = new() { Orientation = Orientation.Horizontal, Spacing = 6 };
     private RichTextBlock markdownView = new()
     {
         TextWrapping = TextWrapping.Wrap,
         IsTextSelectionEnabled = false,
         Margin = new Thickness(10, 4, 10, 8),
     };
-    private Border _mdCover = new()
+    private readonly Border _mdCover = new()
     {
         Background = new SolidColorBrush(Microsoft.UI.Colors.Transparent),
         Visibility = Visibility.Collapsed,
     };
-    private Grid _bodyHost = new();
+    private readonly Grid _bodyHost = new();
     private bool _windowActive = true;
     /// <summary>
     /// Read once at construction; the format bar's initial Visibility and the format toggle's
@@ -42,7 +42,18 @@ internal sealed partial class NoteCard : Grid
     /// <summary>
     /// Maps a memo's Guid to its chip button and memo, so each memo has at most one chip entry.
     /// </summary>
-    private Dictionary<Guid, (Button, VoiceMemo)> _memoChips = new();
+    private readonly Dictionary<Guid, (Button, VoiceMemo)> _memoChips = new();
+    /// <summary>
+    /// The format bar's font list; "Segoe UI" is the default LoadNote selects.
+    /// </summary>
+    private static readonly List<string> Fonts = new() { "Segoe UI", "Arial", "Calibri", "Cambria", "Consolas", "Georgia", "Segoe Print", "Times New Roman", "Verdana" };
+    private static readonly List<int> Sizes = new() { 8, 9, 10, 11, 12, 13, 14, 16, 18, 20, 24, 28, 36, 48, 72 };
+    /// <summary>
+    /// Lowercased file extensions accepted as pictures, for drops and the picture picker.
+    /// </summary>
+    private static readonly HashSet<string> PictureTypes = new() { ".png", ".jpg", ".jpeg", ".gif", ".bmp", ".webp" };
+    private static readonly List<string> Languages = new();
+    private static readonly string LastMarkdownMode = StringTable.CachedString117();
 
     public NoteCard(Note note, INoteActions host, bool isCard)
     {
@@ -226,7 +237,7 @@ internal sealed partial class NoteCard : Grid
         _bigger.Click += OnIncreaseSizeClicked;
         Button mark = CreateIconButton(StringTable.CachedString1000(), Loc.Localize(StringTable.CachedString1001()), 26, 12);
         mark.Flyout = ColorSwatchFactory.CreateResetFlyout(Loc.Localize(StringTable.CachedString1002()), null,
-            GetForegroundColor, ApplyForegroundColor);
+            GetSelectionBackground, SetSelectionBackground);
         // The array order is the left-to-right order of controls in the format bar.
         foreach (FrameworkElement f in new FrameworkElement[]
             { bold, italic, underline, bullet, _fontBox, _smaller, _sizeBox, _bigger, numbered, mark })
@@ -351,5 +362,228 @@ internal sealed partial class NoteCard : Grid
         // Runs last so every control and handler above already exists when the note's data is
         // loaded into them.
         LoadNote();
+    }
+
+    /// <summary>
+    /// UiHelpers.AddToGrid is an extension method, which using static does not offer as a plain call.
+    /// </summary>
+    static void AddToGrid(Grid grid, FrameworkElement el, int row, int col, int colSpan, int rowSpan) => UiHelpers.AddToGrid(grid, el, row, col, colSpan, rowSpan);
+
+    bool IsPrivateNote() => Note.IsPrivate;
+
+    void OnShowNoteClicked(object sender, RoutedEventArgs e) => _host.Unpin(Note);
+
+    void OnPlainFormatClicked(object sender, RoutedEventArgs e) => SetViewMode(false, false, false);
+
+    void OnBoldClicked(object sender, RoutedEventArgs e) => SetViewMode(true, false, false);
+
+    void OnItalicClicked(object sender, RoutedEventArgs e) => SetViewMode(false, true, false);
+
+    void OnUnderlineClicked(object sender, RoutedEventArgs e) => SetViewMode(false, false, true);
+
+    void OnFormatToggled(object sender, RoutedEventArgs e) => SetFormatBarVisible(_formatButton.IsChecked == true);
+
+    void OnColorClicked(object sender, RoutedEventArgs e)
+    {
+        // A click moves to the next colour of the cycle; the colour flyout is on the right click.
+        Note.ColorHex = ColorPalette.Current.Resolve(NextCycleColor(Note.ColorHex));
+        ApplyNoteAppearance();
+        NotifyNoteChanged();
+    }
+
+    async void OnExportClickedAsync(object sender, RoutedEventArgs e) => await ToggleRecordingAsync();
+
+    async void ReloadBodyAsync() => await ToggleRecordingAsync();
+
+    void OnCommandClickedAsync(object sender, RoutedEventArgs e) => RefreshLayoutAsync();
+
+    /// <summary>
+    /// Recognises the text in a screen selection and types it in at the caret.
+    /// </summary>
+    async void RefreshLayoutAsync()
+    {
+        string text = await TackNote.Desktop.ScreenCapture.RecognizeSelection();
+        if (string.IsNullOrWhiteSpace(text) || _body.IsReadOnly) return;
+        _body.Document.Selection.TypeText(text.Trim());
+    }
+
+    async void OnActionClickedAsync(object sender, RoutedEventArgs e) => await TogglePrivacyAsync();
+
+    async void SyncChecklistAsync() => await PickImagesAsync();
+
+    void OnMenuFlyoutOpening(object sender, object e) => FillProjectMenu((MenuFlyout)sender);
+
+    /// <summary>
+    /// Asks for a project name as the board's new-project button does, and files the note there.
+    /// </summary>
+    async void SaveChangesAsync()
+    {
+        string? name = await DialogPrompts.TextPrompt(
+            Loc.Localize(StringTable.NEW_PROJECT_TITLE), Loc.Localize(StringTable.NEW_PROJECT_CREATE), StringTable.CachedString117(),
+            Loc.Localize(StringTable.NEW_PROJECT_INVALID));
+        if (string.IsNullOrWhiteSpace(name)) return;
+        if (!Prefs.Current.Projects.Contains(name.Trim()))
+        {
+            Prefs.Current.Projects.Add(name.Trim());
+            Prefs.Current.Save();
+        }
+        MoveToFolder(name.Trim(), null);
+    }
+
+    void ClearFormatting() => MoveToFolder(null, null);
+
+    void OnEditClicked(object sender, RoutedEventArgs e) => _host.Pin(Note);
+
+    void OnDeleteNoteClicked(object sender, RoutedEventArgs e) => _host.Lock(Note);
+
+    void OnMoveNoteClicked(object sender, RoutedEventArgs e) => _host.Share(Note);
+
+    void OnBodyKeyDown2(object sender, KeyRoutedEventArgs e)
+    {
+        // Enter in the title goes on to the page instead of adding a line.
+        if (e.Key != Windows.System.VirtualKey.Enter) return;
+        e.Handled = true;
+        FocusEditor();
+    }
+
+    void OnTitleTextChanged(object sender, TextChangedEventArgs e)
+    {
+        if (_loading) return;
+        Note.Title = _titleBox.Text;
+        NotifyNoteChanged();
+    }
+
+    void OnTitleCopying(TextBox sender, TextControlCopyingToClipboardEventArgs e)
+    {
+        e.Handled = true;
+        CopyTitleSelection(false);
+    }
+
+    void OnTitleCutting(TextBox sender, TextControlCuttingToClipboardEventArgs e)
+    {
+        e.Handled = true;
+        CopyTitleSelection(true);
+    }
+
+    void OnBodyCopying(RichEditBox sender, TextControlCopyingToClipboardEventArgs e)
+    {
+        e.Handled = true;
+        CopyRichSelection(false);
+    }
+
+    void OnBodyCutting(RichEditBox sender, TextControlCuttingToClipboardEventArgs e)
+    {
+        e.Handled = true;
+        CopyRichSelection(true);
+    }
+
+    void OnCardTapped(object sender, TappedRoutedEventArgs e) => ShowContextMenu();
+
+    async void OnCardTappedAsync(object sender, TappedRoutedEventArgs e)
+    {
+        // Tapping the privacy cover asks to unlock private notes, then redraws the cover.
+        await _host.CheckUnlockAsync();
+        UpdatePrivacyCover();
+    }
+
+    void OnHighlightClicked(object sender, RoutedEventArgs e) => ApplyFormatToSelection(f => f.Bold = Toggled(f.Bold), n => n.Bold = !n.Bold);
+
+    void OnClearFormatClicked(object sender, RoutedEventArgs e) => ApplyFormatToSelection(f => f.Italic = Toggled(f.Italic), n => n.Italic = !n.Italic);
+
+    void OnClearCharacterColorClicked(object sender, RoutedEventArgs e) =>
+        ApplyFormatToSelection(f => f.Underline = f.Underline == Microsoft.UI.Text.UnderlineType.None ? Microsoft.UI.Text.UnderlineType.Single : Microsoft.UI.Text.UnderlineType.None, null);
+
+    void OnFontChanged(object sender, SelectionChangedEventArgs e)
+    {
+        if (_loading) return;
+        SetNoteFont(_fontBox.SelectedItem as string);
+    }
+
+    void OnSizeChanged(object sender, SelectionChangedEventArgs e)
+    {
+        if (_loading || _sizeBox.SelectedItem is not int size) return;
+        SetNoteSize(size);
+    }
+
+    void OnSizeSubmitted(ComboBox sender, ComboBoxTextSubmittedEventArgs e)
+    {
+        // A typed size is used as typed, within the 6..96 that ChangeFontSize keeps to.
+        e.Handled = true;
+        if (int.TryParse(e.Text, out int size)) SetNoteSize(Math.Clamp(size, 6, 96));
+    }
+
+    void OnToggleViewClicked(object sender, RoutedEventArgs e) => ToggleTodoLine();
+
+    void OnDecreaseSizeClicked(object sender, RoutedEventArgs e) => ChangeFontSize(-1);
+
+    void OnIncreaseSizeClicked(object sender, RoutedEventArgs e) => ChangeFontSize(1);
+
+    void OnCoverTapped(object sender, TappedRoutedEventArgs e) => _body.Focus(FocusState.Pointer);
+
+    void OnCoverDismissed(object sender, RoutedEventArgs e) => RefreshMarkdownView();
+
+    void OnFinishEditClicked(object sender, RoutedEventArgs e) => RefreshMarkdownView();
+
+    void OnReloadClicked(object sender, RoutedEventArgs e) => SaveBodyText();
+
+    void OnBodySizeChanged(object sender, SizeChangedEventArgs e) => EnsureSurfaceLayer();
+
+    void OnPriorityClicked(object sender, RoutedEventArgs e) => SetPriorityAction((Note.Priority + 1) % 3)();
+
+    async void OnReminderClicked(object sender, RoutedEventArgs e) => await EditReminderAsync();
+
+    void OnMediaSizeChanged(object sender, SizeChangedEventArgs e) => UpdateMediaVisibility();
+
+    void OnWidthChanged(object sender, SizeChangedEventArgs e) => ApplyWidthLayout(e.NewSize.Width);
+
+    async void OnPasteAsync(object sender, TextControlPasteEventArgs e)
+    {
+        // Pictures and files are taken by the note; a text paste goes on to the page.
+        var view = Windows.ApplicationModel.DataTransfer.Clipboard.GetContent();
+        if (!HasPasteableContent(view)) return;
+        e.Handled = true;
+        await HandleDropAsync(view);
+    }
+
+    async void OnDropAsync(object sender, DragEventArgs e)
+    {
+        if (!HasPasteableContent(e.DataView)) return;
+        await HandleDropAsync(e.DataView);
+    }
+
+    void RequestMediaRefresh() => DispatcherQueue.TryEnqueue(UpdateMemoChips);
+
+    void FinishLoading()
+    {
+        _loading = false;
+        // A body trimmed of surplus trailing breaks while loading is written back now.
+        if (_repairPending)
+        {
+            _repairPending = false;
+            SaveBodyText();
+        }
+        RefreshMarkdownView();
+    }
+
+    /// <summary>
+    /// Replaces the body with the given plain text.
+    /// </summary>
+    void SetBodyText(string text)
+    {
+        Note.Text = text;
+        Note.RichBody = null;
+        LoadBodyContent();
+        NotifyNoteChanged();
+    }
+
+    /// <summary>
+    /// Flashes the note three times in the alert red, then restores its appearance.
+    /// </summary>
+    public void FlashFillColor()
+    {
+        var timer = DispatcherQueue.CreateTimer();
+        timer.Interval = TimeSpan.FromMilliseconds(300);
+        WireFlash(timer, Windows.UI.Color.FromArgb(255, 217, 58, 43), FillColor);
+        timer.Start();
     }
 }

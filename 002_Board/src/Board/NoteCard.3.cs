@@ -8,6 +8,7 @@ using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Automation;
 using Microsoft.UI.Xaml.Automation.Peers;
 using Microsoft.UI.Xaml.Controls;
+using Microsoft.UI.Xaml.Controls.Primitives;
 using Microsoft.UI.Xaml.Input;
 using Microsoft.UI.Xaml.Media;
 using Shell;
@@ -61,7 +62,7 @@ sealed partial class NoteCard : Grid
             Note.Project is null ? null : Windows.UI.Color.FromArgb(255, 43, 108, 217));
         ToolTipService.SetToolTip(_folderButton, Note.Project is null ? TackNote.Loc.Localize(StringTable.CachedString1038()) : TackNote.Loc.Localize(StringTable.CachedString1037(), Note.Project));
         // The footer date shows only in card mode and is otherwise emptied.
-        _footerInfo.Text = IsCard ? UiHelpers.FormatRelativeDate(Note.UpdatedAt) : StringTable.CachedString117();
+        _footerInfo.Text = IsCard ? UiHelpers.FormatTimeAgo(Note.UpdatedAt) : StringTable.CachedString117();
     }
 
     public void UpdatePrivacyCover()
@@ -113,7 +114,7 @@ sealed partial class NoteCard : Grid
         var handlers = new ColorPanelHandlers();
         handlers.Editor = this;
         // With root-bounds constraint off, the flyout may extend past the window edges.
-        handlers.flyout = new Flyout { ShouldConstrainToRootBounds = false };
+        handlers.flyout = new Flyout { ShouldConstrainToRootBounds = false, Placement = FlyoutPlacementMode.Bottom };
         var panel = new StackPanel { Spacing = 10 };
         var swatches = new StackPanel { Orientation = Orientation.Horizontal, Spacing = 6 };
         foreach (var (name, hex) in TackNote.NoteColors.Presets)
@@ -122,7 +123,7 @@ sealed partial class NoteCard : Grid
             swatchHandler.Colors = handlers;
             // Presets are resolved through the palette active when the flyout is built. A later
             // palette change takes effect only in a newly built flyout.
-            swatchHandler.hex = ColorPalette.Current.ResolveHex(hex);
+            swatchHandler.hex = ColorPalette.Current.Resolve(hex);
             var swatch = new Button
             {
                 Width = 26,
@@ -135,6 +136,7 @@ sealed partial class NoteCard : Grid
                 BorderBrush = new SolidColorBrush(Windows.UI.Color.FromArgb(60, 0, 0, 0)),
                 BorderThickness = new(1),
             };
+            AutomationProperties.SetName(swatch, name);
             ToolTipService.SetToolTip(swatch, name);
             swatch.Click += swatchHandler.ApplyColorAndHide;
             swatches.Children.Add(swatch);
@@ -143,6 +145,7 @@ sealed partial class NoteCard : Grid
 
         handlers.picker = new Microsoft.UI.Xaml.Controls.ColorPicker
         {
+            ColorSpectrumShape = ColorSpectrumShape.Ring,
             IsAlphaEnabled = false,
             IsMoreButtonVisible = false,
             IsColorSliderVisible = true,
@@ -164,7 +167,7 @@ sealed partial class NoteCard : Grid
         return handlers.flyout;
     }
 
-    private Flyout BuildInkFlyout() => ColorSwatchFactory.CreateResetFlyout(TackNote.Loc.Localize(StringTable.CachedString1041()), ColorPalette.Current.InkColor, GetBackgroundColor, ApplyBackgroundColor);
+    private Flyout BuildInkFlyout() => ColorSwatchFactory.CreateResetFlyout(TackNote.Loc.Localize(StringTable.CachedString1041()), ColorPalette.Current.InkColor, GetSelectionForeground, ApplyTextColor);
     Windows.UI.Color? GetSelectionForeground()
     {
         return _body.Document.Selection is { } s ? s.CharacterFormat.ForegroundColor : null;
@@ -410,4 +413,98 @@ sealed partial class NoteCard : Grid
         return false;
     }
     static bool HasPasteableContent(DataPackageView view) => view.Contains(StandardDataFormats.StorageItems) || view.Contains(StandardDataFormats.Bitmap);
+
+    private sealed class ColorPanelHandlers
+    {
+        public NoteCard Editor;
+        public Flyout flyout;
+        public Microsoft.UI.Xaml.Controls.ColorPicker picker;
+        public Slider opacity;
+
+        internal void OnColorChanged(Microsoft.UI.Xaml.Controls.ColorPicker sender, ColorChangedEventArgs e)
+        {
+            if (Editor._loading) return;
+            Editor.Note.ColorHex = UiHelpers.ToHexString(e.NewColor);
+            Editor.ApplyNoteAppearance();
+            Editor.NotifyNoteChanged();
+        }
+
+        internal void OnOpacityChanged(object sender, RangeBaseValueChangedEventArgs e)
+        {
+            if (Editor._loading) return;
+            // The note stores a fraction rounded to two places, so a slider value of 55 is stored
+            // as 0.55.
+            Editor.Note.Opacity = Math.Round(e.NewValue / 100, 2);
+            Editor.ApplyNoteAppearance();
+            Editor.NotifyNoteChanged();
+        }
+
+        internal void LoadColors(object sender, object e)
+        {
+            // Pushing the stored colour and opacity into the controls fires their change handlers.
+            // The flag stops those handlers from writing the same values back and raising a change
+            // notification just because the flyout opened.
+            Editor._loading = true;
+            picker.Color = Editor.FillColor;
+            // This is the inverse of the slider handler: a stored 0.55 shows as 55.
+            opacity.Value = Editor.Note.Opacity * 100;
+            Editor._loading = false;
+        }
+    }
+
+    private sealed class ColorSwatchHandler
+    {
+        public ColorPanelHandlers Colors;
+        public string hex;
+
+        internal void ApplyColorAndHide(object sender, RoutedEventArgs e)
+        {
+            Colors.Editor.Note.ColorHex = hex;
+            Colors.Editor.NotifyNoteChanged();
+            Colors.Editor.ApplyNoteAppearance();
+            Colors.flyout.Hide();
+        }
+    }
+
+    private sealed class FontNameHandler
+    {
+        public NoteCard Editor;
+        public string Name;
+
+        internal void ApplyFontName() => Editor.MoveToProjectAction(Name)();
+
+        internal void ApplyFontNameDefault() => Editor.MoveToProjectAction(Name)();
+    }
+
+    private sealed class FontNameFallbackHandler
+    {
+        public FontNameHandler Parent;
+        public string Fallback;
+
+        internal void ApplyFontWithFallback() => Parent.Editor.MoveToFolderAction(Parent.Name, Fallback)();
+    }
+
+    private sealed class PriorityHandler
+    {
+        public NoteCard Editor;
+        public int level;
+
+        internal void SetPriority() => Editor.SetPriorityAction(level)();
+    }
+
+    private sealed class ReminderMenuBuilder
+    {
+        public NoteCard Editor;
+        public MenuFlyout menu;
+
+        internal void BuildReminderMenu(object sender, object e) => Editor.BuildReminderFlyout(menu);
+    }
+
+    private sealed class MoreMenuHandler
+    {
+        public NoteCard Editor;
+        public MenuFlyout moreMenu;
+
+        internal void ShowMoreMenu(object sender, object e) => Editor.FillContextMenu(moreMenu);
+    }
 }

@@ -19,107 +19,6 @@ namespace Board;
 /// <summary>One note, drawn.</summary>
 sealed partial class NoteCard : Grid
 {
-    void BuildColorFlyout()
-    {
-        Flyout flyout = new()
-        {
-            Placement = FlyoutPlacementMode.Bottom,
-        };
-
-        var picker = new ColorPicker
-        {
-            ColorSpectrumShape = ColorSpectrumShape.Ring,
-            IsColorSliderVisible = true,
-            IsColorChannelTextInputVisible = false,
-            IsHexInputVisible = true,
-        };
-        picker.ColorChanged += (_, e) =>
-        {
-            if (_loading) return;
-            Note.ColorHex = UiHelpers.ToHexString(e.NewColor);
-            ApplyNoteAppearance();
-            NotifyNoteChanged();
-        };
-
-        var opacity = new Slider
-        {
-            Minimum = 10,
-            Maximum = 100,
-            Width = 220,
-        };
-        opacity.ValueChanged += (_, e) =>
-        {
-            if (_loading) return;
-            // The slider runs from 10 to 100 percent, and the note stores a fraction rounded to
-            // two places. A slider value of 55 is stored as 0.55, so opacity stays between 0.10
-            // and 1.00.
-            Note.Opacity = Math.Round(e.NewValue / 100, 2);
-            ApplyNoteAppearance();
-            NotifyNoteChanged();
-        };
-
-        var swatches = new FlowPanel { HorizontalSpacing = 8, VerticalSpacing = 8 };
-        foreach ((var name, var hex) in Note.Palette)
-        {
-            var b = new Button
-            {
-                Width = 28,
-                Height = 28,
-                CornerRadius = new(14),
-                Background = new SolidColorBrush(UiHelpers.ParseColor(hex)),
-                BorderThickness = new(2),
-                BorderBrush = new SolidColorBrush(UiHelpers.ParseColor(InkOn(hex))),
-                Content = new TextBlock
-                {
-                    Text = name,
-                    FontSize = 18,
-                    HorizontalAlignment = HorizontalAlignment.Center,
-                    VerticalAlignment = VerticalAlignment.Center,
-                    Foreground = new SolidColorBrush(UiHelpers.ParseColor(InkOn(hex))),
-                },
-            };
-            b.IsTabStop = true;
-            AutomationProperties.SetName(b, name);
-            ToolTipService.SetToolTip(b, name);
-            b.Click += (_, _) =>
-            {
-                Note.ColorHex = hex;
-                NotifyNoteChanged();
-                ApplyNoteAppearance();
-                flyout.Hide();
-            };
-            swatches.Children.Add(b);
-        }
-
-        var list = new StackPanel
-        {
-            Spacing = 10,
-            Padding = new(4),
-            Children =
-            {
-                new TextBlock { Text = "Colour", FontSize = 13 },
-                picker,
-                new TextBlock { Text = "Opacity", FontSize = 13 },
-                opacity,
-                new TextBlock { Text = "Quick colours", FontSize = 13 },
-                swatches,
-            },
-        };
-        flyout.Content = list;
-        flyout.Opening += (_, _) =>
-        {
-            // Pushing the stored colour and opacity into the controls fires their change handlers.
-            // The flag stops those handlers from writing the same values back and raising a change
-            // notification just because the flyout opened.
-            _loading = true;
-            picker.Color = FillColor;
-            // This is the inverse of the slider handler: a stored 0.55 shows as 55.
-            opacity.Value = Note.Opacity * 100;
-            _loading = false;
-        };
-        _colorButton.Flyout = flyout;
-    }
-
     void ApplyTextColor(Color? color)
     {
         ApplyFormatToSelection(
@@ -127,10 +26,8 @@ sealed partial class NoteCard : Grid
             n => n.TextColorHex = color is { } value ? ColorSwatchFactory.ToHex(value) : null);
     }
 
-    void BuildReminderFlyout()
+    void BuildReminderFlyout(MenuFlyout menu)
     {
-        var menu = new MenuFlyout();
-        menu.Opening += (_, _) =>
         {
             // Items are rebuilt from the note's current state every time, so the radio check and
             // toggle always match what is stored now.
@@ -151,7 +48,7 @@ sealed partial class NoteCard : Grid
             // line turns that into 7 so the reminder lands a week later, not earlier today.
             int toMonday = (1 - (int)now.DayOfWeek + 7) % 7;
             menu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.NextMonday()), () => ApplyReminderTime(now.Date.AddDays(toMonday == 0 ? 7 : toMonday).AddHours(9))));
-            menu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.PickTime()), async () => await SaveAsync()));
+            menu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.PickTime()), async () => await EditReminderAsync()));
             menu.Items.Add(new MenuFlyoutSeparator());
             var repeatMenu = new MenuFlyoutSubItem { Text = Loc.Localize(StringTable.RepeatMenu()) };
             foreach ((var key, var label) in new (string, string)[]
@@ -190,8 +87,7 @@ sealed partial class NoteCard : Grid
                     UpdateIndicators();
                 }));
             }
-        };
-        _reminderButton.Flyout = menu;
+        }
     }
 
     MenuFlyout CreateMoreMenu()
@@ -358,7 +254,7 @@ sealed partial class NoteCard : Grid
     {
         // A private note is copied only when private notes are already unlocked or the user proves
         // access now. Otherwise nothing is copied and false is returned.
-        if (Note.IsPrivate && !_host.PrivateUnlocked && !await _host.Prove()) return false;
+        if (Note.IsPrivate && !_host.PrivateUnlocked && !await _host.CheckUnlockAsync()) return false;
 
         StringBuilder sb = new();
         if (!string.IsNullOrWhiteSpace(Note.Title)) sb.AppendLine(Note.Title).AppendLine();
@@ -376,28 +272,5 @@ sealed partial class NoteCard : Grid
         DataPackage package = new();
         package.SetText(sb.ToString().TrimEnd());
         return ClipboardHelper.CopyToClipboard(package, Note.IsPrivate);
-    }
-
-    async Task HandleDropAsync(DataPackageView data)
-    {
-        // Dropped files take precedence over a dropped bitmap. Files that do not produce an image
-        // are skipped one by one without ending the loop.
-        if (data.Contains(StandardDataFormats.StorageItems))
-        {
-            IReadOnlyList<Windows.Storage.IStorageItem> items = await data.GetStorageItemsAsync();
-            foreach (Windows.Storage.IStorageItem item in items)
-            {
-                NoteImage? image = await ImageHelper.CreateNoteImageFromFileAsync(item.Path);
-                if (image is not null) await AddImageAsync(image);
-            }
-
-            return;
-        }
-
-        if (!data.Contains(StandardDataFormats.Bitmap)) return;
-        Windows.Storage.Streams.RandomAccessStreamReference rf = await data.GetBitmapAsync();
-        using Windows.Storage.Streams.IRandomAccessStreamWithContentType s = await rf.OpenReadAsync();
-        NoteImage? i = await ImageHelper.CreateNoteImageAsync(s);
-        if (i is not null) await AddImageAsync(i);
     }
 }

@@ -18,6 +18,7 @@ namespace Board;
 internal sealed partial class NoteCard : Grid {
     private async Task HandleDropAsync(DataPackageView data) {
         int added = 0;
+        // Dropped files take precedence over a dropped bitmap.
         if (data.Contains(StandardDataFormats.StorageItems)) {
             IReadOnlyList<IStorageItem> items = await data.GetStorageItemsAsync();
             foreach (IStorageItem item in items) {
@@ -49,6 +50,95 @@ internal sealed partial class NoteCard : Grid {
         }
     }
 
+    /// <summary>
+    /// Fills the strip under the page: a thumbnail per picture, a chip per voice memo and, while
+    /// recording, the running time.
+    /// </summary>
+    private void RebuildMediaRow() {
+        // While the pictures, memos and recording state stay the same, the row is kept and only the
+        // running time moves on, so the record timer's tick does not reload every thumbnail.
+        string shape = string.Join(",", Note.Images.Select(i => i.Id)) + ";" + string.Join(",", Note.VoiceMemos.Select(m => m.Id)) + ";" + _recording;
+        if (shape == _mediaShape) {
+            if (_recording) {
+                _recordingLabel.Text = VoiceRecorder.FormatDuration(VoiceRecorder.Elapsed.TotalSeconds);
+            }
+            return;
+        }
+        _mediaShape = shape;
+        _mediaRow.Children.Clear();
+        _memoChips.Clear();
+        foreach (NoteImage image in Note.Images) {
+            Image thumb = new Image { Width = 64, Height = 64, Stretch = Microsoft.UI.Xaml.Media.Stretch.UniformToFill };
+            _ = SetImageSourceAsync(thumb, image);
+            Border tile = new Border { Child = thumb, CornerRadius = new Microsoft.UI.Xaml.CornerRadius(6) };
+            (Action open, Action copy, Action remove) = WireImageTile(tile, image);
+            MenuFlyout menu = new MenuFlyout();
+            menu.Items.Add(UiHelpers.CreateMenuItem(TackNote.Loc.Localize("Open"), open));
+            menu.Items.Add(UiHelpers.CreateMenuItem(TackNote.Loc.Localize("Copy"), copy));
+            menu.Items.Add(UiHelpers.CreateMenuItem(TackNote.Loc.Localize("Remove"), remove));
+            tile.ContextFlyout = menu;
+            _mediaRow.Children.Add(tile);
+        }
+        foreach (VoiceMemo memo in Note.VoiceMemos) {
+            Button chip = new Button {
+                FontSize = 11,
+                Padding = new Microsoft.UI.Xaml.Thickness(8, 1, 8, 2),
+                MinHeight = 0,
+                CornerRadius = new Microsoft.UI.Xaml.CornerRadius(9),
+                VerticalAlignment = Microsoft.UI.Xaml.VerticalAlignment.Center
+            };
+            Action remove = WireMemoChip(chip, memo);
+            MenuFlyout menu = new MenuFlyout();
+            menu.Items.Add(UiHelpers.CreateMenuItem(TackNote.Loc.Localize("Remove"), remove));
+            chip.ContextFlyout = menu;
+            _memoChips[memo.Id] = (chip, memo);
+            _mediaRow.Children.Add(chip);
+        }
+        if (_recording) {
+            _recordingLabel = new TextBlock {
+                Text = VoiceRecorder.FormatDuration(VoiceRecorder.Elapsed.TotalSeconds),
+                FontSize = 11,
+                VerticalAlignment = Microsoft.UI.Xaml.VerticalAlignment.Center,
+                Foreground = new Microsoft.UI.Xaml.Media.SolidColorBrush(Windows.UI.Color.FromArgb(255, 217, 58, 43))
+            };
+            _mediaRow.Children.Add(_recordingLabel);
+        }
+        _mediaHasItems = _mediaRow.Children.Count > 0;
+        UpdateMemoChips();
+        UpdateMediaVisibility();
+    }
+
+    private void UpdateMediaVisibility() {
+        // A locked note keeps the strip hidden, as UpdatePrivacyCover left it.
+        if (AppLock.IsNoteLocked(Note)) {
+            return;
+        }
+        _media.Visibility = _mediaHasItems ? Microsoft.UI.Xaml.Visibility.Visible : Microsoft.UI.Xaml.Visibility.Collapsed;
+    }
+
+    /// <summary>
+    /// Shows on each memo chip whether it plays and its position or length; the play timer runs
+    /// only while one of this note's memos is playing.
+    /// </summary>
+    private void UpdateMemoChips() {
+        bool playing = false;
+        foreach ((Button chip, VoiceMemo memo) in _memoChips.Values) {
+            bool on = VoiceRecorder.IsPlaying(memo);
+            chip.Content = (on ? "⏸ " : "▶ ") + VoiceRecorder.FormatDuration(VoiceRecorder.GetPlaybackPosition(memo) ?? memo.Duration);
+            playing |= on;
+        }
+        if (playing && _playTimer == null) {
+            _playTimer = DispatcherQueue.CreateTimer();
+            _playTimer.Interval = TimeSpan.FromSeconds(1);
+            _playTimer.Tick += OnPrimaryTimerTick;
+        }
+        if (playing) {
+            _playTimer.Start();
+        } else {
+            _playTimer?.Stop();
+        }
+    }
+
     private static async Task SetImageSourceAsync(Image target, NoteImage image) {
         IRandomAccessStream? stream = await ImageHelper.OpenImageStreamAsync(ProjectFiles.ImagesDir, image.Filename);
         if (stream != null) {
@@ -77,7 +167,7 @@ internal sealed partial class NoteCard : Grid {
         foreach (string format in PictureTypes) {
             picker.FileTypeFilter.Add(format);
         }
-        InitializeWithWindow.Initialize(picker, WindowInterop.A());
+        InitializeWithWindow.Initialize(picker, WindowInterop.MainWindowHandle());
         // A cancelled picker yields an empty list, so nothing is added.
         IReadOnlyList<StorageFile> files = await picker.PickMultipleFilesAsync();
         foreach (StorageFile file in files) {
@@ -131,7 +221,7 @@ internal sealed partial class NoteCard : Grid {
         if (!Note.IsPrivate) {
             Note.IsPrivate = true;
         } else {
-            if (!await _host.A()) {
+            if (!await _host.CheckUnlockAsync()) {
                 return;
             }
             Note.IsPrivate = false;
@@ -139,7 +229,7 @@ internal sealed partial class NoteCard : Grid {
         NotifyNoteChanged();
         UpdateIndicators();
         UpdatePrivacyCover();
-        _host.E(Note);
+        _host.Rename(Note);
     }
 
     private async Task ToggleRecordingAsync() {

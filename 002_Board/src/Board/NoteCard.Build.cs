@@ -29,7 +29,7 @@ internal sealed partial class NoteCard : Grid
         _compact = compact;
     }
 
-    public List<(string Name, FrameworkElement Element)> GetNamedElements () => new List<(string Name, FrameworkElement Element)>
+    public List<(string Name, FrameworkElement Element)> Pages () => new List<(string Name, FrameworkElement Element)>
     {
         ( "Tour.Minimize", _minimizeTourTarget ),
         ( "Tour.Notes", _tabNotes ), ( "BarControl.Checklist", _tabTodo ),
@@ -284,8 +284,8 @@ internal sealed partial class NoteCard : Grid
     {
         // Alt is excluded because Ctrl+Alt is also sent for AltGr, which would turn typed
         // characters into format toggles.
-        bool ctrl = IsKeyDown( Windows.System.VirtualKey.Control ) && !IsKeyDown( Windows.System.VirtualKey.Menu );
-        bool shift = IsKeyDown( Windows.System.VirtualKey.Shift );
+        bool ctrl = BoardCanvas.IsKeyDown( Windows.System.VirtualKey.Control ) && !BoardCanvas.IsKeyDown( Windows.System.VirtualKey.Menu );
+        bool shift = BoardCanvas.IsKeyDown( Windows.System.VirtualKey.Shift );
         if ( ctrl && shift && e.Key == Windows.System.VirtualKey.Number8 ) { e.Handled = true; ToggleTodoLine(); return true; }
         if ( shift || !ctrl ) return false;
         Action<ITextCharacterFormat>? edit = e.Key switch
@@ -446,8 +446,8 @@ internal sealed partial class NoteCard : Grid
     {
         var fill = FillColor;
         var palette = ColorPalette.Current;
-        Background = new SolidColorBrush( palette.Fill( fill, Note.Opacity ) );
-        var (bordB, bordT) = palette.Border( fill );
+        Background = new SolidColorBrush( palette.WithTintAlpha( fill, Note.Opacity ) );
+        var (bordB, bordT) = palette.CreateStrokeBrush( fill );
         BorderBrush = bordB; BorderThickness = new Thickness( bordT );
         if ( IsCard ) CornerRadius = new CornerRadius( palette.Radius );
         RequestedTheme = palette.DarkInk ? ElementTheme.Dark : ElementTheme.Light;
@@ -471,14 +471,14 @@ internal sealed partial class NoteCard : Grid
             // never add duplicate handlers.
             SizeChanged += OnBodySizeChanged;
         }
-        _surface.Child = ColorPalette.Current.Surface( new Windows.Foundation.Size( ActualWidth, ActualHeight ), FillColor );
+        _surface.Child = ColorPalette.Current.BuildPaperTexture( new Windows.Foundation.Size( ActualWidth, ActualHeight ), FillColor );
     }
 
     static string NextCycleColor ( string current )
     {
         // An empty cycle list falls back to Yellow alone.
         List<string> source = Prefs.Current.CycleColors.Count <= 0 ? new List<string> { "Yellow" } : Prefs.Current.CycleColors;
-        var colors = source.Select( ColorPalette.Current.Normalize ).ToList();
+        var colors = source.Select( ColorPalette.Current.Resolve ).ToList();
         int index = colors.FindIndex( c => string.Equals( c, current, StringComparison.OrdinalIgnoreCase ) );
         // A color not in the list gives index -1, so the cycle restarts at its first entry.
         // Example: three colors with the current one last gives index 0.

@@ -23,7 +23,6 @@ namespace Board
         private readonly Button _folderButton;
         private readonly Button _micButton;
         private readonly Button _captureButton;
-        private readonly StackPanel _mediaRow;
         private readonly ScrollViewer _media;
         private FrameworkElement _titleRowEl;
         private FrameworkElement _footerEl;
@@ -45,8 +44,6 @@ namespace Board
         private readonly Grid _content;
         private readonly RichEditBox _body;
         private readonly RichTextBlock _md;
-        private readonly Border _mdCover;
-        private readonly Grid _bodyHost;
         private readonly ChecklistView _checklist;
         private readonly SketchPad _sketch;
         private readonly Button _flagButton;
@@ -60,14 +57,10 @@ namespace Board
         private Button _deleteButton;
         private Button _minimizeTourTarget;
         private Grid _titleRow;
-        private bool _windowActive;
         private string _lastRtf;
         private bool _repairPending;
         private const string Bullet = "• ";
         private Border _surface;
-        private bool _formatOn;
-        private string _mediaShape;
-        private readonly Dictionary<Guid, ValueTuple<Button, VoiceMemo>> _memoChips;
         private TextBlock _recordingLabel;
         private DispatcherQueueTimer _playTimer;
         private bool _recording;

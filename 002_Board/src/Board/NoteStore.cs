@@ -15,7 +15,10 @@ internal sealed class NoteStore
   public static string Dir { get; } = Path.Combine(
     Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), StringTable.CachedString356());
 
-  private static string NotesPath => Path.Combine(Dir, StringTable.CachedString132());
+  /// <summary>The notes file's name in Dir; backups copy it by this name.</summary>
+  public static string File => StringTable.CachedString132();
+
+  private static string NotesPath => Path.Combine(Dir, File);
   private static string TrashPath => Path.Combine(Dir, StringTable.CachedString256());
   private static string TombstonesPath => Path.Combine(Dir, StringTable.CachedString257());
 
@@ -43,8 +46,8 @@ internal sealed class NoteStore
     Trash = ReadFile(TrashPath);
     try
     {
-      if (File.Exists(TombstonesPath))
-        Tombstones = JsonSerializer.Deserialize<List<Tombstone>>(SecretBox.UnprotectLocal(File.ReadAllBytes(TombstonesPath)), JsonOptions.Options) ?? new();
+      if (System.IO.File.Exists(TombstonesPath))
+        Tombstones = JsonSerializer.Deserialize<List<Tombstone>>(SecretBox.UnprotectLocal(System.IO.File.ReadAllBytes(TombstonesPath)), JsonOptions.Options) ?? new();
     }
     catch (Exception ex) { Logger.WriteLine(StringTable.CachedString941() + ex.Message + StringTable.CachedString124()); }
     // Migrate: remove empty checklists from disk so they don't linger.
@@ -78,7 +81,7 @@ internal sealed class NoteStore
     WriteFile(TrashPath, Trash);
     try
     {
-      File.WriteAllBytes(TombstonesPath, SecretBox.ProtectLocal(JsonSerializer.SerializeToUtf8Bytes(Tombstones, JsonOptions.Options)));
+      System.IO.File.WriteAllBytes(TombstonesPath, SecretBox.ProtectLocal(JsonSerializer.SerializeToUtf8Bytes(Tombstones, JsonOptions.Options)));
     }
     catch (Exception ex) { Logger.WriteLine(StringTable.CachedString942() + ex.Message + StringTable.CachedString124()); }
     Saved?.Invoke();
@@ -98,17 +101,17 @@ internal sealed class NoteStore
 
   public static int CountNotesInFile(string path)
   {
-    var bytes = File.ReadAllBytes(path);
+    var bytes = System.IO.File.ReadAllBytes(path);
     // A missing or null list counts as 0; read and parse errors reach the caller.
     return (JsonSerializer.Deserialize<List<Note>>(SecretBox.HasLocalMagic(bytes) ? SecretBox.UnprotectLocal(bytes) : bytes, JsonOptions.Options)?.Count) ?? 0;
   }
 
   private static List<Note> ReadFile(string path)
   {
-    if (!File.Exists(path)) return new List<Note>();
+    if (!System.IO.File.Exists(path)) return new List<Note>();
     try
     {
-      var bytes = File.ReadAllBytes(path);
+      var bytes = System.IO.File.ReadAllBytes(path);
       // Files without the local protection header are read as plain JSON, so unprotected files
       // still load; every save writes them protected.
       var body = SecretBox.HasLocalMagic(bytes) ? SecretBox.UnprotectLocal(bytes) : bytes;
@@ -119,7 +122,7 @@ internal sealed class NoteStore
       // The timestamp in the backup name keeps earlier backups, since the copy never overwrites.
       var stamp = DateTime.Now.ToString(StringTable.CachedString943());
       var backup = path + StringTable.CachedString632() + stamp;
-      File.Copy(path, backup, overwrite: false);
+      System.IO.File.Copy(path, backup, overwrite: false);
       Logger.WriteLine(StringTable.CachedString944() + Path.GetFileName(path) + StringTable.CachedString476() + ex.Message + StringTable.CachedString945() + backup);
       // After a failed read the list starts empty, and the next save overwrites the unreadable
       // file, so the copy is the only remaining trace of its contents.
@@ -131,10 +134,10 @@ internal sealed class NoteStore
   {
     var bytes = SecretBox.ProtectLocal(JsonSerializer.SerializeToUtf8Bytes(notes, JsonOptions.Options));
     var tmp = path + StringTable.CachedString946();
-    File.WriteAllBytes(tmp, bytes);
+    System.IO.File.WriteAllBytes(tmp, bytes);
     // File.Replace swaps the finished temp file over the old one, so a failed write leaves the
     // previous file intact; Replace needs an existing target, so the first save uses Move instead.
-    if (File.Exists(path)) File.Replace(tmp, path, destinationBackupFileName: null);
-    else File.Move(tmp, path);
+    if (System.IO.File.Exists(path)) System.IO.File.Replace(tmp, path, destinationBackupFileName: null);
+    else System.IO.File.Move(tmp, path);
   }
 }

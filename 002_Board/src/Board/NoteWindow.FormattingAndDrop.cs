@@ -57,9 +57,9 @@ namespace Board
 
         async void RunRefreshAsync()
         {
-            // As async void, callers cannot await this, and an exception from ConfirmDiscardAsync
-            // is not returned to them.
-            await ConfirmDiscardAsync();
+            // As async void, callers cannot await this, and an exception from CopyMarkdown is not
+            // returned to them.
+            await CopyMarkdown();
         }
 
         void OnPrimaryTimerTick(DispatcherQueueTimer timer, object args)

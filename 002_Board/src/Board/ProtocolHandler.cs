@@ -146,7 +146,7 @@ internal static class ProtocolHandler
         }
         Logger.WriteLine($"license import: verify status {Licensing.Status}");
         // An already valid licence is never replaced by a link; the user only gets a toast.
-        if (Licensing.Status == Licensing.LicenseStatus.Valid)
+        if (Licensing.Status == Licensing.LicenseStatus.Licensed)
         {
             ToastPopup.Show(TackNote.Loc.Localize(StringTable.CachedString1696()), null, null, 6);
             return;

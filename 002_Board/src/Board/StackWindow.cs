@@ -125,7 +125,7 @@ internal sealed class StackWindow
         // code still calls it through the subclass; a local would be collected and the next
         // message would crash.
         _subclass = WindowProc;
-        WindowInterop.SetWindowSubclass(Hwnd, _subclass, UIntPtr.One, UIntPtr.Zero);
+        WindowInterop.SetWindowSubclass(Hwnd, _subclass, (nuint)1, UIntPtr.Zero);
 
         _window.Activated += (_, a) => _view.SetWindowActive(a.WindowActivationState != WindowActivationState.Deactivated);
         // Focus the editor on the first real activation after ShowAndActivate.
@@ -462,7 +462,7 @@ internal sealed class StackWindow
         _focusOnActivate = true;
         _app.Show(true);
         _window.Activate();
-        WindowInterop.BringToForeground(Hwnd);
+        WindowInterop.ForceForeground(Hwnd);
         IsShown = true;
     }
 

@@ -96,7 +96,7 @@ internal static class ToastPopup
             FlowDirection = Loc.Flow };
 
         var wa = DisplayArea.Primary.WorkArea;
-        double scale = WindowInterop.GetScale(WindowNative.GetWindowHandle(window));
+        double scale = WindowInterop.GetDpiScale(WindowNative.GetWindowHandle(window));
         double screen = wa.Width / scale - 120;
         if (hardAlert)
         {

@@ -39,12 +39,12 @@ internal sealed class ChatPillOverlay
 		{
 			// Hidden, minimized and cloaked windows cannot carry a pill.
 			if (!WindowInterop.IsWindowVisible(hwnd) || WindowInterop.IsIconic(hwnd) || WindowInterop.IsCloaked(hwnd)) return true;
-			var t = WindowInterop.GetWindowText(hwnd);
+			var t = WindowInterop.GetWindowTitle(hwnd);
 			if (t.Length == 0) return true;
 			// Explorer's shell windows never get a pill.
 			var cls = WindowInterop.GetClassName(hwnd);
 			if (cls is "Shell_TrayWnd" or "Progman" or "WorkerW" or "TaskListThumbnailWnd") return true;
-			list.Add((hwnd, WindowInterop.GetBundleId(hwnd), t));
+			list.Add((hwnd, WindowInterop.GetExeName(hwnd), t));
 			return true;
 		}, 0);
 		return list;
@@ -105,7 +105,7 @@ internal sealed class ChatPillOverlay
 			// Clicking the pill brings its window forward, restoring it if minimized.
 			if (!_pills.TryGetValue(hwnd, out var pill))
 				_pills[hwnd] = pill = new PillWindow(new System.Action(() => BringToFront(hwnd)));
-			pill.Show(TackNote.Loc.Plural("Screen_TargetAppPinned", g.Item1), g.Item2, hwnd);
+			pill.ShowPill(TackNote.Loc.Plural("Screen_TargetAppPinned", g.Item1), g.Item2, hwnd);
 		}
 
 		UpdateRowPills(p, r);
@@ -163,7 +163,7 @@ internal sealed class ChatPillOverlay
 			// Pills for new rows are still created during a scroll, but they stay hidden until it
 			// settles.
 			if (_scrolling) pill.Hide();
-			else pill.Show(TackNote.Loc.Plural("Screen_TargetAppPinned", count), color, owner, r);
+			else pill.ShowPillBeside(TackNote.Loc.Plural("Screen_TargetAppPinned", count), color, owner, r);
 		}
 
 		SetWheelHook(_rowPills.Count > 0);

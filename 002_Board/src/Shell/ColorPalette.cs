@@ -9,6 +9,7 @@ using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Media;
 using Microsoft.UI.Xaml.Shapes;
+using Path = Microsoft.UI.Xaml.Shapes.Path;
 
 namespace Shell;
 
@@ -60,6 +61,20 @@ internal sealed record ColorPalette(
     /// given.
     /// </summary>
     public string ResolveDesignColor(string key) => Designed && DesignPalette.TryGetValue(key, out var p) ? p : key;
+
+    /// <summary>
+    /// A colour name as Prefs stores it ("yellow", any case) gives its NoteColors hex; a hex or any
+    /// other key passes as given. The result then goes through the design palette.
+    /// </summary>
+    public string Resolve(string key) => ResolveDesignColor(key.ToLowerInvariant() switch
+    {
+        "yellow" => NoteColors.Yellow,
+        "pink" => NoteColors.Pink,
+        "blue" => NoteColors.Blue,
+        "green" => NoteColors.Green,
+        "purple" => NoteColors.Purple,
+        _ => key,
+    });
 
     public Color InkColor
         => ParseHexWithAlpha(Ink);

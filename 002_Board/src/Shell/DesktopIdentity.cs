@@ -79,4 +79,10 @@ static partial class DesktopIdentity
         [PreserveSig] int GetWindowDesktopId(nint hwnd, out Guid guid);
         [PreserveSig] int MoveToDesktop(nint hwnd, ref Guid guid);
     }
+
+    /// <summary>The shell's VirtualDesktopManager coclass, which implements the interface above.</summary>
+    [ComImport, Guid("AA509086-5CA9-4C25-8F95-589D3C07B48A")]
+    private class DesktopManagerClass
+    {
+    }
 }

@@ -54,7 +54,7 @@ internal static class MsixPackageInstaller
     /// </summary>
     private static string AppDir => AppContext.BaseDirectory.TrimEnd('\\');
 
-    private static string MsixPath => Path.Combine(AppDir, Names.AssemblyName, FileName);
+    private static string MsixPath => Path.Combine(AppDir, FileName);
 
     [System.Runtime.InteropServices.DllImport("kernel32.dll", EntryPoint = "GetCurrentPackageFullName", CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
     private static extern int GetCurrentPackageFullName(ref int length, System.Text.StringBuilder? name);

@@ -45,7 +45,7 @@ namespace Shell
         /// loaded; a missing or unreadable key file turns it off without clearing the folder
         /// setting.
         /// </summary>
-        public bool Enabled => TackNote.Prefs.Current.SyncFolder is not null && _passphrase is not null;
+        public bool Enabled => !string.IsNullOrEmpty(TackNote.Prefs.Current.SyncFolder) && _passphrase is not null;
         private static string KeyPath => Path.Combine(Board.NoteStore.Dir, StringTable.Nl());
 
         /// <summary>

@@ -198,7 +198,7 @@ sealed class PillWindow
 		{
 			y = bounds.Top + (int)Math.Round(4 * dpi);
 			// For this one window class the label moves a further 120 logical px left.
-			if(WindowInterop.GetWindowClass(selfHwnd) == StringTable.CachedString1662())
+			if(WindowInterop.GetClassName(selfHwnd) == StringTable.CachedString1662())
 				x -= (int)Math.Round(120 * dpi);
 		}
 		// Directly above the named window in Z-order, skipping other labels.

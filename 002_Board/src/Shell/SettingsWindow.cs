@@ -60,7 +60,7 @@ sealed class SettingsWindow
         var root = new Grid { RequestedTheme = ElementTheme.Light, Background = new SolidColorBrush(Microsoft.UI.Colors.White), FlowDirection = Loc.Flow, Children = { tabs } };
         _window.Content = root;
 
-        var dpi = WindowInterop.Dpi(_hwnd);
+        var dpi = WindowInterop.GetDpiScale(_hwnd);
         var work = DisplayArea.Primary.WorkArea;
         // Size is in logical pixels scaled by the window's DPI factor. At 1.5, for example, the
         // window becomes 1050 by 1140 physical pixels, centred in the primary work area.
@@ -69,7 +69,7 @@ sealed class SettingsWindow
             work.X + (work.Width - w) / 2, work.Y + (work.Height - h) / 2, w, h));
     }
 
-    public void Activate() { _window.Activate(); WindowInterop.Focus(_hwnd); }
+    public void Activate() { _window.Activate(); WindowInterop.ForceForeground(_hwnd); }
 
     /// <summary>Global hotkeys are suspended while a box in this open, active window is recording one,
     /// so the chord being pressed doesn't fire.</summary>
@@ -471,7 +471,7 @@ sealed class SettingsWindow
             if (e.Key == VirtualKey.Escape) { box.Text = get(); ShowProblem(null); return; }
             // A lone modifier is waiting for the real key, so nothing is recorded yet.
             if (Modifier(e.Key)) return;
-            var combo = HotkeyParser.FormatHotkey(control, alt, shift, win, e.Key);
+            var combo = HotkeyParser.FormatHotkey(control, shift, alt, win, e.Key);
             // The formatter gives null for an unusable chord. The message depends on whether a
             // modifier was held: with one, the key is the problem; without one, the modifier is
             // missing.

@@ -71,6 +71,8 @@ static class UiHelpers
     public const string GClock = "\uE823";
     public const string GImage = "\uEB9F";
     public const string GHome = "\uE80F";
+    public const string IconBack = "\uE72B";
+    public const string IconForward = "\uE72A";
 
     // MARK: Buttons & icons
 

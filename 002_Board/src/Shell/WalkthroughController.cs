@@ -15,6 +15,7 @@ using Board;
 using TackNote;
 using TackNote.Desktop;
 using Path = Microsoft.UI.Xaml.Shapes.Path;
+using WindowRect = Board.WindowInterop.WindowRect;
 
 namespace Shell;
 
@@ -386,7 +387,7 @@ sealed class WalkthroughController
             Spotlight(null);
             return;
         }
-        WindowInterop.BringToFront(window.Hwnd);
+        WindowInterop.ForceForeground(window.Hwnd);
         var element = window.View.Pages().FirstOrDefault(c => c.Item1 == id).Item2;
         Spotlight(element is null ? WindowInterop.GetWindowRect(window.Hwnd) : UiHelpers.GetScreenBounds(element, window.Hwnd));
     }

@@ -233,4 +233,7 @@ public static class Loc
 
     // One short time for all list rows, in the culture's own short-time pattern.
     public static string ShortTime(DateTime t) => t.ToString("t", CultureInfo.CurrentCulture);
+
+    // The culture's abbreviated day name, for dates within the coming week.
+    public static string ShortWeekday(DateTime t) => t.ToString("ddd", CultureInfo.CurrentCulture);
 }

@@ -150,6 +150,11 @@ public sealed class Note
     /// Call after any edit so UpdatedAt reflects the change.
     /// </summary>
     public void Touch() => UpdatedAt = DateTime.UtcNow;
+
+    /// <summary>
+    /// Checklist glyphs indexed by ChecklistItem.Check: open, done.
+    /// </summary>
+    public static readonly string[] Glyphs = { "☐", "☑" };
 }
 
 public sealed class ChecklistItem
@@ -158,6 +163,14 @@ public sealed class ChecklistItem
     public string Text { get; set; } = StringTable.CachedString117();
     public bool Done { get; set; }
     public int Indent { get; set; }
+    /// <summary>
+    /// Rows with visible text are the real checkboxes; blank placeholder rows are not.
+    /// </summary>
+    [JsonIgnore] public bool IsCheckbox => !string.IsNullOrWhiteSpace(Text);
+    /// <summary>
+    /// Index into Note.Glyphs: 0 open, 1 done.
+    /// </summary>
+    [JsonIgnore] public int Check => Done ? 1 : 0;
 }
 
 public sealed class VoiceMemo

@@ -63,7 +63,7 @@ public sealed class Prefs
     public bool ReviewAsked { get; set; }
     public DateTime? ReviewAskedAt { get; set; }
     public DateTime? FirstSeen { get; set; }
-    public List<string>? UsedDays { get; set; }
+    public List<string> UsedDays { get; set; } = new();
     public string? StoreRatingAnswer { get; set; }
     public DateTime? StoreRatingAskedAt { get; set; }
     public string? StoreRatingAskedVersion { get; set; }
@@ -120,13 +120,16 @@ public sealed class Prefs
             p.SetValue(this, p.GetValue(d));
     }
 
-    private static string PathOnDisk => Path.Combine(NoteStore.Dir, "prefs.json");
+    /// <summary>The settings file's name in NoteStore.Dir; backups copy it by this name.</summary>
+    public const string File = "prefs.json";
+
+    private static string PathOnDisk => Path.Combine(NoteStore.Dir, File);
 
     private static Prefs Load()
     {
         // A file that deserializes to null, or any read or parse error, gives all defaults rather
         // than stopping startup.
-        try { if (File.Exists(PathOnDisk)) return JsonSerializer.Deserialize<Prefs>(File.ReadAllText(PathOnDisk), Json) ?? new(); }
+        try { if (System.IO.File.Exists(PathOnDisk)) return JsonSerializer.Deserialize<Prefs>(System.IO.File.ReadAllText(PathOnDisk), Json) ?? new(); }
         catch (Exception ex) { Logger.WriteLine("Prefs.Load: " + ex.Message); }
         return new();
     }
@@ -138,7 +141,7 @@ public sealed class Prefs
             // The folder may not exist yet on first run, so it is created before writing.
             Directory.CreateDirectory(NoteStore.Dir);
             // Any write error is only logged; the in-memory settings still apply for this session.
-            File.WriteAllText(PathOnDisk, JsonSerializer.Serialize(this, Json));
+            System.IO.File.WriteAllText(PathOnDisk, JsonSerializer.Serialize(this, Json));
         }
         catch (Exception ex) { Logger.WriteLine("Prefs.Save: " + ex.Message); }
     }

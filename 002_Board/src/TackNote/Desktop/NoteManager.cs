@@ -626,7 +626,7 @@ internal sealed class NoteManager : INoteActions
 
     internal static bool MatchesTitle(string? title, ForegroundTarget target) =>
         title == target.TitleKey || title == target.Title
-        || (target.IsBrowser && TitleMatcher.NormalizeKey(title) == target.TitleKey)
+        || (target.IsBrowser && TitleMatcher.NormalizeTitle(title ?? StringTable.CachedString117()) == target.TitleKey)
         || (!target.IsBrowser && ExecutableTitles.KeyFor(target.Exe, title) == target.TitleKey);
 
     private void OnTargetChanged()
@@ -811,6 +811,13 @@ internal sealed class NoteManager : INoteActions
     public void RefreshAllViews()
     {
         foreach (StackWindow w in _windows) w.View.UpdateEditability();
+        NotesChanged?.Invoke();
+    }
+
+    /// Redraws every note window after notes were edited in place (the board's bulk recolour).
+    public void NotifyChanged()
+    {
+        foreach (StackWindow w in _windows) w.RefreshView();
         NotesChanged?.Invoke();
     }
 
@@ -1292,7 +1299,7 @@ internal sealed class NoteManager : INoteActions
             bool cloaked = WindowInterop.IsCloaked(hwnd);
             // An uncloaked exact match ends the enumeration at once. A cloaked match is kept only
             // as a fallback.
-            if (title == note.BoundTitle || (note.IsBrowser && TitleMatcher.KeyFor(title) == note.BoundTitle))
+            if (title == note.BoundTitle || (note.IsBrowser && TitleMatcher.NormalizeTitle(title) == note.BoundTitle))
             {
                 if (!cloaked)
                 {
@@ -1872,6 +1879,8 @@ internal sealed class NoteManager : INoteActions
         // Does nothing unless the reminder has fired.
         if (!note.ReminderFired) return;
         note.ReminderFired = false;
+        // A one-off reminder's time has passed; left set, the 15 s check would fire it again.
+        if (note.ReminderAt <= DateTime.UtcNow) note.ReminderAt = null;
         note.Touch();
         _store.RestartSaveTimer();
         WindowOf(note)?.View.LoadNote();
