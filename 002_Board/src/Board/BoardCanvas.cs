@@ -442,11 +442,8 @@ sealed partial class BoardCanvas
         titlesBox.Foreground = inkBrush;
         titlesBox.Margin = new Thickness(0, 0, 8, 0);
         ToolTipService.SetToolTip(titlesBox, TackNote.Loc.Localize(StringTable.CachedString273()));
-        titlesBox.Click += delegate {
-            var on = titlesBox.IsChecked == true;
-            TackNote.Prefs.Current.BoardTitles = on;
-            RebuildBoard();
-        };
+        var options = new BoardOptionsHandler { titles = titlesBox, View = this };
+        titlesBox.Click += options.OnTitlesToggled;
         toolbar.Children.Add(titlesBox);
         // FreeLayout is read when the toolbar is built, so the snap and arrange controls follow
         // the layout at that moment.
@@ -460,11 +457,7 @@ sealed partial class BoardCanvas
             snapBox.MinWidth = 0;
             snapBox.Foreground = inkBrush;
             ToolTipService.SetToolTip(snapBox, TackNote.Loc.Localize(StringTable.CachedString275()));
-            snapBox.Click +=
-                delegate {
-                    TackNote.Prefs.Current.BoardSnap =
-                        snapBox.IsChecked == true;
-                };
+            snapBox.Click += new SnapOptionHandler { snap = snapBox, Options = options }.OnSnapToggled;
             toolbar.Children.Add(snapBox);
 
             var arrange =
@@ -474,13 +467,7 @@ sealed partial class BoardCanvas
                     Margin = new Thickness(0, 0, 8, 0)
                 };
             ToolTipService.SetToolTip(arrange, TackNote.Loc.Localize(StringTable.CachedString277()));
-            arrange.Click += delegate {
-                // Arranging from the toolbar starts at the current board's id.
-                if (_currentBoard is Guid board)
-                {
-                    ArrangeFreeLayout(board, true);
-                }
-            };
+            arrange.Click += options.OnRefreshClicked;
             toolbar.Children.Add(arrange);
         }
         var zoomOut =
