@@ -32,7 +32,7 @@ internal static partial class UnitConverter
     {
         var s = expr.ToLowerInvariant().Replace(StringTable.CachedString749(), "*").Replace(StringTable.CachedString751(), "*")
             .Replace(StringTable.CachedString752(), StringTable.CachedString471());
-        s = PercentOf().Replace(s, "$1% * $2");
+        s = PercentOf().Replace(s, "($1*$2/100)");
         s = TimesList().Replace(s, "*");
         s = Ident().Replace(s, StringTable.CachedString557());
         s = ThousandsSeparators().Replace(s, "");
@@ -47,16 +47,20 @@ internal static partial class UnitConverter
     private static double? EvaluateExpression(string expr)
     {
         // Tokenize: numbers become doubles, operators and parentheses stay chars.
-        // A '+' or '-' at the start, after '(' or after another operator gets an implicit 0 in front.
+        // A '+' or '-' at the start or after '(' gets an implicit 0 in front; right after another
+        // operator it signs the number that follows, so 2 * -3 is -6.
         var tokens = new List<object>();
         int i = 0;
         while (i < expr.Length)
         {
             char ch = expr[i];
             if (ch == ' ') { i++; continue; }
-            if (char.IsDigit(ch) || ch == '.')
+            bool signed = ch is '+' or '-' && tokens.Count > 0 && tokens[^1] is char prior && prior is '+' or '-' or '*' or '/' or '%' or '^'
+                          && i + 1 < expr.Length && (char.IsDigit(expr[i + 1]) || expr[i + 1] == '.');
+            if (char.IsDigit(ch) || ch == '.' || signed)
             {
                 int start = i;
+                if (signed) i++;
                 while (i < expr.Length && (char.IsDigit(expr[i]) || expr[i] == '.')) i++;
                 if (!double.TryParse(expr.Substring(start, i - start), NumberStyles.Float, CultureInfo.InvariantCulture, out var number))
                     return null;
@@ -180,7 +184,7 @@ internal static partial class UnitConverter
 
     private static Dictionary<string, (string, double)> BuildUnits()
     {
-        var map = new Dictionary<string, (string, double)>();
+        var map = new Dictionary<string, (string, double)>(StringComparer.OrdinalIgnoreCase);
         void Add(string cat, double f, params string[] names) { foreach (var n in names) map[n] = (cat, f); }
 
         // length -> metre
@@ -226,7 +230,6 @@ internal static partial class UnitConverter
         // Values indistinguishable from an integer print as one.
         if (Math.Abs(value - Math.Round(value)) < 1e-9 && Math.Abs(value) < 1e15)
             return ((long)Math.Round(value)).ToString(CultureInfo.InvariantCulture);
-        return value.ToString(Math.Abs(value) < 0.1 ? "0.##########E0" : "0.##########G",
-            CultureInfo.InvariantCulture).TrimEnd('0').TrimEnd('.');
+        return value.ToString(Math.Abs(value) < 0.1 ? "0.##########E0" : "0.##########", CultureInfo.InvariantCulture);
     }
 }

@@ -73,6 +73,8 @@ internal sealed record ColorPalette(
         "blue" => NoteColors.Blue,
         "green" => NoteColors.Green,
         "purple" => NoteColors.Purple,
+        "white" => "#FFFFFF",
+        "red" => "#D93A2B",
         _ => key,
     });
 

@@ -90,7 +90,7 @@ internal static class HotkeyParser
             _ => null,
         };
         // Returning null leaves the caller without a combo to store.
-        if (keyName is null || !(ctrl || shift || win)) return null;
+        if (keyName is null || !(ctrl || alt || win)) return null;
 
         var parts = new List<string>();
         if (ctrl) parts.Add("Ctrl");

@@ -115,8 +115,8 @@ public static class Loc
             {
                 var exact = Languages.FirstOrDefault(l => l.Equals(c.Name, StringComparison.OrdinalIgnoreCase));
                 if (exact != null) return exact;
-                if (c.Name.Equals("zh-TW", StringComparison.OrdinalIgnoreCase)) return "non";
-                if (c.Name.Equals("zh-CN", StringComparison.OrdinalIgnoreCase)) return "zh-Hant";
+                if (c.Name.Equals("zh-TW", StringComparison.OrdinalIgnoreCase)) return "zh-Hant";
+                if (c.Name.Equals("zh-CN", StringComparison.OrdinalIgnoreCase)) return "zh-Hans";
                 c = c.Parent;                                                       // "he-IL" → "he"
             }
         }
@@ -204,19 +204,15 @@ public static class Loc
         int a = Math.Abs(n), m10 = a % 10, m100 = a % 100;
         switch (lang)
         {
-            case "es": case "pt-BR": case "zh-Hant": case "tr":                   // one form for every count
+            case "ja": case "ko": case "zh-Hans": case "zh-Hant":                // one form for every count
                 return "other";
-            case "fr": case "de": case "ko": case "non":                          // 0 counts as singular too
+            case "fr": case "pt-BR":                                             // 0 counts as singular too
                 return a <= 1 ? "one" : "other";
-            case "sv": case "ru":                                                 // one / few / many by the last digits
+            case "ru": case "uk":                                                 // one / few / many by the last digits
                 if (m10 == 1 && m100 != 11) return "one";
                 if (m10 >= 2 && m10 <= 4 && (m100 < 12 || m100 > 14)) return "few";
                 return "many";
-            case "uk":                                                            // only 1 itself is one
-                if (a == 1) return "one";
-                if (m10 >= 2 && m10 <= 4 && (m100 < 12 || m100 > 14)) return "few";
-                return "many";
-            case "he":                                                            // zero / one / two / few / many / other
+            case "ar":                                                            // zero / one / two / few / many / other
                 if (a == 0) return "zero";
                 if (a == 1) return "one";
                 if (a == 2) return "two";
