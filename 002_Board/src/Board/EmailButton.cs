@@ -25,8 +25,8 @@ internal static class EmailButton
         if (shown.Count == 0) return;
         string subject = string.Join(", ", shown.Select(n => n.DisplayTitle));
         string body = string.Join("\r\n\r\n", shown.Select(n => string.Join("\r\n",
-            new[] { n.DisplayTitle, n.Text.Trim() }.Concat((n.Checklist ?? []).Where(x => !string.IsNullOrWhiteSpace(x.Text))
-                .Select(x => Note.Glyphs[x.Done ? 1 : 0] + " " + x.Text)))));
+            new[] { n.DisplayTitle, n.Text.Trim() }.Concat((n.Checklist ?? []).Where(x => x.IsCheckbox)
+                .Select(x => Note.Glyphs[x.Check] + " " + x.Text)))));
         Process.Start(new ProcessStartInfo("mailto:?subject=" + Uri.EscapeDataString(subject) + "&body=" + Uri.EscapeDataString(body)) { UseShellExecute = true });
     }
 }
