@@ -280,9 +280,9 @@ internal sealed partial class BoardCanvas
 		if (!FreeLayout || _currentBoard is not { } b || _selection.Count != 1) return false;
 		var sel = _selection.First();
 		if (!_rects.TryGetValue(sel, out var sr)) return false;
-		// In beside mode the new card is linked to the first non-empty linked id of the selection,
-		// so it becomes a sibling; otherwise the selection is its parent.
-		var parent = beside ? _manager.GetLinkedNoteIds(sel).Cast<Guid?>().FirstOrDefault(p => p != Guid.Empty) : sel;
+		// In beside mode the new card is linked to the selection's parent (a linked card with an
+		// arrow into it), so it becomes a sibling; otherwise the selection is its parent.
+		var parent = beside ? _manager.GetLinkedNoteIds(sel).Cast<Guid?>().FirstOrDefault(p => _manager.HasArrow(p!.Value, sel)) : sel;
 		var (w, h) = CardSize;
 		var slot = new Rect(beside ? sr.X : sr.Right + 60, beside ? sr.Bottom + 24 : sr.Y, w, h);
 		var taken = _rects.Where(kv => kv.Key != sel).Select(kv => kv.Value).ToList();
@@ -300,9 +300,9 @@ internal sealed partial class BoardCanvas
 	{
 		var hidden = new HashSet<Guid>();
 		if (!FreeLayout) return hidden;
-		// Roots are the free cards whose arrow-reachable set contains Guid.Empty.
-		var all = _freeCards.Keys.Where(id => _manager.GetArrowReachable(id).Any(p => p == Guid.Empty)).ToList();
-		var below = all.ToDictionary(id => id, id => _manager.GetLinkedNoteIds(id).ToHashSet());
+		// The folded cards are those whose note has BranchCollapsed; below each is what its arrows reach.
+		var all = _freeCards.Keys.Where(id => _manager.FindNoteById(id)?.BranchCollapsed ?? false).ToList();
+		var below = all.ToDictionary(id => id, id => _manager.GetArrowReachable(id));
 		foreach (var id in all) hidden.UnionWith(below[id]);
 		foreach (var id in all.Where(hidden.Contains).ToList())
 			if (all.Where(a => below[a].Contains(id)).All(above => below[id].Contains(above))) hidden.Remove(id);

@@ -356,13 +356,13 @@ internal sealed partial class BoardCanvas
         // outside the board are ignored.
         HashSet<Guid> here = _rects.Keys.ToHashSet();
         Guid root = start;
-        // This loop walks the link chain to find a root, always taking the first linked note not
-        // yet seen. The seen set stops it from circling forever on a cycle.
+        // This loop walks up to find a root, always taking the first linked note not yet seen that
+        // has an arrow into the current one. The seen set stops it from circling forever on a cycle.
         HashSet<Guid> seen = new HashSet<Guid> { start };
         while (true)
         {
             Guid? next = (from id in _manager.GetLinkedNoteIds(root)
-                          where here.Contains(id) && !seen.Contains(id)
+                          where here.Contains(id) && !seen.Contains(id) && _manager.HasArrow(id, root)
                           select (Guid?)id).FirstOrDefault();
             if (!next.HasValue)
             {
@@ -373,8 +373,8 @@ internal sealed partial class BoardCanvas
             root = value;
         }
         // Breadth-first pass from the root. It builds a tree where every reachable note appears
-        // exactly once. The visited set drops back-links and cycles, so each node has at most one
-        // parent.
+        // exactly once. Linked cards with an arrow back into a node are not its children, and the
+        // visited set drops back-links and cycles, so each node has at most one parent.
         Dictionary<Guid, List<Guid>> kids = new Dictionary<Guid, List<Guid>>();
         HashSet<Guid> visited = new HashSet<Guid> { root };
         Queue<Guid> queue = new Queue<Guid>([root]);
@@ -384,7 +384,7 @@ internal sealed partial class BoardCanvas
             // Siblings are ordered by their current top, then left. This keeps the tree close to
             // how the user already laid the cards out.
             List<Guid> item = (from id in _manager.GetLinkedNoteIds(n)
-                               where here.Contains(id) && !visited.Contains(id)
+                               where here.Contains(id) && !visited.Contains(id) && !_manager.HasArrow(id, n)
                                orderby _rects[id].Y, _rects[id].X
                                select id).ToList();
             kids[n] = item;
@@ -448,7 +448,7 @@ internal sealed partial class BoardCanvas
         // view. For example, a smallest x of -50 after the shift adds 50 to dx.
         dx += Math.Max(0.0, 0.0 - pos.Values.Min((Point p) => p.X + dx));
         dy += Math.Max(0.0, 0.0 - pos.Values.Min((Point p) => p.Y + dy));
-        Dictionary<Guid, Point> targets = pos.ToDictionary((KeyValuePair<Guid, Point> kvp) => kvp.Key, (KeyValuePair<Guid, Point> kvp) => new Point(kvp.Value.X + dx, kvp.Value.Y + dy));
+        Dictionary<Guid, Point> targets = pos.ToDictionary((KeyValuePair<Guid, Point> kvp) => kvp.Key, (KeyValuePair<Guid, Point> kvp) => SnapToGrid(new Point(kvp.Value.X + dx, kvp.Value.Y + dy)));
         // New positions are saved through the manager first. ArrangeCards then redraws from the
         // stored positions.
         _manager.ApplyBoardPositions(targets, false, true);

@@ -231,6 +231,7 @@ sealed partial class BoardCanvas
         var ids = !_selection.Contains(id) || _selection.Count <= 1
             ? new List<Guid> { id }
             : _order.Where(_selection.Contains).ToList();
+        var selection = new NoteSelectionHandler { View = this, ids = ids, boards = _manager.GetBoardIds(), Id = id };
 
         var items = new List<MenuFlyoutItemBase>
         {
@@ -238,17 +239,14 @@ sealed partial class BoardCanvas
                 ids.Count > 1
                     ? TackNote.Loc.Plural(StringTable.CachedString261(), ids.Count)
                     : TackNote.Loc.Localize(StringTable.CachedString260()),
-                () => MoveCardsToBoard(ids, null),
+                selection.MoveIds,
                 null,
                 true)
         };
 
-        var boards = _manager.GetBoardIds();
-        // Leaves out the board being viewed and any board among the cards being moved.
+        // Offers the boards on the board being viewed, leaving out any among the cards being moved.
         var targets = _manager.Notes
-            .Where(note => boards.Contains(note.Id)
-                && note.Id != _currentBoard
-                && !ids.Contains(note.Id))
+            .Where(selection.IsCurrentBoardTarget)
             .OrderBy(note => note.Title, StringComparer.CurrentCultureIgnoreCase)
             .ToList();
         if (targets.Count > 0)

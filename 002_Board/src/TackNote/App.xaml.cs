@@ -41,6 +41,8 @@ public sealed class App : Application, IXamlMetadataProvider
     protected override void OnLaunched(LaunchActivatedEventArgs args)
     {
         Resources.MergedDictionaries.Add(new XamlControlsResources());
+        // The board's floating selection bar: a solid chrome brush of the current theme.
+        Resources["OrbBack"] = Resources["SystemControlBackgroundChromeMediumLowBrush"];
         // The app lives in the tray with no main window, so the dispatcher must keep running when
         // every window closes; shutdown happens only through ExitApplication calling Exit.
         DispatcherShutdownMode = DispatcherShutdownMode.OnExplicitShutdown;
