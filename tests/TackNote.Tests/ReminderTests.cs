@@ -20,6 +20,7 @@ public class ReminderTests
         return d;
     }
 
+    // The repeat keys are the ones the bell menu stores (NoteCard.4).
     [Fact]
     public void RepeatingReminder_MovesToItsFirstTimeAfterNow()
     {
@@ -28,15 +29,15 @@ public class ReminderTests
         Assert.Equal(pastDaily.AddDays(3), Next(StringTable.CachedString240(), pastDaily));
 
         var soon = now.AddHours(2);
-        Assert.Equal(soon.AddDays(7), Next(StringTable.Lh(), soon));
+        Assert.Equal(soon.AddDays(7), Next(StringTable.WeeklyKey(), soon));
 
         int year = now.Year + 1;
         Assert.Equal(new DateTime(year, 2, DateTime.DaysInMonth(year, 2), 9, 0, 0),
-            Next(StringTable.LI(), new DateTime(year, 1, 31, 9, 0, 0, DateTimeKind.Local)));
+            Next(StringTable.MonthlyKey(), new DateTime(year, 1, 31, 9, 0, 0, DateTimeKind.Local)));
 
         var friday = Upcoming(DayOfWeek.Friday);
-        Assert.Equal(friday.AddDays(3), Next(StringTable.Li(), friday));
-        Assert.Equal(friday.AddDays(3), Next(StringTable.Li(), friday.AddDays(1)));
+        Assert.Equal(friday.AddDays(3), Next(StringTable.WeekdaysKey(), friday));
+        Assert.Equal(friday.AddDays(3), Next(StringTable.WeekdaysKey(), friday.AddDays(1)));
 
         var pastShort = now.AddMinutes(-5);
         Assert.Equal(pastShort.AddMinutes(6), Next(StringTable.LJ(), pastShort));

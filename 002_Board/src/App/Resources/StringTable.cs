@@ -23,8 +23,9 @@ namespace App.Resources
         /// </summary>
         internal static byte[] EncodedBytes;
         /// <summary>
-        /// Holds 2566 slots (indices 0 to 2565), so every accessor has its own. A null slot means
-        /// "not decoded yet". Any non-null value placed here is returned as is, without reading
+        /// Holds 2566 slots (indices 0 to 2565). Every accessor has its own, except where a key is
+        /// written through one accessor and read through another: the writer reads the reader's
+        /// slot. A null slot means "not decoded yet". Any non-null value placed here is returned as is, without reading
         /// EncodedBytes.
         /// </summary>
         internal static string[] StringCache = new string[2566];
@@ -4567,7 +4568,7 @@ namespace App.Resources
         }
         public static string DefaultKey()
         {
-            return StringCache[2106];
+            return StringCache[1110];
         }
         public static string DefaultStackHotkey()
         {
@@ -4823,7 +4824,7 @@ namespace App.Resources
         }
         public static string ImageTextOffKey()
         {
-            return StringCache[2170];
+            return StringCache[2495];
         }
         public static string ImageTextOn()
         {
@@ -4831,7 +4832,7 @@ namespace App.Resources
         }
         public static string ImageTextOnKey()
         {
-            return StringCache[2172];
+            return StringCache[2492];
         }
         public static string InAnHour()
         {
@@ -4975,7 +4976,7 @@ namespace App.Resources
         }
         public static string LayerAtBackKey()
         {
-            return StringCache[2208];
+            return StringCache[1298];
         }
         public static string LayerAtop()
         {
@@ -4983,7 +4984,7 @@ namespace App.Resources
         }
         public static string LayerAtopKey()
         {
-            return StringCache[2210];
+            return StringCache[1299];
         }
         public static string Lb()
         {
@@ -5099,7 +5100,7 @@ namespace App.Resources
         }
         public static string MonthlyKey()
         {
-            return StringCache[2239];
+            return StringCache[2188];
         }
         public static string MoveIntoThisFolderNote()
         {
@@ -5307,11 +5308,11 @@ namespace App.Resources
         }
         public static string RP()
         {
-            return StringCache[2291];
+            return StringCache[1798];
         }
         public static string RQ()
         {
-            return StringCache[2292];
+            return StringCache[1800];
         }
         public static string RR()
         {
@@ -5379,7 +5380,7 @@ namespace App.Resources
         }
         public static string Rp()
         {
-            return StringCache[2309];
+            return StringCache[1799];
         }
         public static string Rq()
         {
@@ -5403,7 +5404,7 @@ namespace App.Resources
         }
         public static string ScopeEverywhereKey()
         {
-            return StringCache[2315];
+            return StringCache[1294];
         }
         public static string ScopeFollow()
         {
@@ -5591,7 +5592,7 @@ namespace App.Resources
         }
         public static string StoreRatingDoneAnswer()
         {
-            return StringCache[2362];
+            return StringCache[1305];
         }
         public static string StoreRatingFeedbackLog()
         {
@@ -5599,7 +5600,7 @@ namespace App.Resources
         }
         public static string StoreRatingRatedAnswer()
         {
-            return StringCache[2364];
+            return StringCache[1362];
         }
         public static string SubfolderNotesCount()
         {
@@ -5607,7 +5608,7 @@ namespace App.Resources
         }
         public static string SyncCopy()
         {
-            return StringCache[2366];
+            return StringCache[2246];
         }
         public static string SyncExplanation1()
         {
@@ -5635,7 +5636,7 @@ namespace App.Resources
         }
         public static string TackNoteFolder()
         {
-            return StringCache[2373];
+            return StringCache[2243];
         }
         public static string ThemeGroupOpen()
         {
@@ -5703,7 +5704,7 @@ namespace App.Resources
         }
         public static string WeekdaysKey()
         {
-            return StringCache[2390];
+            return StringCache[2218];
         }
         public static string Weekly()
         {
@@ -5711,7 +5712,7 @@ namespace App.Resources
         }
         public static string WeeklyKey()
         {
-            return StringCache[2392];
+            return StringCache[2217];
         }
         public static string di()
         {
