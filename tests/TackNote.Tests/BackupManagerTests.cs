@@ -13,7 +13,7 @@ public class BackupManagerTests : IDisposable
     private static readonly string Pending = Path.Combine(NoteStore.Dir, "pending-move.txt");
     private static readonly string Outside = Path.Combine(NoteStore.Dir, "versions-elsewhere");
     private readonly byte[]? _prefsFile = File.Exists(PrefsPath) ? File.ReadAllBytes(PrefsPath) : null;
-    private readonly (string?, DateTime?) _prefs = (Prefs.Current.LastRunVersion, Prefs.Current.LastAutoBackup);
+    private readonly (string?, DateTime?, List<string>) _prefs = (Prefs.Current.LastRunVersion, Prefs.Current.LastAutoBackup, Prefs.Current.Projects);
 
     public BackupManagerTests()
     {
@@ -24,7 +24,7 @@ public class BackupManagerTests : IDisposable
     public void Dispose()
     {
         Clear();
-        (Prefs.Current.LastRunVersion, Prefs.Current.LastAutoBackup) = _prefs;
+        (Prefs.Current.LastRunVersion, Prefs.Current.LastAutoBackup, Prefs.Current.Projects) = _prefs;
         if (_prefsFile is null) File.Delete(PrefsPath); else File.WriteAllBytes(PrefsPath, _prefsFile);
     }
 
@@ -36,8 +36,10 @@ public class BackupManagerTests : IDisposable
     }
 
     [Fact]
-    public void AScheduledRestore_IsAppliedAtTheNextStart_WithItsMedia()
+    public void AScheduledRestore_IsAppliedAtTheNextStart_WithItsMediaAndSettings()
     {
+        Prefs.Current.Projects = ["Inbox", "Kept"];
+        Prefs.Current.Save();
         string oldImage = Path.Combine(ProjectFiles.ImagesDir, "a"), newVoice = Path.Combine(ProjectFiles.VoiceDir, "b");
         File.WriteAllText(Notes, "[{\"title\":\"v1\"}]");
         Directory.CreateDirectory(ProjectFiles.ImagesDir);
@@ -51,6 +53,8 @@ public class BackupManagerTests : IDisposable
         Directory.CreateDirectory(ProjectFiles.VoiceDir);
         File.WriteAllText(newVoice, "new voice");
         File.WriteAllText(Local, "{}");
+        Prefs.Current.Projects = ["Inbox"];
+        Prefs.Current.Save();
         BackupManager.ScheduleRestore(entry);
         Assert.Equal("[]", File.ReadAllText(Notes));
 
@@ -61,6 +65,7 @@ public class BackupManagerTests : IDisposable
         Assert.True(File.Exists(newVoice));  // media added after the snapshot is kept
         Assert.False(File.Exists(Local));    // a store file the snapshot lacks is removed
         Assert.False(File.Exists(Pending));
+        Assert.Equal(["Inbox", "Kept"], Prefs.Current.Projects);  // the snapshot's settings are in force
         var before = Assert.Single(BackupManager.ListBackups(), e => e.Meta.Tag == "before-restore");
         Assert.Equal("[]", File.ReadAllText(Path.Combine(before.Folder, NoteStore.File)));
     }

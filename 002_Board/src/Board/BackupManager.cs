@@ -171,6 +171,8 @@ internal static class BackupManager
             // the snapshot survives the restore.
             CopyDir(Path.Combine(folder, dir), target, overwrite: false);
         }
+        // The settings were read before the restore; the restored file's are the ones in force.
+        Prefs.Reload();
 
         Logger.WriteLine("Restored snapshot " + Path.GetFileName(folder));
         Rotate();

@@ -183,8 +183,9 @@ sealed partial class NoteCard : Grid
 
     void SetNoteSize(int value)
     {
+        // The format size is the box value plus one, as ApplyDefaultFormat sets it.
         ApplyFormatToSelection(
-            c => c.Size = value,
+            c => c.Size = value + 1,
             n => n.FontSize = value);
     }
 

@@ -327,11 +327,13 @@ sealed class SettingsWindow
     /// <summary>A swatch button that opens a colour picker; the picked colour is stored as hex.</summary>
     private static Button ColourPicker(Func<string> current, Action<string> set)
     {
-        var swatch = new Border { Width = 28, Height = 20, CornerRadius = new CornerRadius(4), Background = UiHelpers.CreateBrushFromHex(current()),
+        // A stored colour name ("blue") resolves as the notes resolve it.
+        var hex = ColorPalette.Current.Resolve(current());
+        var swatch = new Border { Width = 28, Height = 20, CornerRadius = new CornerRadius(4), Background = UiHelpers.CreateBrushFromHex(hex),
             BorderBrush = new SolidColorBrush(Windows.UI.Color.FromArgb(64, 0, 0, 0)), BorderThickness = new Thickness(1) };
         var button = new Button { Content = swatch, Padding = new Thickness(6, 4, 6, 4) };
         var picker = new ColorPicker { IsAlphaEnabled = false, IsMoreButtonVisible = false, IsColorChannelTextInputVisible = false,
-            IsHexInputVisible = true, Color = UiHelpers.ParseColor(current()) };
+            IsHexInputVisible = true, Color = UiHelpers.ParseColor(hex) };
         // Every change is stored as hex immediately. Dragging in the picker saves once for each
         // intermediate colour.
         picker.ColorChanged += (_, e) =>

@@ -373,7 +373,7 @@ public sealed class App : Application, IXamlMetadataProvider
             case TrayWindow.TrayCommand.Settings: ShowSettings(); break;
             case TrayWindow.TrayCommand.Walkthrough: ShowWalkthrough(); break;
             case TrayWindow.TrayCommand.License: ShowLicense(); break;
-            case TrayWindow.TrayCommand.Guide: OpenIn(Loc.SiteUrl("/guide/")); break;
+            case TrayWindow.TrayCommand.Guide: OpenIn(Loc.SiteUrl("guide/")); break;
             case TrayWindow.TrayCommand.Feedback: FeedbackSender.SendFeedback(StringTable.CachedString117(), 0); break;
             case TrayWindow.TrayCommand.SyncNow:
                 _sync.ForceRefresh();

@@ -17,9 +17,12 @@ public sealed class Prefs
     };
 
     /// <summary>
-    /// Loaded once, on first use of the type; Save writes back this same instance.
+    /// Loaded on first use of the type, and again by Reload once a restore has replaced the file;
+    /// Save writes back this same instance.
     /// </summary>
     public static Prefs Current { get; private set; } = Load();
+
+    internal static void Reload() => Current = Load();
 
     public string BoardBackground { get; set; } = "white";
     public string BoardGroup { get; set; } = "none";
