@@ -5296,7 +5296,7 @@ namespace App.Resources
         }
         public static string QY()
         {
-            return StringCache[2288];
+            return StringCache[1712];
         }
         public static string QZ()
         {
