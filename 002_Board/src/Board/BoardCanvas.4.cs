@@ -142,7 +142,7 @@ internal sealed partial class BoardCanvas
 				hit.PointerPressed += (s, e) =>
 				{
 					var pos = e.GetCurrentPoint(_wall).Position;
-					_wireDrag = new DragState(hc, pos, null, p) { Pointer = pos };
+					_wireDrag = new DragState(hc, p, null, pos);
 					_wall!.CapturePointer(e.Pointer);
 					e.Handled = true;
 				};

@@ -245,10 +245,10 @@ sealed partial class BoardCanvas
     {
         var mode when mode == StringTable.CachedString325() => items.GroupBy(n => n.AppName).OrderBy(g => g.Key)
             .Select(g => (g.Key, g.ToList())),
-        var mode when mode == StringTable.CachedString326() => items.GroupBy(n => n.Project ?? "").OrderBy(g => g.Key == "").ThenBy(g => g.Key)
-            .Select(g => (g.Key, g.ToList())),
-        var mode when mode == StringTable.CachedString327() => items.GroupBy(n => n.Subfolder ?? "").OrderBy(g => g.Key == "").ThenBy(g => g.Key)
-            .Select(g => (g.Key, g.ToList())),
+        var mode when mode == StringTable.CachedString326() => items.GroupBy(CachedDelegates.Instance.ProjectOrLabel).OrderBy(CachedDelegates.Instance.IsUnfiledGroup).ThenBy(CachedDelegates.Instance.GroupLabel)
+            .Select(CachedDelegates.Instance.GroupAsPair),
+        var mode when mode == StringTable.CachedString327() => items.GroupBy(CachedDelegates.Instance.FolderPath).OrderBy(CachedDelegates.Instance.IsUnfiledGroupKey).ThenBy(CachedDelegates.Instance.GroupName)
+            .Select(CachedDelegates.Instance.GroupAsEntry),
         _ => [(null, items)]
     };
 
