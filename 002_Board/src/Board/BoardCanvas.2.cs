@@ -25,11 +25,12 @@ internal sealed partial class BoardCanvas
     private void StepZoom(int direction)
     {
         double cur = _scroll.ZoomFactor;
-        // The 0.001 tolerance skips the step equal to the current zoom, since ZoomFactor is a
+        // The 0.01 tolerance skips the step that shows as the current zoom, since ZoomFactor is a
         // float and may not match a step exactly. Casting to double? makes "no further step" come
         // back as null rather than 0.
-        double? next = direction > 0 ? ZoomSteps.Cast<double?>().FirstOrDefault(s => s > cur + 0.001)
-                                     : ZoomSteps.Cast<double?>().LastOrDefault(s => s < cur - 0.001);
+        var near = new ZoomThreshold { Threshold = cur };
+        double? next = direction > 0 ? ZoomSteps.Cast<double?>().FirstOrDefault(near.IsAboveThreshold)
+                                     : ZoomSteps.Cast<double?>().LastOrDefault(near.IsBelowThreshold);
         // At either end of ZoomSteps there is no next step, so the zoom is left unchanged.
         if (next is double n) ZoomTo(n);
     }

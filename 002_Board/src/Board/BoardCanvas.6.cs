@@ -79,7 +79,7 @@ internal sealed partial class BoardCanvas
 			colors.Items.Add(UiHelpers.CreateMenuItem(name, new ColorChangeHandler { hex = hex, Builder = files }.ApplyColor, null, true));
 		colorBtn.Flyout = colors;
 		var deleteBtn = new Button { Content = Loc.Localize(S.Delete) };
-		deleteBtn.Click += (_, _) => _manager.DeleteNotesWithUndo(SelectedNotes());
+		deleteBtn.Click += files.ManageSelection;
 		var clearBtn = new Button { Content = Loc.Localize(S.DeselectAll) };
 		clearBtn.Click += files.ClearSelection;
 		var panel = new StackPanel { Orientation = Orientation.Horizontal, Spacing = 8 };
@@ -116,12 +116,12 @@ internal sealed partial class BoardCanvas
 		// A private note shows placeholder text until the app lock is open.
 		bool locked = note.IsPrivate && !AppLock.Unlocked;
 		string title = locked ? Loc.Localize(S.PrivateNote) : note.DisplayTitle;
-		// For real task lists the body shows at most the first 5 checkbox items as glyphs, joined
-		// by " · ".
+		// For real task lists the body shows at most the first 5 checkbox items, each as its mark
+		// and text, joined by " · ".
 		string body  = locked ? S.PrivateBody
 				: note.HasRealTasks ? string.Join(" · ", System.Linq.Enumerable.Select(
 					System.Linq.Enumerable.Take(System.Linq.Enumerable.Where(note.Checklist, t => t.IsCheckbox), 5),
-					t => Note.Glyphs[t.Check])) : note.Text;
+					CachedDelegates.Instance.ChecklistLabel)) : note.Text;
 
 		var grid = UiHelpers.CreateRowGrid(new GridLength[] { UiHelpers.Auto, UiHelpers.Star, UiHelpers.Auto });
 		grid.Padding = new Thickness(12, 10, 12, 8);
@@ -177,10 +177,10 @@ internal sealed partial class BoardCanvas
 			foreach (var (label, edge) in new[] { (S.EdgeLeft, "left"), (S.EdgeTop, "top"), (S.EdgeBottom, "bottom"), (S.EdgeRight, "right") })
 				menu.Items.Add(UiHelpers.CreateToggleMenuItem(Loc.Localize(label), Prefs.Current.BoardStashEdge == edge, _ =>
 				{
+					// The edge is saved before Stash so the board hides to the newly chosen edge.
 					Prefs.Current.BoardStashEdge = edge;
-					// Only a visible tab is moved at once; an open board picks up the new edge at
-					// its next stash.
-					if (_stashed) ShowStashTab();
+					Prefs.Current.Save();
+					Stash();
 				}));
 		};
 		return menu;

@@ -65,9 +65,10 @@ sealed partial class BoardCanvas
         }
         AddSectionHeader(Loc.Localize(StringTable.CachedString439()).ToUpper(CultureInfo.CurrentCulture), null);
         // Notes without an anchor share one group under a fixed key and are labelled with a
-        // localized name instead of an app name. Groups are ordered by the app name of their first
-        // note.
-        foreach (var grp in all.Where(n => !n.Homeless && !n.IsBoard).GroupBy(n => n.Anchorless ? StringTable.CachedString117() : n.BundleID).OrderBy(g => g.First().AppName))
+        // localized name instead of an app name. Other notes group by their lower-cased bundle id,
+        // so ids that differ only in case share a row. The anchorless group comes first, then the
+        // others by the app name of their first note.
+        foreach (var grp in all.Where(n => !n.Homeless && !n.IsBoard).GroupBy(CachedDelegates.Instance.BundleKey).OrderBy(CachedDelegates.Instance.FirstAppName))
             AddFilterButton(new KeyNamePair(grp.Key!, grp.Key == StringTable.CachedString117() ? Loc.Localize(StringTable.CachedString421()) : grp.First().AppName), grp.Count(), null, StringTable.CachedString117(), 1);
         AddFilterButton(new DefaultProjectItem(), all.Count(n => n.Project == null && !n.NeedsHome), null, StringTable.CachedString117());
         AddSectionHeader(Loc.Localize(StringTable.CachedString440()).ToUpper(CultureInfo.CurrentCulture), null);

@@ -470,13 +470,7 @@ sealed partial class BoardCanvas
         }
         var zoomOut =
             CreateIconButton(StringTable.CachedString278(), TackNote.Loc.Localize(StringTable.CachedString279()), 30, 13);
-        zoomOut.Click +=
-            delegate {
-                _scroll
-                .ChangeView(null, null,
-                _scroll.ZoomFactor * 0.8f);
-                _zoomLabel.Text = FormatZoomText();
-            };
+        zoomOut.Click += options.OnZoomOutClicked;
 
         _zoomLabel = new TextBlock
         {
@@ -498,30 +492,18 @@ sealed partial class BoardCanvas
         _zoomLabel.Foreground = inkBrush;
         ToolTipService.SetToolTip(zoomReset, TackNote.Loc.Localize(StringTable.CachedString280()));
         AutomationProperties.SetName(zoomReset, TackNote.Loc.Localize(StringTable.CachedString280()));
-        zoomReset.Click +=
-            delegate {
-                // The middle button shows the zoom percentage and resets the zoom to 1.
-                _scroll.ChangeView(null,
-                    null, 1);
-                _zoomLabel.Text = FormatZoomText();
-            };
+        // The middle button shows the zoom percentage and resets the zoom to 1.
+        zoomReset.Click += options.OnZoomInClicked;
         var zoomIn =
             CreateIconButton(StringTable.CachedString281(), TackNote.Loc.Localize(StringTable.CachedString282()), 30, 13);
-        zoomIn.Click +=
-            delegate {
-                _scroll
-                .ChangeView(null, null,
-                _scroll.ZoomFactor * 1.25f);
-                _zoomLabel.Text = FormatZoomText();
-            };
+        zoomIn.Click += options.OnStepForwardClicked;
         var showBoard =
             new Button
             {
                 Content = TackNote.Loc.Localize(StringTable.CachedString283())
             };
         ToolTipService.SetToolTip(showBoard, TackNote.Loc.Localize(StringTable.CachedString284()));
-        showBoard.Click +=
-            (_, _) => GatherBoardCards();
+        showBoard.Click += options.OnCenterClicked;
         foreach (var b in new FrameworkElement[]
             { zoomOut, zoomReset, zoomIn, showBoard })
         {
