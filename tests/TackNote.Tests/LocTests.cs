@@ -1,3 +1,5 @@
+using System.Reflection;
+using System.Text.Json;
 using Xunit;
 
 namespace TackNote.Tests;
@@ -16,9 +18,21 @@ public class LocTests
         Assert.Equal("zh-Hant", Loc.Match("zh-HK"));
         Assert.Equal("zh-Hant", Loc.Match("zh-TW"));
         Assert.Equal("zh-Hans", Loc.Match("zh-CN"));
+        Assert.Equal("nb", Loc.Match("nb-NO"));
+        Assert.Equal("nb", Loc.Match("no"));
         Assert.Null(Loc.Match("sw-KE"));
         Assert.Null(Loc.Match("not a culture!"));
         Assert.Null(Loc.Match(" "));
+    }
+
+    [Fact]
+    public void Plural_TakesAPlainStringTranslationAsIs()
+    {
+        var table = typeof(Loc).GetField("_table", BindingFlags.NonPublic | BindingFlags.Static)!;
+        var kept = table.GetValue(null);
+        table.SetValue(null, new Dictionary<string, JsonElement> { ["{0} notes"] = JsonDocument.Parse("\"{0} Notizen\"").RootElement });
+        try { Assert.Equal("3 Notizen", Loc.Plural("{0} notes", 3)); }
+        finally { table.SetValue(null, kept); }
     }
 
     // CLDR cardinal categories for whole numbers, one row per rule the code has.

@@ -61,6 +61,7 @@ public class UnitConverterTests
     public void UnitNamesWithCapitals_AreFound()
     {
         Assert.Equal("3", UnitConverter.Evaluate("3 kB to KBs"));
+        Assert.Equal("2", UnitConverter.Evaluate("2 Kilobytes to kB"));
     }
 
     [Fact]

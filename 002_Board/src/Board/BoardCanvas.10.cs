@@ -356,7 +356,7 @@ internal sealed partial class BoardCanvas
 
         internal void OpenCardById() => View.ActivateCardAsync(board.Id);
 
-        internal void FoldCard() => View.SelectSingleCard(board.Id);
+        internal void FoldCard() => View.DeleteBoard(board.Id);
 
         internal void OnDragOver(object sender, DragEventArgs e)
         {

@@ -143,8 +143,8 @@ internal sealed partial class BoardCanvas
     {
         if (!ApplyCardPrivacyFromEditor(box, false)) box.Document.Selection.Copy();
     }
-    void BindEditorSelectAll() => InvokeOnFocusedTextInput(t => t.PasteFromClipboard(), r => r.Document.Selection.Paste(0));
-    void BindEditorPaste() => InvokeOnFocusedTextInput(t => t.SelectAll(), r => r.Document.Selection.Expand(TextRangeUnit.Story));
+    void BindEditorPaste() => InvokeOnFocusedTextInput(t => t.PasteFromClipboard(), r => r.Document.Selection.Paste(0));
+    void BindEditorSelectAll() => InvokeOnFocusedTextInput(t => t.SelectAll(), r => r.Document.Selection.Expand(TextRangeUnit.Story));
     void FocusSearch() => _search.Focus(FocusState.Programmatic);
     void SetBoardCompactMode(bool value)
     {

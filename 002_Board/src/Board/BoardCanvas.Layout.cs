@@ -47,8 +47,8 @@ internal sealed partial class BoardCanvas
 		editMenu.Items.Add(new MenuFlyoutSeparator());
 		editMenu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString374()), BindEditorCut, null, true));
 		editMenu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString375()), BindEditorCopy, null, true));
-		editMenu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString376()), BindEditorSelectAll, null, true));
-		editMenu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString377()), BindEditorPaste, null, true));
+		editMenu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString376()), BindEditorPaste, null, true));
+		editMenu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString377()), BindEditorSelectAll, null, true));
 		editMenu.Items.Add(new MenuFlyoutSeparator());
 		editMenu.Items.Add(AddKeyboardAccelerator(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString378()), FocusSearch, StringTable.CachedString379(), true), VirtualKey.F));
 

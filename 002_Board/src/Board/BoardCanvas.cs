@@ -185,7 +185,7 @@ sealed partial class BoardCanvas
         RunWithHold(() => _manager.AssignBoard(ids, board));
     }
 
-    private void SelectSingleCard(Guid id)
+    private void DeleteBoard(Guid id)
     {
         _selection.Clear();
         RunWithHold(() => _manager.DeleteNote(id));

@@ -163,7 +163,7 @@ internal sealed partial class NoteCard : Grid
         // Drops the final paragraph mark the editor always appends, so an unchanged body compares
         // equal to Note.Text.
         if ( raw.EndsWith( '\r' ) ) raw = raw[..^1];
-        string text = raw.Replace( Sync.LineSep, Sync.Newline ).Replace( '\r', '\n' );
+        string text = raw.Replace( Sync.LineSep, Sync.Newline ).Replace( Sync.Soft, Sync.LineSep ).Replace( '\r', '\n' );
         byte[]? rich = null;
         if ( _rich )
         {

@@ -215,7 +215,7 @@ internal static partial class UnitConverter
         Add("l", 0.473176473, StringTable.CachedString697(), StringTable.CachedString821(), StringTable.CachedString822());
         Add("l", 0.946352946, StringTable.CachedString823(), StringTable.CachedString824(), StringTable.CachedString825());
         Add("l", 3.785411784, StringTable.CachedString826(), StringTable.CachedString827(), StringTable.CachedString828());
-        Add("B", 1000, "kB", "KilubBytes", "KBs");
+        Add("B", 1000, "kB", "kilobytes", "KBs");
         Add("B", 1_000_000, StringTable.CachedString833(), StringTable.CachedString834(), StringTable.CachedString835());
         Add("B", 1_000_000_000, StringTable.CachedString836(), StringTable.CachedString837(), StringTable.CachedString838());
         Add("B", 1_000_000_000_000, StringTable.CachedString839(), StringTable.CachedString840(), StringTable.CachedString841());

@@ -125,9 +125,9 @@ internal sealed class ChatPillOverlay
 				wins ??= EnumerateTopWindows();
 				var win = wins.FirstOrDefault(w => string.Equals(w.Bundle, n.Anchor.BundleID, StringComparison.OrdinalIgnoreCase));
 				if (win.Hwnd == 0) continue;
-				// When the window already shows this very chat, its notes are visible there, so no
-				// row hint is added.
-				if (want.Item2 != null && TreeRowScanner.ParseWindowTitle(win.Bundle, win.Title) is { } have && have.Item2 != null && have.Item2 != want.Item2) continue; // a pin in this window, not a hint
+				// When the window shows another workspace, its sidebar lists that workspace's chats,
+				// so a row of the same name there is not this note's chat and gets no hint.
+				if (want.Item2 != null && TreeRowScanner.ParseWindowTitle(win.Bundle, win.Title) is { } have && have.Item2 != null && have.Item2 != want.Item2) continue;
 				var dict = rows.TryGetValue(win.Hwnd, out var d) ? d : rows[win.Hwnd] = [];
 				dict[want.Item1] = dict.TryGetValue(want.Item1, out var t) ? (t.Item1 + n.Notes.Count, t.Item2) : (n.Notes.Count, n.Anchor.ColorHex);
 			}

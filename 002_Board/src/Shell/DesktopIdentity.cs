@@ -7,11 +7,11 @@ namespace Shell;
 /// Virtual-desktop membership of windows and notes.
 static partial class DesktopIdentity
 {
-    public static bool IsNotOnCurrentDesktop(nint hwnd)
+    public static bool IsOnCurrentDesktop(nint hwnd)
     {
         var man = Manager;
-        // Returns true when there is no manager, when the call returns a nonzero result, or when
-        // the reported flag is nonzero.
+        // True when the window is on the current desktop, and also when that can't be read: no
+        // manager, or a failed call.
         return man == null || man.IsOnCurrentDesktop(hwnd, out int onCurrent) != 0 || onCurrent != 0;
     }
 
@@ -33,7 +33,7 @@ static partial class DesktopIdentity
         nint hwnd = WindowInterop.GetForegroundWindow();
         // The desktop is taken from the foreground window, so this returns null when there is no
         // foreground window or its desktop cannot be read.
-        if (hwnd != nint.Zero && IsNotOnCurrentDesktop(hwnd) && GetDesktopId(hwnd) is { } guid) return guid;
+        if (hwnd != nint.Zero && IsOnCurrentDesktop(hwnd) && GetDesktopId(hwnd) is { } guid) return guid;
         return null;
     }
 

@@ -224,7 +224,8 @@ sealed class PillWindow
 		// Measured with the label font selected, so the width matches what DrawText draws.
 		GetTextExtentPoint32(dc, label, label.Length, out var textSize);
 		var pillPad = (int)Math.Round(8 * dpi);
-		var w = textSize.Width + 2 * pillPad;
+		// Never narrower than the pill is tall, so the rounded ends fit (Rrect needs a width of 2r).
+		var w = Math.Max(textSize.Width + 2 * pillPad, fontEm);
 		// At scale 1 with text 40 px wide: w 56, width 66, height 18 + 10 = 28.
 		var width = w + 2 * pad;
 		var height = fontEm + 2 * pad;

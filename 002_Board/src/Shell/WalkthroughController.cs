@@ -153,7 +153,7 @@ sealed class WalkthroughController
                     // re-runs every 300 ms.
                     if (window is not null && window.WidenForTour(480))
                     {
-                        _coach.ScheduleAction(300, Update);            // the window hasn't caught up yet — try again in a beat
+                        _watch = _coach.ScheduleAction(300, Update);            // the window hasn't caught up yet — try again in a beat
                         break;
                     }
                     var controls = window?.View.Pages() ?? new List<(string, FrameworkElement)>();
@@ -400,10 +400,10 @@ sealed class WalkthroughController
         var board = _board();
         board?.FitWindowAroundTour(_display.WorkArea);
         _coach.SetContent(title, body, Loc.Localize(StringTable.CachedString1584()), pos, of, back: true, skip: true);
-        // Timers from ScheduleAction aren't tracked, so StopWatching doesn't cancel this one. The
+        // The timer is kept as the watch, so leaving the step or finishing the tour cancels it. The
         // 250 ms delay gives the board time to lay out. When the board has no rectangle for the
         // part, the tour-label target is used instead, and with no board the spot is cleared.
-        _coach.ScheduleAction(250, () => Spotlight(board?.GetTourTargetRect(part) ?? board?.GetTourTargetRect(StringTable.CachedString408())));
+        _watch = _coach.ScheduleAction(250, () => Spotlight(board?.GetTourTargetRect(part) ?? board?.GetTourTargetRect(StringTable.CachedString408())));
     }
 
     /// <summary>Advances as soon as a new note appears, remembering it as the user's first tack.</summary>
@@ -745,14 +745,15 @@ sealed class WalkthroughController
         }
 
         /// <summary>Runs <paramref name="action"/> once after <paramref name="milliseconds"/>.</summary>
-        public void ScheduleAction(int milliseconds, Action action)
+        public DispatcherQueueTimer ScheduleAction(int milliseconds, Action action)
         {
             var timer = _window.DispatcherQueue.CreateTimer();
             timer.Interval = TimeSpan.FromMilliseconds(milliseconds);
-            // This is a one-shot timer that isn't returned, so callers can't cancel it.
+            // A one-shot timer, returned so the caller can cancel it.
             timer.IsRepeating = false;
             timer.Tick += (_, _) => action();
             timer.Start();
+            return timer;
         }
 
         /// <summary>Runs <paramref name="action"/> every <paramref name="milliseconds"/> until the returned timer is stopped.</summary>

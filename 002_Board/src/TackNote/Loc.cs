@@ -24,7 +24,7 @@ public static class Loc
 {
     /// <summary>Supported culture codes, one JSON table each.</summary>
     public static readonly string[] Languages =
-        { "en", "he", "ko", "zh-Hans", "ja", "fr", "de", "it", "es", "pt-BR", "pt-PT", "uk", "non", "sv", "nl", "ru", "ar", "zh-Hant", "tr" };
+        { "en", "he", "ko", "zh-Hans", "ja", "fr", "de", "it", "es", "pt-BR", "pt-PT", "uk", "nb", "sv", "nl", "ru", "ar", "zh-Hant", "tr" };
 
     /// <summary>Each language's own name, for the picker.</summary>
     public static readonly Dictionary<string, string> NativeNames = new()
@@ -41,7 +41,7 @@ public static class Loc
         ["pt-BR"] = "Português (Brasil)",
         ["pt-PT"] = "Português (Portugal)",
         ["uk"] = "Українська",
-        ["non"] = "Norsk",
+        ["nb"] = "Norsk",
         ["sv"] = "Svenska",
         ["nl"] = "Nederlands",
         ["ru"] = "Русский",
@@ -117,6 +117,7 @@ public static class Loc
                 if (exact != null) return exact;
                 if (c.Name.Equals("zh-TW", StringComparison.OrdinalIgnoreCase)) return "zh-Hant";
                 if (c.Name.Equals("zh-CN", StringComparison.OrdinalIgnoreCase)) return "zh-Hans";
+                if (c.Name.Equals("no", StringComparison.OrdinalIgnoreCase)) return "nb";
                 c = c.Parent;                                                       // "he-IL" → "he"
             }
         }
@@ -169,7 +170,7 @@ public static class Loc
 
     /// <summary>
     /// Plural-aware (CLDR): the english literal is the fallback format. A translation is
-    /// either a plain string (used as is only when it is not an object) or an object keyed by
+    /// either a plain string (used as is) or an object keyed by
     /// plural category; a category that is missing falls back to "other". Category rules come
     /// from <see cref="Category"/>. The count is {0}, the extra values follow it.
     /// </summary>
@@ -187,6 +188,7 @@ public static class Loc
                 v.TryGetProperty("other", out form))
                 fmt = form.GetString() ?? english;
         }
+        else fmt = Localize(english);
         try { return string.Format(CultureInfo.CurrentCulture, fmt, args); }
         catch (FormatException)
         {

@@ -484,10 +484,9 @@ internal sealed class NoteManager : INoteActions
         Guid? current = null;
         foreach (StackWindow w in _windows)
         {
-            // Only shown, all-desktop floating windows that are already on the current desktop are
-            // moved.
+            // Only shown, all-desktop floating windows known to be on another desktop are moved.
             if (w.Anchor.Anchorless && w.Anchor.OnAllDesktops && w.IsShown
-                && !DesktopIdentity.IsNotOnCurrentDesktop(w.Hwnd))
+                && !DesktopIdentity.IsOnCurrentDesktop(w.Hwnd))
             {
                 // The current desktop id is looked up at most once per pass, and the pass stops if
                 // it can't be found.
