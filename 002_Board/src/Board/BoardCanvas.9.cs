@@ -329,11 +329,14 @@ internal sealed partial class BoardCanvas
             name = name.Trim();
             int index = Prefs.Current.Projects.IndexOf(project);
             // A project known only from its notes is added to the saved list instead of replaced
-            // in place.
-            if (index >= 0) Prefs.Current.Projects[index] = name;
+            // in place; a name that is already a project merges into it and is not listed twice.
+            if (Prefs.Current.Projects.Contains(name)) { if (index >= 0) Prefs.Current.Projects.RemoveAt(index); }
+            else if (index >= 0) Prefs.Current.Projects[index] = name;
             else Prefs.Current.Projects.Add(name);
-            // The subfolder list moves to the new key so subfolders stay with the renamed project.
-            if (Prefs.Current.Subfolders.Remove(project, out var subs)) Prefs.Current.Subfolders[name] = subs;
+            // The subfolder list moves to the new key so subfolders stay with the renamed project,
+            // joined with the subfolders the name already had.
+            if (Prefs.Current.Subfolders.Remove(project, out var subs))
+                Prefs.Current.Subfolders[name] = Prefs.Current.Subfolders.TryGetValue(name, out var kept) ? kept.Union(subs).ToList() : subs;
             Prefs.Current.Save();
             foreach (var note in Board._manager.Notes.Where(n => n.Project == project))
             {

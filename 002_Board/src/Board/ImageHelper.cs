@@ -103,6 +103,8 @@ internal static class ImageHelper
             input = await ScaleBitmapAsync(bitmap, k);
         }
         OcrResult result = await engine.RecognizeAsync(input);
+        // Only the scaled copy is this method's own to release.
+        if (!ReferenceEquals(input, bitmap)) input.Dispose();
         var text = string.Join(StringTable.EC(), result.Lines.Select(l => l.Text)).Trim();
         // Empty or whitespace-only results become null, so callers see "no text" one way only.
         return text.Length == 0 ? null : text;

@@ -57,8 +57,8 @@ internal sealed class ImageViewer
         if (AppLock.IsNoteLocked(viewer._note)) { viewer._window.Close(); return; }
         CaptureProtection.SetCaptureExcluded(viewer._hwnd, viewer._private);
         // A private note's title is replaced with the generic one, so it never appears in the
-        // window caption.
-        if (viewer._private) viewer._window.Title = Loc.Localize("Image — tack note");
+        // window caption; a note that is no longer private gets its own title back.
+        viewer._window.Title = viewer._private || string.IsNullOrWhiteSpace(viewer._note.Title) ? Loc.Localize("Image — tack note") : Loc.Localize("{0} — tack note", viewer._note.Title.Trim());
     }
 
     private ImageViewer(Note note, NoteImage start)
@@ -128,6 +128,8 @@ internal sealed class ImageViewer
             ToolTipService.SetToolTip(openExt, Loc.Localize("Open this image in the default app"));
             openExt.Click += (_, _) =>
             {
+                // The note may have been made private while the window stayed open.
+                if (_private) return;
                 var original = ImageHelper.SaveToTempFile(ProjectFiles.ImagesDir, _images[_index].Filename);
                 if (original is not null)
                     System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(original) { UseShellExecute = true });
@@ -224,7 +226,7 @@ internal sealed class ImageViewer
         _count.Text = Loc.Localize("{0} / {1}", index + 1, _images.Count);
         if (_images.Count == 0) return;
 
-        var file = await ImageHelper.OpenImageStreamAsync(ProjectFiles.ImagesDir, _images[_index].Filename);
+        using var file = await ImageHelper.OpenImageStreamAsync(ProjectFiles.ImagesDir, _images[_index].Filename);
         if (file is null)
         {
             // The counter is forced visible so the error shows even for a single picture.

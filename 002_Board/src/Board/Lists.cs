@@ -132,6 +132,7 @@ internal sealed class ChecklistView : Grid {
             // With nothing done there is nothing to show or hide, so the caption stays visible but
             // does not respond to clicks.
             _progress.IsHitTestVisible = done > 0;
+            _progress.Visibility = Visibility.Visible;
             _rows.Children.Add(_progress);
             if (_showCompleted)
                 foreach (ChecklistItem done2 in (_note.Checklist ?? []).Where(i => i.Done))

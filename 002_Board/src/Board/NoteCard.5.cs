@@ -140,7 +140,7 @@ internal sealed partial class NoteCard : Grid {
     }
 
     private static async Task SetImageSourceAsync(Image target, NoteImage image) {
-        IRandomAccessStream? stream = await ImageHelper.OpenImageStreamAsync(ProjectFiles.ImagesDir, image.Filename);
+        using IRandomAccessStream? stream = await ImageHelper.OpenImageStreamAsync(ProjectFiles.ImagesDir, image.Filename);
         if (stream != null) {
             BitmapImage bitmapImage = new BitmapImage();
             // Decoding at 128 pixels wide keeps thumbnail memory small; height follows the aspect

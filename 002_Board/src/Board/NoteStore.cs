@@ -49,7 +49,12 @@ internal sealed class NoteStore
       if (System.IO.File.Exists(TombstonesPath))
         Tombstones = JsonSerializer.Deserialize<List<Tombstone>>(SecretBox.UnprotectLocal(System.IO.File.ReadAllBytes(TombstonesPath)), JsonOptions.Options) ?? new();
     }
-    catch (Exception ex) { Logger.WriteLine(StringTable.CachedString941() + ex.Message + StringTable.CachedString124()); }
+    catch (Exception ex)
+    {
+      Logger.WriteLine(StringTable.CachedString941() + ex.Message + StringTable.CachedString124());
+      // As with the note files, the unreadable file is kept aside before the next save replaces it.
+      System.IO.File.Copy(TombstonesPath, TombstonesPath + StringTable.CachedString632() + DateTime.Now.ToString(StringTable.CachedString943()), overwrite: false);
+    }
     // Migrate: remove empty checklists from disk so they don't linger.
     bool migrated = false;
     foreach (var n in Notes.Concat(Trash))

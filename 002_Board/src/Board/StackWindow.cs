@@ -334,8 +334,9 @@ internal sealed class StackWindow
             // group id nothing else shares.
             Notes[0].StackID = null;
 
-        // Clamping keeps _active in range once a tab at or before the end has gone.
-        SelectNote(Math.Min(_active, Notes.Count - 1));
+        // A tab removed before the active one shifts it down by one; clamping keeps _active in
+        // range once a tab at or before the end has gone.
+        SelectNote(Math.Min(at < _active ? _active - 1 : _active, Notes.Count - 1));
         return true;
     }
 

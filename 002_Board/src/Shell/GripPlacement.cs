@@ -102,10 +102,12 @@ internal sealed class GripPlacement : IDisposable
                object? choice = null;
                HandleActivation(args.Arguments, args.UserInput?.TryGetValue(StringTable.sH(), out choice) == true ? choice as string : null, firedAt);
             }
+            // An activated notification is gone, as a dismissed one is.
+            _queue.TryEnqueue(() => _live.Remove(toast));
          };
          toast.Dismissed += OnDismissed;
-         // Keeping a reference keeps the notification and its Activated handler alive until
-         // OnDismissed removes it.
+         // Keeping a reference keeps the notification and its Activated handler alive until it is
+         // activated or OnDismissed removes it.
          _live.Add(toast);
          ToastNotificationManager.CreateToastNotifier(StringTable.Le()).Show(toast);
       }

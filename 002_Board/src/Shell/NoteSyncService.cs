@@ -366,7 +366,7 @@ namespace Shell
         /// </summary>
         private static string SafeFileName(string p) => string.Concat(p.Select(c => char.IsLetterOrDigit(c) || c is '-' or '_' ? c : '_'));
 
-        public void Dispose() => StopSync();
+        public void Dispose() { StopSync(); _manager.Store.Saved -= OnStoreSaved; }
     }
 
 }

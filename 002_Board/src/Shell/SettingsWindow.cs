@@ -535,8 +535,10 @@ sealed class SettingsWindow
         }
 
         // Sync status can change off the UI thread, so the refresh is marshalled to this window's
-        // dispatcher.
-        _sync.StatusChanged += () => _window.DispatcherQueue.TryEnqueue(RefreshStatus);
+        // dispatcher. The sync service outlives the window, so the handler leaves with it.
+        Action onStatus = () => _window.DispatcherQueue.TryEnqueue(RefreshStatus);
+        _sync.StatusChanged += onStatus;
+        _window.Closed += (_, _) => _sync.StatusChanged -= onStatus;
 
         turnOn.Click += async (_, _) =>
         {

@@ -354,6 +354,8 @@ internal sealed class TrayWindow : IDisposable
             // An empty submenu is never attached when there are no recent notes.
             WindowInterop.AppendMenuW(menu, WindowInterop.MF_POPUP, (nuint)jump.ToInt64(), jumpTitle);
         }
+        // An unattached submenu is not destroyed with the menu, so it goes now.
+        else WindowInterop.DestroyMenu(jump);
 
         WindowInterop.AppendMenuW(menu, WindowInterop.MF_SEPARATOR, 0, null);
         Item(menu, TrayCommand.BringDesktopFront, Loc.Localize("w_tray_front"));

@@ -36,9 +36,10 @@ internal static class VoiceRecorder
     public static async Task<string?> StartRecordingAsync()
     {
         if (IsRecording) return null;
+        MediaCapture? rec = null;
         try
         {
-            var rec = new MediaCapture();
+            rec = new MediaCapture();
             await rec.InitializeAsync(new MediaCaptureInitializationSettings
             {
                 StreamingCaptureMode = StreamingCaptureMode.Audio,
@@ -60,6 +61,11 @@ internal static class VoiceRecorder
         {
             Logger.WriteLine("VoiceMemo: record failed: " + ex.Message);
             return Loc.Localize("ri.Voice_RecordFailed");
+        }
+        finally
+        {
+            // A failed initialize or start releases the capture and the stream it made.
+            if (_capture != rec) { rec?.Dispose(); _recording?.Dispose(); _recording = null; }
         }
     }
 
@@ -147,8 +153,11 @@ internal static class VoiceRecorder
 
     public static void StopPlayback()
     {
+        // The player does not release its source, which holds the memo's stream.
+        var source = _player?.Source as IDisposable;
         _player?.Pause();
         _player?.Dispose();
+        source?.Dispose();
         _player = null;
         _playing = null;
         PlaybackChanged?.Invoke();
