@@ -2,8 +2,8 @@ using System.IO;
 
 namespace TackNote;
 
-/// <summary>One-line diagnostics for the windowing layer (activation, z-order, projection) — the things the
-/// unit tests can't reach because they need a real HWND. Shared by the host and the card process.</summary>
+/// <summary>One-line diagnostics of the widget provider (start, language, reads, launches) — the things the
+/// unit tests can't reach because they need the Widgets board. Shared by every process of the provider.</summary>
 internal static class Log
 {
     private const long MaxBytes = 200_000;
