@@ -276,7 +276,7 @@ sealed partial class BoardCanvas
     private void SetBoardSort(string e) { Prefs.Current.BoardSort = e; Prefs.Current.Save(); RebuildBoard(); }
     private void SetBoardBackground(string e) { Prefs.Current.BoardBackground = e; Prefs.Current.Save(); ApplyBoardBackground(); }
 
-    private void OnAddClicked(object d, RoutedEventArgs ar) => GatherBoardCards();
+    private void OnAddClicked(object d, RoutedEventArgs ar) => AddNoteAtCursor();
     private void OnOpenProjectClicked(object d, RoutedEventArgs e)
     {
         // The new note's project comes only from a project filter. Under any other filter the

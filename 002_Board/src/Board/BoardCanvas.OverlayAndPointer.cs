@@ -324,7 +324,7 @@ internal sealed partial class BoardCanvas
 		}
 	}
 
-	private bool TryEditSelectedCard()
+	private bool TryArrangeFromSelection()
 	{
 		if (!FreeLayout || _selection.Count != 1) return false;
 		ArrangeFreeLayout(_selection.First(), false);

@@ -138,36 +138,36 @@ internal sealed partial class BoardCanvas
         }, Prefs.Current.BoardBackground, SetBoardBackground);
         ToolTipService.SetToolTip(_group, Loc.Localize(StringTable.CachedString341()));
         ToolTipService.SetToolTip(_background, Loc.Localize(StringTable.CachedString342()));
-        Button button = new Button
+        Button addButton = new Button
         {
             Content = Loc.Localize(StringTable.CachedString343()),
             Style = (Style)Application.Current.Resources[StringTable.CachedString344()]
         };
-        ToolTipService.SetToolTip(button, Loc.Localize(StringTable.CachedString345()));
-        button.Click += OnAddClicked;
-        Button button2 = new Button
+        ToolTipService.SetToolTip(addButton, Loc.Localize(StringTable.CachedString345()));
+        addButton.Click += OnAddClicked;
+        Button homelessNoteButton = new Button
         {
             Content = Loc.Localize(StringTable.CachedString346())
         };
-        ToolTipService.SetToolTip(button2, Loc.Localize(StringTable.CachedString347()));
-        button2.Click += OnOpenProjectClicked;
-        Button button3 = new Button
+        ToolTipService.SetToolTip(homelessNoteButton, Loc.Localize(StringTable.CachedString347()));
+        homelessNoteButton.Click += OnOpenProjectClicked;
+        Button newBoardButton = new Button
         {
             Content = Loc.Localize(StringTable.CachedString348())
         };
-        ToolTipService.SetToolTip(button3, Loc.Localize(StringTable.CachedString349()));
-        button3.Click += (_, _) => Refresh();
-        Button item = UiHelpers.CreateIconButton(StringTable.CachedString350(), Loc.Localize(StringTable.CachedString351()), 34.0, 15.0);
-        item.Click += OnRefreshClicked2;
-        item.ContextFlyout = BuildBoardMenu();
-        Button item2 = UiHelpers.CreateIconButton(StringTable.CachedString352(), Loc.Localize(StringTable.CachedString353()), 34.0, 15.0);
-        _boardMore = item2;
+        ToolTipService.SetToolTip(newBoardButton, Loc.Localize(StringTable.CachedString349()));
+        newBoardButton.Click += (_, _) => PromptNewBoard();
+        Button stashButton = UiHelpers.CreateIconButton(StringTable.CachedString350(), Loc.Localize(StringTable.CachedString351()), 34.0, 15.0);
+        stashButton.Click += OnRefreshClicked2;
+        stashButton.ContextFlyout = BuildBoardMenu();
+        Button moreButton = UiHelpers.CreateIconButton(StringTable.CachedString352(), Loc.Localize(StringTable.CachedString353()), 34.0, 15.0);
+        _boardMore = moreButton;
         more.moreMenu = new MenuFlyout();
         more.moreMenu.Opening += more.BuildItems;
-        item2.Flyout = more.moreMenu;
-        Button item3 = UiHelpers.CreateIconButton(StringTable.CachedString354(), Loc.Localize(StringTable.CachedString355()), 34.0, 15.0);
-        item3.Click += OnSettingsClicked;
-        StackPanel stackPanel = new StackPanel
+        moreButton.Flyout = more.moreMenu;
+        Button settingsButton = UiHelpers.CreateIconButton(StringTable.CachedString354(), Loc.Localize(StringTable.CachedString355()), 34.0, 15.0);
+        settingsButton.Click += OnSettingsClicked;
+        StackPanel pickers = new StackPanel
         {
             Orientation = Orientation.Horizontal,
             Spacing = 8.0
@@ -175,11 +175,11 @@ internal sealed partial class BoardCanvas
         FrameworkElement[] children = new FrameworkElement[3] { _group, _sort, _background };
         foreach (FrameworkElement element in children)
         {
-            stackPanel.Children.Add(element);
+            pickers.Children.Add(element);
         }
         more.pickerScroll = new ScrollViewer
         {
-            Content = stackPanel,
+            Content = pickers,
             HorizontalScrollBarVisibility = ScrollBarVisibility.Hidden,
             VerticalScrollBarVisibility = ScrollBarVisibility.Disabled,
             HorizontalScrollMode = ScrollMode.Auto,
@@ -190,10 +190,10 @@ internal sealed partial class BoardCanvas
             Orientation = Orientation.Horizontal,
             Spacing = 6.0
         };
-        FrameworkElement[] children2 = new FrameworkElement[6] { button, button2, button3, item, item2, item3 };
-        foreach (FrameworkElement element2 in children2)
+        FrameworkElement[] actionButtons = new FrameworkElement[6] { addButton, homelessNoteButton, newBoardButton, stashButton, moreButton, settingsButton };
+        foreach (FrameworkElement action in actionButtons)
         {
-            more.actions.Children.Add(element2);
+            more.actions.Children.Add(action);
         }
         more.barScroll = UiHelpers.CreateColumnGrid(new GridLength(1.0, GridUnitType.Star), GridLength.Auto, GridLength.Auto);
         more.barScroll.ColumnSpacing = 8.0;
@@ -222,30 +222,30 @@ internal sealed partial class BoardCanvas
         UiHelpers.AddToGrid(_main, _scroll, 2, 0, 1, 1);
         UiHelpers.AddToGrid(_main, _overlay, 2, 0, 1, 1);
         UiHelpers.AddToGrid(_main, BuildSelectionBar(), 2, 0, 1, 1);
-        ScrollViewer content = new ScrollViewer
+        ScrollViewer sidebarScroll = new ScrollViewer
         {
             Content = _sidebar,
             VerticalScrollBarVisibility = ScrollBarVisibility.Auto
         };
-        Grid p2 = new Grid();
-        p2.Children.Add(content);
-        _side = p2;
-        Grid grid = UiHelpers.CreateColumnGrid(UiHelpers.PixelLength(230.0), UiHelpers.Star);
-        UiHelpers.AddToGrid(grid, _side, 0, 0, 1, 1);
-        UiHelpers.AddToGrid(grid, _main, 0, 1, 1, 1);
-        Grid grid2 = UiHelpers.CreateRowGrid(UiHelpers.Auto, UiHelpers.Star);
-        _root = grid2;
+        Grid sideGrid = new Grid();
+        sideGrid.Children.Add(sidebarScroll);
+        _side = sideGrid;
+        Grid body = UiHelpers.CreateColumnGrid(UiHelpers.PixelLength(230.0), UiHelpers.Star);
+        UiHelpers.AddToGrid(body, _side, 0, 0, 1, 1);
+        UiHelpers.AddToGrid(body, _main, 0, 1, 1, 1);
+        Grid root = UiHelpers.CreateRowGrid(UiHelpers.Auto, UiHelpers.Star);
+        _root = root;
         // This must come after _root and _side are assigned, because ApplyTheme sets their theme
         // and background.
         ApplyTheme();
-        UiHelpers.AddToGrid(grid2, BuildMenuBar(), 0, 0, 1, 1);
-        UiHelpers.AddToGrid(grid2, grid, 1, 0, 1, 1);
-        grid2.FlowDirection = Loc.Flow;
-        _window.Content = grid2;
+        UiHelpers.AddToGrid(root, BuildMenuBar(), 0, 0, 1, 1);
+        UiHelpers.AddToGrid(root, body, 1, 0, 1, 1);
+        root.FlowDirection = Loc.Flow;
+        _window.Content = root;
         // Registered with handledEventsToo, so window shortcuts still fire when a focused control
         // such as the search box already handled the key.
-        grid2.AddHandler(UIElement.KeyDownEvent, new KeyEventHandler(OnWindowKeyDown), handledEventsToo: true);
-        grid2.PreviewKeyDown += OnTabOrEnterKeyDown;
+        root.AddHandler(UIElement.KeyDownEvent, new KeyEventHandler(OnWindowKeyDown), handledEventsToo: true);
+        root.PreviewKeyDown += OnTabOrEnterKeyDown;
         // One-shot 300 ms timer. Restarting it lets bursts of note changes collapse into a single
         // reload.
         _reloadTimer = _window.DispatcherQueue.CreateTimer();

@@ -144,7 +144,7 @@ internal sealed partial class BoardCanvas
                 if (alt) ZoomTo(1); else FitToContent();
                 return true;
             case VirtualKey.T when ctrl && alt:
-                return TryEditSelectedCard();
+                return TryArrangeFromSelection();
             case VirtualKey.Tab when !ctrl && !alt && !shift:
                 return AddAdjacentCard(false);
             case VirtualKey.Enter when !ctrl && !alt && !shift:

@@ -136,7 +136,7 @@ sealed partial class BoardCanvas
         }
     }
 
-    private void GatherBoardCards()
+    private void AddNoteAtCursor()
     {
         // Takes a snapshot of ids before creating the note, so the diff below picks up only what
         // CreateDefaultNote added.
