@@ -404,7 +404,7 @@ internal sealed partial class BoardCanvas
             if (!e.GetCurrentPoint(card).Properties.IsLeftButtonPressed || !altDown) return;
             // Linking is turned off under this filter, so the press falls through to the normal
             // drag.
-            if (View._filter is DefaultLabelItem) return;
+            if (View._filter is TrashEntry) return;
             e.Handled = true;
             View._altFrom = note.Id;
             // The card's own drag setting is kept and switched off while the link is drawn, so the

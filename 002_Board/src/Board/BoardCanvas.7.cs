@@ -69,10 +69,10 @@ sealed partial class BoardCanvas
         // so ids that differ only in case share a row. The anchorless group comes first, then the
         // others by the app name of their first note.
         foreach (var grp in all.Where(n => !n.Homeless && !n.IsBoard).GroupBy(CachedDelegates.Instance.BundleKey).OrderBy(CachedDelegates.Instance.FirstAppName))
-            AddFilterButton(new KeyNamePair(grp.Key!, grp.Key == StringTable.CachedString117() ? Loc.Localize(StringTable.CachedString421()) : grp.First().AppName), grp.Count(), null, StringTable.CachedString117(), 1);
-        AddFilterButton(new DefaultProjectItem(), all.Count(n => n.Project == null && !n.NeedsHome), null, StringTable.CachedString117());
+            AddFilterButton(new AppEntry(grp.Key!, grp.Key == StringTable.CachedString117() ? Loc.Localize(StringTable.CachedString421()) : grp.First().AppName), grp.Count(), null, StringTable.CachedString117(), 1);
+        AddFilterButton(new NoProjectEntry(), all.Count(n => n.Project == null && !n.NeedsHome), null, StringTable.CachedString117());
         AddSectionHeader(Loc.Localize(StringTable.CachedString440()).ToUpper(CultureInfo.CurrentCulture), null);
-        AddFilterButton(new DefaultLabelItem(), _manager.Trash.Count, null, StringTable.CachedString441());
+        AddFilterButton(new TrashEntry(), _manager.Trash.Count, null, StringTable.CachedString441());
     }
 
     // Handlers are bound to the project passed in, not the filter at menu-open time.
@@ -155,7 +155,7 @@ sealed partial class BoardCanvas
             EnableFolderDrop(b, pr.Project, pr.Sub);
             RegisterDropZone(b, handlers.MoveIdsToFolder, true);
         }
-        else if (filter is DefaultProjectItem)
+        else if (filter is NoProjectEntry)
         {
             EnableFolderDrop(b, null, null);
             RegisterDropZone(b, handlers.MoveIdsToRoot, true);
@@ -213,7 +213,7 @@ sealed partial class BoardCanvas
         }
         // "All notes" and the no-project row hide notes that sit on a board. Every other filter
         // only drops the board notes themselves.
-        return _filter is PrimaryMenuEntry or DefaultProjectItem ? inView.Where(membership.HasNoBoard) : inView.Where(n => !n.IsBoard);
+        return _filter is PrimaryMenuEntry or NoProjectEntry ? inView.Where(membership.HasNoBoard) : inView.Where(n => !n.IsBoard);
     }
 
     private bool MatchesFilter(Note n) => _filter switch
@@ -224,8 +224,8 @@ sealed partial class BoardCanvas
         QuaternaryMenuEntry => n.Images.Count > 0,
         QuinaryMenuEntry => n.NeedsHome,
         ProjectScope p => n.Project == p.Project && (p.Sub == null || n.Subfolder == p.Sub),
-        KeyNamePair app => !n.Homeless && !n.IsBoard && (app.Key == StringTable.CachedString117() ? n.Anchorless : !n.Anchorless && string.Equals(n.BundleID, app.Key, StringComparison.OrdinalIgnoreCase)),
-        DefaultProjectItem => n.Project == null && !n.NeedsHome,
+        AppEntry app => !n.Homeless && !n.IsBoard && (app.Key == StringTable.CachedString117() ? n.Anchorless : !n.Anchorless && string.Equals(n.BundleID, app.Key, StringComparison.OrdinalIgnoreCase)),
+        NoProjectEntry => n.Project == null && !n.NeedsHome,
         _ => true
     };
 

@@ -226,7 +226,7 @@ internal sealed partial class BoardCanvas
 		PopulateBoard();
 		// Capture is excluded only while unlocked, outside the trash view, and when a private note
 		// is shown either as a card or inside a board card.
-		CaptureProtection.SetCaptureExcluded(windowHandle, AppLock.Unlocked && _filter is not DefaultLabelItem && (_cardNotes.Any(CachedDelegates.Instance.IsPrivateNote) || _privateOnBoardCards));
+		CaptureProtection.SetCaptureExcluded(windowHandle, AppLock.Unlocked && _filter is not TrashEntry && (_cardNotes.Any(CachedDelegates.Instance.IsPrivateNote) || _privateOnBoardCards));
 	}
 
 	void PopulateBoard()
@@ -253,14 +253,14 @@ internal sealed partial class BoardCanvas
 			VerticalAlignment = VerticalAlignment.Center, Foreground = inkBrush,
 		};
 		_headerHost.Child = render;
-		if (_filter is not DefaultLabelItem) {
+		if (_filter is not TrashEntry) {
 			UiHelpers.AddToGrid(render, BuildBreadcrumbPanel(), 0, 0, 1, 1);
 			UiHelpers.AddToGrid(render, BuildToolbar(), 0, 1, 1, 1);
 		} else UiHelpers.AddToGrid(render, _heading, 0, 0, 1, 1);
 
 		// The trash view renders its own content and returns before the notes are filtered, sorted
 		// or grouped.
-		if (_filter is DefaultLabelItem) {
+		if (_filter is TrashEntry) {
 			if (_manager.Trash.Count > 0) {
 				var emptyTrash = new Button { Content = Loc.Localize(StringTable.CachedString396()) };
 				ToolTipService.SetToolTip(emptyTrash, Loc.Localize(StringTable.CachedString397()));

@@ -16,11 +16,11 @@ internal sealed partial class BoardCanvas
 
     private sealed partial record ProjectScope;
 
-    private sealed record KeyNamePair(string Key, string Name) : MenuEntry(Name);
+    private sealed record AppEntry(string Key, string Name) : MenuEntry(Name);
 
-    private sealed record DefaultProjectItem() : MenuEntry(Loc.Localize(StringTable.DEFAULT_PROJECT_ITEM));
+    private sealed record NoProjectEntry() : MenuEntry(Loc.Localize(StringTable.DEFAULT_PROJECT_ITEM));
 
-    private sealed record DefaultLabelItem() : MenuEntry(Loc.Localize(StringTable.DEFAULT_LABEL_ITEM));
+    private sealed record TrashEntry() : MenuEntry(Loc.Localize(StringTable.DEFAULT_LABEL_ITEM));
 
     #endregion
 

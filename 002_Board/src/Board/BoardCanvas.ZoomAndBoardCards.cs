@@ -120,7 +120,7 @@ internal sealed partial class BoardCanvas
     {
         // Returning false leaves the key to the focused control, so typing Tab, Enter or +/- in a
         // text field behaves normally.
-        if (_filter is DefaultLabelItem || IsTextInputFocused()) return false;
+        if (_filter is TrashEntry || IsTextInputFocused()) return false;
         bool ctrl = IsKeyDown(VirtualKey.Control), alt = IsKeyDown(VirtualKey.Menu), shift = IsKeyDown(VirtualKey.Shift);
         switch (key)
         {

@@ -79,20 +79,20 @@ sealed partial class BoardCanvas
     private Window _tab;
 
     /// <summary>
-    /// Free placement needs a board, an empty search and a filter that is not a DefaultLabelItem.
+    /// Free placement needs a board, an empty search and a filter that is not a TrashEntry.
     /// If any of these fails, cards fall back to the flowing layout.
     /// </summary>
     private bool FreeLayout =>
         _currentBoard.HasValue
         && _search.Text.Trim().Length == 0
-        && _filter is not DefaultLabelItem;
+        && _filter is not TrashEntry;
 
     /// <summary>
-    /// A DefaultLabelItem filter turns titles-only mode off even when the preference is set.
+    /// A TrashEntry filter turns titles-only mode off even when the preference is set.
     /// </summary>
     private bool ShowingTitles =>
         TackNote.Prefs.Current.BoardTitles
-        && _filter is not DefaultLabelItem;
+        && _filter is not TrashEntry;
 
     /// <summary>
     /// Floors the zoom at 0.2 so sizes derived from it stay positive, so a ZoomFactor of 0.1 reads
