@@ -53,13 +53,12 @@ internal sealed partial class BoardCanvas
 					VerticalAlignment = VerticalAlignment.Center,
 				},
 			};
-			var badgeContainer = badge;
-			AutomationProperties.SetName(badgeContainer, $"{StringTable.CachedString297()}{n}");
+			AutomationProperties.SetName(badge, $"{StringTable.CachedString297()}{n}");
 			// Marking the press handled stops the canvas press handler from clearing the selection
 			// when a badge is clicked.
-			badgeContainer.PointerPressed += (s, e) => e.Handled = true;
+			badge.PointerPressed += (s, e) => e.Handled = true;
 			badge.Tapped += (s, e) => _manager.SetBranchCollapsed(id, false);
-			PlaceOnTopLayer(badgeContainer, r.X, r.Y);
+			PlaceOnTopLayer(badge, r.X, r.Y);
 		}
 
 		if (_wireDrag is { } attach)
@@ -96,13 +95,13 @@ internal sealed partial class BoardCanvas
 		// The hovered link is looked up again by its two ids because the stored line list may have
 		// changed since the hover was recorded; a missing match gives a null path and nothing is
 		// drawn.
-		if (_hoverLine is { } h && _lines.FirstOrDefault(l => l.Item1 == h.Item1 && l.Item2 == h.Item2) is var (ph, pt, pl) && pl != null)
+		if (_hoverLine is { } h && _lines.FirstOrDefault(l => l.Item1 == h.Item1 && l.Item2 == h.Item2) is var (from, to, path) && path != null)
 		{
 			var red = new SolidColorBrush(Windows.UI.Color.FromArgb(255, 224, 58, 47));
 			// The stroke is held between 1.2 and 3.5 canvas units, so it neither vanishes when
 			// zoomed out nor swells when zoomed in.
-			_topLayer!.Children.Add(CreateLinePath(pl, red, Math.Min(3.5, Math.Max(1.2, 2.2 / Zoom)), false));
-			var mid = GetLabelPosition(ph, pt, pl);
+			_topLayer!.Children.Add(CreateLinePath(path, red, Math.Min(3.5, Math.Max(1.2, 2.2 / Zoom)), false));
+			var mid = GetLabelPosition(from, to, path);
 			var rr = Math.Min(Gap, Math.Max(9, 11 / Zoom));
 			var delLine = new Border
 			{
@@ -116,14 +115,13 @@ internal sealed partial class BoardCanvas
 			PlaceOnTopLayer(delLine, mid.X - rr, mid.Y - rr);
 			// Each link yields two grips, one per end; a grip carries the end it moves, the end
 			// that stays fixed and the fixed end's point, which becomes the drag anchor.
-			foreach (var (eh, et, ehp, ethp) in GetLineHandles((ph, pt, pl)))
+			foreach (var (moving, fixedEnd, gripAt, anchor) in GetLineHandles((from, to, path)))
 			{
-				var end = HandleRadius * 0.85;
-				var grip = new Microsoft.UI.Xaml.Shapes.Ellipse { Width = end * 2, Height = end * 2, Fill = accent, Stroke = new SolidColorBrush(Colors.White), StrokeThickness = wireStroke };
-				var gripContainer = grip;
-				var lineDrag = new LineDragState { captured = (eh, et, ehp, ethp), Owner = new LineHitFilter { View = this, Endpoints = (ph, pt) } };
-				gripContainer.PointerPressed += lineDrag.OnPointerPressed;
-				PlaceOnTopLayer(gripContainer, ehp.X - end, ehp.Y - end);
+				var gripRadius = HandleRadius * 0.85;
+				var grip = new Microsoft.UI.Xaml.Shapes.Ellipse { Width = gripRadius * 2, Height = gripRadius * 2, Fill = accent, Stroke = new SolidColorBrush(Colors.White), StrokeThickness = wireStroke };
+				var lineDrag = new LineDragState { captured = (moving, fixedEnd, gripAt, anchor), Owner = new LineHitFilter { View = this, Endpoints = (from, to) } };
+				grip.PointerPressed += lineDrag.OnPointerPressed;
+				PlaceOnTopLayer(grip, gripAt.X - gripRadius, gripAt.Y - gripRadius);
 			}
 		}
 
@@ -158,7 +156,7 @@ internal sealed partial class BoardCanvas
 		_topLayer!.Children.Add(element);
 	}
 
-	private Guid? HitTestCard(Point ar, Guid exclude)
+	private Guid? HitTestCard(Point point, Guid exclude)
 	{
 		var pad = 18 / Zoom;
 		// Walks the cards in reverse so that, where padded rectangles overlap, the last card in
@@ -166,7 +164,7 @@ internal sealed partial class BoardCanvas
 		foreach (var (id, r) in _rects.Reverse())
 		{
 			if (id == exclude) continue;
-			if (ConnectorGeometry.InflateRect(r, pad).Contains(ar)) return id;
+			if (ConnectorGeometry.InflateRect(r, pad).Contains(point)) return id;
 		}
 		return null;
 	}
@@ -183,23 +181,23 @@ internal sealed partial class BoardCanvas
 		}
 		if (_move != null) return;
 
-		Guid? card = null, card2 = null;
+		Guid? card = null, handleCard = null;
 		var grip = 14 / Zoom;
 		foreach (var (id, r) in _rects)
 		{
 			// The loop does not stop at the first match, so the last matching card in the
 			// collection wins, in the same order the cards are stored.
 			if (r.Contains(pt)) card = id;
-			if (ConnectorGeometry.InflateRect(r, grip).Contains(pt)) card2 = id;
+			if (ConnectorGeometry.InflateRect(r, grip).Contains(pt)) handleCard = id;
 		}
 		var line = card == null && FindLineNear(pt) is { } found ? (found.Item1, found.Item2) : ((Guid, Guid)?)null;
 		// Redraws only when something hovered has changed, so a plain pointer move costs nothing;
 		// the links are redrawn only when the hovered card itself changes.
-		if (card != _hoverCard || card2 != _handleCard || line.HasValue != _hoverLine.HasValue || (line.HasValue && line.Value != _hoverLine!.Value))
+		if (card != _hoverCard || handleCard != _handleCard || line.HasValue != _hoverLine.HasValue || (line.HasValue && line.Value != _hoverLine!.Value))
 		{
 			var changedCard = card != _hoverCard;
 			_hoverCard = card;
-			_handleCard = card2;
+			_handleCard = handleCard;
 			_hoverLine = line;
 			if (changedCard) DrawLinks();
 			RedrawOverlay();
@@ -250,10 +248,10 @@ internal sealed partial class BoardCanvas
 		CreateCardFromWire(d.From, pt);
 	}
 
-	private void CreateCardFromWire(Guid from, Point ar)
+	private void CreateCardFromWire(Guid from, Point point)
 	{
 		var styleSnapshot = Prefs.Current.BoardLineStyle;
-		if (HitTestCard(ar, from) is { } target)
+		if (HitTestCard(point, from) is { } target)
 		{
 			RunWithHold(new ConnectCommand { canvas = this, from = from, target = target, style = styleSnapshot }.Execute);
 			return;
@@ -263,7 +261,7 @@ internal sealed partial class BoardCanvas
 			var w = CardSize.Item1;
 			// Centers the new card horizontally on the drop point and places it one grid step
 			// above it, clamped to non-negative coordinates.
-			InsertCard(board, from, SnapToGrid(new(Math.Max(0, ar.X - w / 2), Math.Max(0, ar.Y - GridStep))), styleSnapshot);
+			InsertCard(board, from, SnapToGrid(new(Math.Max(0, point.X - w / 2), Math.Max(0, point.Y - GridStep))), styleSnapshot);
 			return;
 		}
 		RedrawOverlay();
