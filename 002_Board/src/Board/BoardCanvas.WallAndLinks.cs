@@ -115,8 +115,8 @@ internal sealed partial class BoardCanvas
     }
 
     /// <summary>Logical size of the visible viewport, never below one card plus margins.</summary>
-    private double ViewWidth => Math.Max(CardSize.Item1 + 2 * 16, (_scroll.ViewportWidth > 0 ? _scroll.ViewportWidth : 1000) / Zoom - _content.Padding.Left - _content.Padding.Right);
-    private double ViewHeight => Math.Max(CardSize.Item2 + 2 * 16, (_scroll.ViewportHeight > 0 ? _scroll.ViewportHeight : 700) / Zoom - _content.Padding.Top - _content.Padding.Bottom);
+    private double ViewWidth => Math.Max(CardSize.Item1 + 2 * Gap, (_scroll.ViewportWidth > 0 ? _scroll.ViewportWidth : 1000) / Zoom - _content.Padding.Left - _content.Padding.Right);
+    private double ViewHeight => Math.Max(CardSize.Item2 + 2 * Gap, (_scroll.ViewportHeight > 0 ? _scroll.ViewportHeight : 700) / Zoom - _content.Padding.Top - _content.Padding.Bottom);
 
     /// Positions every card: cards with a saved board spot keep it; the rest flow into
     /// the grid in order and their new spots are saved. Cards in collapsed branches are hidden.
@@ -130,7 +130,7 @@ internal sealed partial class BoardCanvas
         // A collapsed card is skipped before it goes into rows, so it takes no grid cell and
         // blocks no flowing card.
         var hidden = CollectDescendantCards();
-        var rows = new List<Windows.Foundation.Rect>();
+        var occupied = new List<Windows.Foundation.Rect>();
         var flowing = new List<Guid>();
         _rects.Clear();
         foreach (var id in _order)
@@ -144,7 +144,7 @@ internal sealed partial class BoardCanvas
             {
                 var free = new Windows.Foundation.Rect(bx, by, cardW, cardH);
                 _rects[id] = free;
-                rows.Add(free);      // free cards count against auto-flow (no flow overlapping them)
+                occupied.Add(free);      // free cards count against auto-flow (no flow overlapping them)
                 continue;
             }
             flowing.Add(id);
@@ -162,8 +162,8 @@ internal sealed partial class BoardCanvas
                 // later cell than the one before it. With perRow = 3, n = 4 gives column 1, row 1.
                 r = new Windows.Foundation.Rect(Gap + (n % perRow) * (cardW + Gap), Gap + (n / perRow) * (cardH + Gap), cardW, cardH);
                 n++;
-            } while (rows.Any(row => ConnectorGeometry.Intersects(r, row)));
-            rows.Add(r);
+            } while (occupied.Any(taken => ConnectorGeometry.Intersects(r, taken)));
+            occupied.Add(r);
             _rects[id] = r;
             moved[id] = new Point(r.X, r.Y);
         }
@@ -262,14 +262,14 @@ internal sealed partial class BoardCanvas
         // A card goes into this set only after all of its outgoing links are drawn. If B links
         // back to A and A has already been handled, B's link is skipped, so each pair of cards
         // gets one line. The arrowheads on both ends come from HasArrow in each direction.
-        var copied = new HashSet<Guid>(); // each pair is drawn once
+        var done = new HashSet<Guid>(); // each pair is drawn once
         foreach (var (fromId, fromEdge) in _rects)
         {
             var fromNote = _manager.FindNoteById(fromId);
             if (fromNote is null) continue;
             foreach (var toId in _manager.GetLinkedNoteIds(fromId))
             {
-                if (copied.Contains(toId) || !_rects.TryGetValue(toId, out var toEdge)) continue;
+                if (done.Contains(toId) || !_rects.TryGetValue(toId, out var toEdge)) continue;
                 var toNote = _manager.FindNoteById(toId);
                 // Links that touch a locked note are neither drawn nor put in _lines, so
                 // FindLineNear can never return them.
@@ -292,12 +292,12 @@ internal sealed partial class BoardCanvas
                     _lineLayer.Children.Add(CreateArrowHead(pts[n - 1], pts[Math.Max(0, n - 3)], arrowSize, lineBrush));
                 if (n > 1 && _manager.HasArrow(toId, fromId))
                     _lineLayer.Children.Add(CreateArrowHead(pts[0], pts[Math.Min(n - 1, 2)], arrowSize, lineBrush));
-                var style = _manager.GetLinkLabel(fromId, toId);
-                if (style.Length > 0) labelSpots.Add((style, ConnectorGeometry.PointAlongPath(pts, 0.5)));
+                var label = _manager.GetLinkLabel(fromId, toId);
+                if (label.Length > 0) labelSpots.Add((label, ConnectorGeometry.PointAlongPath(pts, 0.5)));
             }
-            copied.Add(fromId);
+            done.Add(fromId);
         }
-        foreach (var (style, spot) in labelSpots)
+        foreach (var (label, spot) in labelSpots)
         {
             // Label pill centred on its spot.
             var pill = new Border
@@ -305,7 +305,7 @@ internal sealed partial class BoardCanvas
                 Background = new SolidColorBrush(Color.FromArgb(0xF2, 0xFF, 0xFF, 0xFF)),
                 CornerRadius = new CornerRadius(11), BorderBrush = new SolidColorBrush(Color.FromArgb(0x99, quiet.R, quiet.G, quiet.B)),
                 BorderThickness = new Thickness(1), Padding = new Thickness(8, 2, 8, 3),
-                Child = new TextBlock { Text = style, FontSize = 12, FontWeight = Microsoft.UI.Text.FontWeights.Medium, Foreground = new SolidColorBrush(Color.FromArgb(0xD9, 0, 0, 0)) },
+                Child = new TextBlock { Text = label, FontSize = 12, FontWeight = Microsoft.UI.Text.FontWeights.Medium, Foreground = new SolidColorBrush(Color.FromArgb(0xD9, 0, 0, 0)) },
             };
             // The pill is measured with no size limit so that DesiredSize is known before layout.
             // It is then centred on the middle of the link.
