@@ -101,5 +101,5 @@ internal sealed partial class BoardCanvas
 
     static void SelectAllTextBox(TextBox tb) => tb.SelectAll();
 
-    static void ExpandRichEdit(RichEditBox rb) => rb.Document.Selection.Expand(TextRangeUnit.Story);
+    static void SelectAllRichEdit(RichEditBox rb) => rb.Document.Selection.Expand(TextRangeUnit.Story);
 }

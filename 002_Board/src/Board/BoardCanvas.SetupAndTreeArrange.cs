@@ -287,11 +287,11 @@ internal sealed partial class BoardCanvas
     {
         // Dragged cards are raised while moving. Here they are returned to the normal layer
         // whatever the drop outcome.
-        foreach (Guid s in drag.Ids)
+        foreach (Guid id in drag.Ids)
         {
-            if (_freeCards.TryGetValue(s, out FrameworkElement value))
+            if (_freeCards.TryGetValue(id, out FrameworkElement card))
             {
-                Canvas.SetZIndex(value, 1);
+                Canvas.SetZIndex(card, 1);
             }
         }
         // A drop onto a board surface moves the cards there. Their free positions are not saved.
@@ -311,8 +311,8 @@ internal sealed partial class BoardCanvas
             {
                 if (zone.XamlRoot != null)
                 {
-                    Rect only = new Rect(0.0, 0.0, zone.ActualWidth, zone.ActualHeight);
-                    Rect rect = zone.TransformToVisual(null).TransformBounds(only);
+                    Rect bounds = new Rect(0.0, 0.0, zone.ActualWidth, zone.ActualHeight);
+                    Rect rect = zone.TransformToVisual(null).TransformBounds(bounds);
                     if (rect.Contains(point))
                     {
                         action(drag.Ids);
@@ -383,15 +383,15 @@ internal sealed partial class BoardCanvas
             Guid n = queue.Dequeue();
             // Siblings are ordered by their current top, then left. This keeps the tree close to
             // how the user already laid the cards out.
-            List<Guid> item = (from id in _manager.GetLinkedNoteIds(n)
+            List<Guid> children = (from id in _manager.GetLinkedNoteIds(n)
                                where here.Contains(id) && !visited.Contains(id) && !_manager.HasArrow(id, n)
                                orderby _rects[id].Y, _rects[id].X
                                select id).ToList();
-            kids[n] = item;
-            foreach (Guid item2 in item)
+            kids[n] = children;
+            foreach (Guid child in children)
             {
-                visited.Add(item2);
-                queue.Enqueue(item2);
+                visited.Add(child);
+                queue.Enqueue(child);
             }
         }
         // A root with no linked cards on the board has nothing to arrange, and the layout is left
@@ -419,7 +419,7 @@ internal sealed partial class BoardCanvas
                 return known;
             }
             List<Guid> list = kids[id];
-            double d = ((list.Count == 0) ? cross : (list.Sum(MeasureSpan) + across * (double)(list.Count - 1)));
+            double d = ((list.Count == 0) ? cross : (list.Sum(MeasureSpan) + across * (list.Count - 1)));
             span[id] = d;
             return d;
         }
@@ -432,7 +432,7 @@ internal sealed partial class BoardCanvas
         {
             List<Guid> list = kids[id];
             double mid = offset + (MeasureSpan(id) - cross) / 2.0;
-            pos[id] = (down ? new Point(mid, (double)depth * (h + (double)along)) : new Point((double)depth * (w + (double)along), mid));
+            pos[id] = (down ? new Point(mid, depth * (h + along)) : new Point(depth * (w + along), mid));
             double next = offset;
             foreach (Guid child in list)
             {

@@ -521,6 +521,6 @@ sealed partial class BoardCanvas
     {
         // The factor is rounded to a whole percent, so 1.25 shows as 125 followed by the suffix
         // string.
-        return $"{(int)Math.Round((double)(_scroll.ZoomFactor * 100f))}{StringTable.CachedString285()}";
+        return $"{(int)Math.Round(_scroll.ZoomFactor * 100f)}{StringTable.CachedString285()}";
     }
 }
