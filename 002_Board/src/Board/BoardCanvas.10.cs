@@ -236,9 +236,9 @@ internal sealed partial class BoardCanvas
             return note.IsBoard && !ids.Contains(note.Id) && View._manager.GetContainingBoard(note, boards) == View._currentBoard;
         }
 
-        internal void Collapse() => View.ArrangeFreeLayout(Id, false);
+        internal void Collapse() => View.ArrangeTree(Id, false);
 
-        internal void Expand2() => View.ArrangeFreeLayout(Id, true);
+        internal void Expand2() => View.ArrangeTree(Id, true);
     }
 
     private sealed class MoveBeforeNoteHandler

@@ -304,8 +304,8 @@ internal sealed partial class BoardCanvas
 		// not entered in _cards, so only full note cards get tilt, drag zones and a context menu
 		// here.
 		if (note.IsBoard) return BuildBoardCard(note);
-		if (ShowingTitles) return BuildNoteCard(note);
-		if (Prefs.Current.BoardCompact) return BuildCard(note);
+		if (ShowingTitles) return BuildTitleStrip(note);
+		if (Prefs.Current.BoardCompact) return BuildCompactCard(note);
 		var card = new NoteCard(note, _manager, true);
 		_cards[note.Id] = card;
 		// A fixed size on the shell keeps every full card the same size inside the wrap panel.

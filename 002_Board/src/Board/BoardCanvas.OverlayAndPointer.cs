@@ -71,18 +71,18 @@ internal sealed partial class BoardCanvas
 				// Snapping the preview end to the target's edge shows where the link will attach
 				// instead of following the raw pointer.
 				endAt = ConnectorGeometry.ProjectToRectEdge(sr, attach.Anchor);
-				var membership = ConnectorGeometry.InflateRect(sr, 3);
-				var membershipContainer = new Microsoft.UI.Xaml.Shapes.Rectangle
+				var ringBounds = ConnectorGeometry.InflateRect(sr, 3);
+				var ring = new Microsoft.UI.Xaml.Shapes.Rectangle
 				{
-					Width = membership.Width,
-					Height = membership.Height,
+					Width = ringBounds.Width,
+					Height = ringBounds.Height,
 					RadiusX = 10,
 					RadiusY = 10,
 					Stroke = accent,
 					StrokeThickness = 2.5 / Zoom,
 					IsHitTestVisible = false,
 				};
-				PlaceOnTopLayer(membershipContainer, membership.X, membership.Y);
+				PlaceOnTopLayer(ring, ringBounds.X, ringBounds.Y);
 			}
 			var preview = new Microsoft.UI.Xaml.Shapes.Line { X1 = attach.Anchor.X, Y1 = attach.Anchor.Y, X2 = endAt.X, Y2 = endAt.Y, Stroke = accent, StrokeThickness = 2 / Zoom, StrokeDashArray = new DoubleCollection { 3, 2 }, IsHitTestVisible = false };
 			_topLayer!.Children.Add(preview);
@@ -325,7 +325,7 @@ internal sealed partial class BoardCanvas
 	private bool TryArrangeFromSelection()
 	{
 		if (!FreeLayout || _selection.Count != 1) return false;
-		ArrangeFreeLayout(_selection.First(), false);
+		ArrangeTree(_selection.First(), false);
 		return true;
 	}
 }

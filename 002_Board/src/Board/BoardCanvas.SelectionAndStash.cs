@@ -111,7 +111,7 @@ internal sealed partial class BoardCanvas
 		return menu;
 	}
 
-	private FrameworkElement BuildCard(Note note)
+	private FrameworkElement BuildCompactCard(Note note)
 	{
 		// A private note shows placeholder text until the app lock is open.
 		bool locked = note.IsPrivate && !AppLock.Unlocked;

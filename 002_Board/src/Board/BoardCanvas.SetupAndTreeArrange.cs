@@ -346,7 +346,7 @@ internal sealed partial class BoardCanvas
         drag.handle.PointerCaptureLost += drag.OnPointerCaptureLost;
     }
 
-    private void ArrangeFreeLayout(Guid start, bool down)
+    private void ArrangeTree(Guid start, bool down)
     {
         if (!FreeLayout)
         {

@@ -321,7 +321,7 @@ internal sealed partial class BoardCanvas
             b.Background = new SolidColorBrush(active ? UiHelpers.WithOpacity(Accent, 0.35) : GetBoardBackground());
     }
 
-    private FrameworkElement BuildNoteCard(Note note)
+    private FrameworkElement BuildTitleStrip(Note note)
     {
         var handler = new NoteOpenHandler { View = this, note = note };
         var (width, height) = CardSize;

@@ -289,12 +289,12 @@ sealed partial class BoardCanvas
             };
             arrange.Items.Add(CreateMenuItem(
                 TackNote.Loc.Localize(StringTable.CachedString265()),
-                () => ArrangeFreeLayout(id, false),
+                () => ArrangeTree(id, false),
                 null,
                 true));
             arrange.Items.Add(CreateMenuItem(
                 TackNote.Loc.Localize(StringTable.CachedString266()),
-                () => ArrangeFreeLayout(id, true),
+                () => ArrangeTree(id, true),
                 null,
                 true));
             items.Add(arrange);
