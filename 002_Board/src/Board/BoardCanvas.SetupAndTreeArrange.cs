@@ -24,12 +24,12 @@ internal sealed partial class BoardCanvas
     {
         // Dark is used when chosen explicitly, or when following the system and the application
         // theme is dark.
-        bool d = Prefs.Current.Appearance == StringTable.CachedString315() || (Prefs.Current.Appearance == StringTable.CachedString316() && Application.Current.RequestedTheme == ApplicationTheme.Dark);
-        _root.RequestedTheme = d ? ElementTheme.Dark : ElementTheme.Light;
-        Color c = (d ? Color.FromArgb(255, 43, 42, 40) : Color.FromArgb(255, 243, 241, 238));
-        _root.Background = new SolidColorBrush(c);
-        _side.Background = new SolidColorBrush(c);
-        _sideInk = (d ? Colors.White : UiHelpers.InkColor);
+        bool dark = Prefs.Current.Appearance == StringTable.CachedString315() || (Prefs.Current.Appearance == StringTable.CachedString316() && Application.Current.RequestedTheme == ApplicationTheme.Dark);
+        _root.RequestedTheme = dark ? ElementTheme.Dark : ElementTheme.Light;
+        Color background = (dark ? Color.FromArgb(255, 43, 42, 40) : Color.FromArgb(255, 243, 241, 238));
+        _root.Background = new SolidColorBrush(background);
+        _side.Background = new SolidColorBrush(background);
+        _sideInk = (dark ? Colors.White : UiHelpers.InkColor);
         // The sidebar is rebuilt only once it has content, because its items capture _sideInk when
         // built. During construction it is still empty.
         if (_sidebar.Children.Count > 0)

@@ -72,13 +72,12 @@ internal sealed partial class BoardCanvas
 
     private void ShowWall(List<Note> visible)
     {
-        var canvas = new Canvas
+        _wall = new Canvas
         {
             Background = new SolidColorBrush(Colors.Transparent),
             HorizontalAlignment = HorizontalAlignment.Left,
             VerticalAlignment = VerticalAlignment.Top,
         };
-        _wall = canvas;
         // The wall is fixed to left-to-right so that board coordinates keep the same meaning under
         // a right-to-left UI.
         _wall.FlowDirection = FlowDirection.LeftToRight;
