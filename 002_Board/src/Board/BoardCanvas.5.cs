@@ -70,7 +70,7 @@ internal sealed partial class BoardCanvas
         inkBrush = new SolidColorBrush(UiHelpers.InkColor);
         _cards = new Dictionary<Guid, NoteCard>();
         _pendingReload = new HashSet<Guid>();
-        _filter = new PrimaryMenuEntry();
+        _filter = new AllNotesFilter();
         _sideInk = UiHelpers.InkColor;
         _cardNotes = new List<Note>();
         _selection = new HashSet<Guid>();

@@ -83,7 +83,7 @@ internal sealed partial class BoardCanvas
 
     private sealed class FilterHandlers
     {
-        public MenuEntry filter;
+        public SidebarFilter filter;
         public BoardCanvas Board;
         public ProjectScope Folder;
 

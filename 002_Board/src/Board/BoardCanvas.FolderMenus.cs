@@ -388,7 +388,7 @@ internal sealed partial class BoardCanvas
             }
             Board._manager.Store.SaveAll();
             // A filter on the removed project falls back to the default view.
-            if (Board._filter is ProjectScope scope && scope.Project == project) Board._filter = new PrimaryMenuEntry();
+            if (Board._filter is ProjectScope scope && scope.Project == project) Board._filter = new AllNotesFilter();
             Board.RebuildBoard();
         }
     }

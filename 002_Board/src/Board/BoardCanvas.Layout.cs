@@ -275,10 +275,10 @@ internal sealed partial class BoardCanvas
 		if (notes.Count == 0) {
 			_content.Children.Add(BuildEmptyMessage(
 				_currentBoard.HasValue && _search.Text.Trim().Length == 0 ? Loc.Localize(StringTable.CachedString290())
-				: _filter is SecondaryMenuEntry ? Loc.Localize(StringTable.CachedString398())
-				: _filter is TertiaryMenuEntry ? Loc.Localize(StringTable.CachedString399())
-				: _filter is QuaternaryMenuEntry ? Loc.Localize(StringTable.CachedString400())
-				: _filter is QuinaryMenuEntry ? Loc.Localize(StringTable.CachedString401())
+				: _filter is OpenTasksFilter ? Loc.Localize(StringTable.CachedString398())
+				: _filter is RemindersFilter ? Loc.Localize(StringTable.CachedString399())
+				: _filter is ImagesFilter ? Loc.Localize(StringTable.CachedString400())
+				: _filter is NeedsHomeFilter ? Loc.Localize(StringTable.CachedString401())
 				: _filter is ProjectScope ? Loc.Localize(StringTable.CachedString402())
 				: _search.Text.Length > 0 ? Loc.Localize(StringTable.CachedString404()) : Loc.Localize(StringTable.CachedString403())));
 			return;

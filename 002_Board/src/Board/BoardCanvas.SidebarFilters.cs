@@ -42,14 +42,14 @@ sealed partial class BoardCanvas
         _moveDropZones.RemoveAll(z => z.Item3);          // sidebar zones are rebuilt below
 
         var all = _manager.Notes;
-        AddFilterButton(new PrimaryMenuEntry(), all.Count(n => !n.NeedsHome), null, StringTable.CachedString117());
-        AddFilterButton(new SecondaryMenuEntry(), all.Count(n => n.OpenTasks > 0), Color.FromArgb(255, 46, 154, 71), StringTable.CachedString435());
-        AddFilterButton(new TertiaryMenuEntry(), all.Count(n => n.ReminderAt != null || n.NudgeOnOpen), null, StringTable.CachedString424());
-        if (all.Any(n => n.Images.Count > 0)) AddFilterButton(new QuaternaryMenuEntry(), all.Count(n => n.Images.Count > 0), null, StringTable.CachedString436());
+        AddFilterButton(new AllNotesFilter(), all.Count(n => !n.NeedsHome), null, StringTable.CachedString117());
+        AddFilterButton(new OpenTasksFilter(), all.Count(n => n.OpenTasks > 0), Color.FromArgb(255, 46, 154, 71), StringTable.CachedString435());
+        AddFilterButton(new RemindersFilter(), all.Count(n => n.ReminderAt != null || n.NudgeOnOpen), null, StringTable.CachedString424());
+        if (all.Any(n => n.Images.Count > 0)) AddFilterButton(new ImagesFilter(), all.Count(n => n.Images.Count > 0), null, StringTable.CachedString436());
         // The needs-home row appears only when at least one note needs a home. The pattern keeps
         // the count in needsHome so the filter is not counted twice.
         if (all.Count(n => n.NeedsHome) is var needsHome and > 0)
-            AddFilterButton(new QuinaryMenuEntry(), needsHome, Color.FromArgb(255, 194, 90, 20), StringTable.CachedString437());
+            AddFilterButton(new NeedsHomeFilter(), needsHome, Color.FromArgb(255, 194, 90, 20), StringTable.CachedString437());
         AddSectionHeader(Loc.Localize(StringTable.CachedString438()).ToUpper(CultureInfo.CurrentCulture), OnCreateProject);
         // Projects saved in prefs and projects named only by notes are merged, so a project with
         // no notes still gets a row and a note's unsaved project still shows. Rows follow the
@@ -123,7 +123,7 @@ sealed partial class BoardCanvas
     /// A row is drawn selected when its filter equals the current one, so the filter types need
     /// value equality for a rebuilt row to show as selected. The count is hidden when it is zero.
     /// </summary>
-    private void AddFilterButton(MenuEntry filter, int count, Color? color, string prefix = "", int indent = 0, MenuFlyout? menu = null)
+    private void AddFilterButton(SidebarFilter filter, int count, Color? color, string prefix = "", int indent = 0, MenuFlyout? menu = null)
     {
         var handlers = new FilterHandlers { filter = filter, Board = this };
         var sel = filter == _filter;
@@ -213,16 +213,16 @@ sealed partial class BoardCanvas
         }
         // "All notes" and the no-project row hide notes that sit on a board. Every other filter
         // only drops the board notes themselves.
-        return _filter is PrimaryMenuEntry or DefaultProjectItem ? inView.Where(membership.HasNoBoard) : inView.Where(n => !n.IsBoard);
+        return _filter is AllNotesFilter or DefaultProjectItem ? inView.Where(membership.HasNoBoard) : inView.Where(n => !n.IsBoard);
     }
 
     private bool MatchesFilter(Note n) => _filter switch
     {
-        PrimaryMenuEntry => !n.NeedsHome,
-        SecondaryMenuEntry => n.OpenTasks > 0,
-        TertiaryMenuEntry => n.ReminderAt != null || n.NudgeOnOpen,
-        QuaternaryMenuEntry => n.Images.Count > 0,
-        QuinaryMenuEntry => n.NeedsHome,
+        AllNotesFilter => !n.NeedsHome,
+        OpenTasksFilter => n.OpenTasks > 0,
+        RemindersFilter => n.ReminderAt != null || n.NudgeOnOpen,
+        ImagesFilter => n.Images.Count > 0,
+        NeedsHomeFilter => n.NeedsHome,
         ProjectScope p => n.Project == p.Project && (p.Sub == null || n.Subfolder == p.Sub),
         KeyNamePair app => !n.Homeless && !n.IsBoard && (app.Key == StringTable.CachedString117() ? n.Anchorless : !n.Anchorless && string.Equals(n.BundleID, app.Key, StringComparison.OrdinalIgnoreCase)),
         DefaultProjectItem => n.Project == null && !n.NeedsHome,

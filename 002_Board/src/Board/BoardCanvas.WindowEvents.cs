@@ -44,16 +44,16 @@ internal sealed partial class BoardCanvas
         public List<Guid> Ids = new List<Guid>();
         public Dictionary<Guid, Point> Origins = new Dictionary<Guid, Point>();
     }
-    abstract record MenuEntry(string Label);
+    abstract record SidebarFilter(string Label);
     /// <summary>
     /// Each entry's label is localized when the entry is constructed, not when the menu is shown.
     /// </summary>
-    sealed record PrimaryMenuEntry() : MenuEntry(Loc.Localize(T.BoardLegendOutline));
-    sealed record SecondaryMenuEntry() : MenuEntry(Loc.Localize(T.BoardLegendGoing));
-    sealed record TertiaryMenuEntry() : MenuEntry(Loc.Localize(T.BoardLegendCall));
-    sealed record QuaternaryMenuEntry() : MenuEntry(Loc.Localize(T.BoardLegendOffscreen));
-    sealed record QuinaryMenuEntry() : MenuEntry(Loc.Localize(T.BoardLegendReady));
-    sealed partial record ProjectScope(string Project, string? Sub) : MenuEntry(Project + (Sub == null ? "" : " · " + Sub));
+    sealed record AllNotesFilter() : SidebarFilter(Loc.Localize(T.BoardLegendOutline));
+    sealed record OpenTasksFilter() : SidebarFilter(Loc.Localize(T.BoardLegendGoing));
+    sealed record RemindersFilter() : SidebarFilter(Loc.Localize(T.BoardLegendCall));
+    sealed record ImagesFilter() : SidebarFilter(Loc.Localize(T.BoardLegendOffscreen));
+    sealed record NeedsHomeFilter() : SidebarFilter(Loc.Localize(T.BoardLegendReady));
+    sealed partial record ProjectScope(string Project, string? Sub) : SidebarFilter(Project + (Sub == null ? "" : " · " + Sub));
     void OnRefreshClicked2(object? sender, RoutedEventArgs e) => Stash();
     /// The board's compact/expanded switch; same setting for every window (Prefs.BoardCompact) and
     /// persisted now.

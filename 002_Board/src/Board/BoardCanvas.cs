@@ -57,7 +57,7 @@ sealed partial class BoardCanvas
     private readonly Dictionary<Guid, NoteCard> _cards;
     private readonly HashSet<Guid> _pendingReload;
     private readonly DispatcherQueueTimer _reloadTimer;
-    private MenuEntry _filter;
+    private SidebarFilter _filter;
     private bool _closed;
     private readonly MenuCommands _app;
     private Grid _side;

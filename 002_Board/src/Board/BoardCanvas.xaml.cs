@@ -16,11 +16,11 @@ internal sealed partial class BoardCanvas
 
     private sealed partial record ProjectScope;
 
-    private sealed record KeyNamePair(string Key, string Name) : MenuEntry(Name);
+    private sealed record KeyNamePair(string Key, string Name) : SidebarFilter(Name);
 
-    private sealed record DefaultProjectItem() : MenuEntry(Loc.Localize(StringTable.DEFAULT_PROJECT_ITEM));
+    private sealed record DefaultProjectItem() : SidebarFilter(Loc.Localize(StringTable.DEFAULT_PROJECT_ITEM));
 
-    private sealed record DefaultLabelItem() : MenuEntry(Loc.Localize(StringTable.DEFAULT_LABEL_ITEM));
+    private sealed record DefaultLabelItem() : SidebarFilter(Loc.Localize(StringTable.DEFAULT_LABEL_ITEM));
 
     #endregion
 
