@@ -258,9 +258,9 @@ internal sealed partial class BoardCanvas
 
         var menu = new MenuFlyout();
         menu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString292()), handler.OpenCard, null, true));
-        menu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString293()), handler.OpenCardById, null, true));
+        menu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString293()), handler.RenameBoard, null, true));
         menu.Items.Add(new MenuFlyoutSeparator());
-        menu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString294()), handler.FoldCard, null, true));
+        menu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString294()), handler.DeleteBoard, null, true));
         card.ContextFlyout = menu;
 
         card.AllowDrop = true;
@@ -359,7 +359,7 @@ internal sealed partial class BoardCanvas
     private void AttachCardHandlers(Border card, Note note)
     {
         // One handler object per card carries the card and note into the pointer callbacks.
-        var drag = new CardDragHandler { card = card, View = this, note = note };
+        var drag = new CardLinkDragHandler { card = card, View = this, note = note };
         // handledEventsToo is required because child controls and the drag code may mark pointer
         // events as handled before they reach the card.
         drag.card.AddHandler(UIElement.PointerPressedEvent, new PointerEventHandler(drag.OnPointerPressed), handledEventsToo: true);

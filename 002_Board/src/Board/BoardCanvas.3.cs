@@ -373,7 +373,7 @@ internal sealed partial class BoardCanvas
         var arrTo = _manager.HasArrow(to, from);
         var line = new LineActions { View = this, FromId = from, ToId = to };
         var flyout = new MenuFlyout();
-        flyout.Items.Add(UiHelpers.CreateMenuItem(_manager.GetLinkLabel(from, to).Length == 0 ? Loc.Localize(StringTable.CachedString300()) : Loc.Localize(StringTable.CachedString299()), line.DeleteLine, null, true));
+        flyout.Items.Add(UiHelpers.CreateMenuItem(_manager.GetLinkLabel(from, to).Length == 0 ? Loc.Localize(StringTable.CachedString300()) : Loc.Localize(StringTable.CachedString299()), line.EditLabel, null, true));
         flyout.Items.Add(new MenuFlyoutSeparator());
         // A link with no saved snap shows the first option as selected.
         var current = _manager.GetLinkStyle(from, to) ?? StringTable.CachedString301();

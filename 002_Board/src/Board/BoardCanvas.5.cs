@@ -150,7 +150,7 @@ internal sealed partial class BoardCanvas
             Content = Loc.Localize(StringTable.CachedString346())
         };
         ToolTipService.SetToolTip(button2, Loc.Localize(StringTable.CachedString347()));
-        button2.Click += OnOpenProjectClicked;
+        button2.Click += OnNewBoardNoteClicked;
         Button button3 = new Button
         {
             Content = Loc.Localize(StringTable.CachedString348())
@@ -158,7 +158,7 @@ internal sealed partial class BoardCanvas
         ToolTipService.SetToolTip(button3, Loc.Localize(StringTable.CachedString349()));
         button3.Click += (_, _) => Refresh();
         Button item = UiHelpers.CreateIconButton(StringTable.CachedString350(), Loc.Localize(StringTable.CachedString351()), 34.0, 15.0);
-        item.Click += OnRefreshClicked2;
+        item.Click += OnStashClicked;
         item.ContextFlyout = BuildBoardMenu();
         Button item2 = UiHelpers.CreateIconButton(StringTable.CachedString352(), Loc.Localize(StringTable.CachedString353()), 34.0, 15.0);
         _boardMore = item2;
@@ -256,7 +256,7 @@ internal sealed partial class BoardCanvas
         _manager.NoteChanged += QueueReloadForNote;
         _window.Activated += OnWindowActivated;
         _window.Closed += OnWindowClosing;
-        CenterWindowOnDisplay();
+        RestoreWindowBounds();
         ApplyBoardBackground();
         RebuildBoard();
     }
@@ -335,7 +335,7 @@ internal sealed partial class BoardCanvas
     private void WireCardPointerEvents(UIElement handle, Note n, FrameworkElement card)
     {
         // Each card gets its own handler object, so drag state is kept per card and per handle.
-        CardDragHandler2 drag = new CardDragHandler2();
+        CardMoveHandler drag = new CardMoveHandler();
         drag.canvas = this;
         drag.handle = handle;
         drag.card = card;

@@ -79,7 +79,7 @@ internal sealed partial class BoardCanvas
 			colors.Items.Add(UiHelpers.CreateMenuItem(name, new ColorChangeHandler { hex = hex, Builder = files }.ApplyColor, null, true));
 		colorBtn.Flyout = colors;
 		var deleteBtn = new Button { Content = Loc.Localize(S.Delete) };
-		deleteBtn.Click += files.ManageSelection;
+		deleteBtn.Click += files.DeleteSelection;
 		var clearBtn = new Button { Content = Loc.Localize(S.DeselectAll) };
 		clearBtn.Click += files.ClearSelection;
 		var panel = new StackPanel { Orientation = Orientation.Horizontal, Spacing = 8 };
@@ -242,7 +242,7 @@ internal sealed partial class BoardCanvas
 		_tab = null;
 		// Reopens centered on the display, not at the peek position, which sat flush against the
 		// stash edge.
-		CenterWindowOnDisplay();
+		RestoreWindowBounds();
 		_window.AppWindow.Show();
 		_window.Activate();
 		WindowInterop.ForceForeground(windowHandle);

@@ -19,7 +19,7 @@ using P = TackNote.Prefs;
 
 internal sealed partial class BoardCanvas
 {
-    private sealed partial class FolderDeleter
+    private sealed partial class SubfolderActions
     {
         internal async void DeleteSubfolderAsync()
         {
@@ -71,7 +71,7 @@ internal sealed partial class BoardCanvas
         internal bool IsIncluded(Note note) => !before.Contains(note.Id);
     }
 
-    private sealed class AddHandler2
+    private sealed class SectionAddHandler
     {
         public Func<Task> onAdd;
 
@@ -163,19 +163,19 @@ internal sealed partial class BoardCanvas
         }
     }
 
-    private sealed class NoteCreator
+    private sealed class BoardCreator
     {
         public BoardCanvas Board;
         public string name;
 
-        internal void CreateNote()
+        internal void CreateBoard()
         {
             // A blank or whitespace-only name becomes the localized untitled name; the note goes
             // to the open board, or to no board when none is open.
             var note = Board._manager.CreateBoard(name.Trim().Length == 0 ? L.Localize(StringTable.UntitledNote()) : name.Trim(), Board._currentBoard, Array.Empty<Guid>());
             if (note == null) return;
             // Project and subfolder come from the filter only when no board is open; a note placed
-            // on a board keeps the defaults CreateNote gave it.
+            // on a board keeps the defaults CreateBoard gave it.
             if (!Board._currentBoard.HasValue && Board._filter is ProjectScope scope)
             {
                 note.Project = scope.Project;
@@ -186,13 +186,13 @@ internal sealed partial class BoardCanvas
         }
     }
 
-    private sealed class NoteCreatorFromIds
+    private sealed class BoardFromIdsCreator
     {
         public BoardCanvas Board;
         public string name;
         public List<Guid> ids;
 
-        internal void CreateNoteWithIds()
+        internal void CreateBoardWithIds()
         {
             Board._manager.CreateBoard(name.Trim().Length == 0 ? L.Localize(StringTable.UntitledNote()) : name.Trim(), Board._currentBoard, ids);
         }
@@ -227,7 +227,7 @@ internal sealed partial class BoardCanvas
         public HashSet<Guid> boards;
         public Guid Id;
 
-        internal void MoveIds() => View.ProcessIdsAsync(ids);
+        internal void CreateBoardFromSelection() => View.CreateBoardFromIdsAsync(ids);
 
         internal bool IsCurrentBoardTarget(Note note)
         {
@@ -236,17 +236,17 @@ internal sealed partial class BoardCanvas
             return note.IsBoard && !ids.Contains(note.Id) && View._manager.GetContainingBoard(note, boards) == View._currentBoard;
         }
 
-        internal void Collapse() => View.ArrangeFreeLayout(Id, false);
+        internal void ArrangeSideways() => View.ArrangeFreeLayout(Id, false);
 
-        internal void Expand2() => View.ArrangeFreeLayout(Id, true);
+        internal void ArrangeDownward() => View.ArrangeFreeLayout(Id, true);
     }
 
-    private sealed class MoveBeforeNoteHandler
+    private sealed class MoveIntoBoardHandler
     {
         public Note Target;
         public NoteSelectionHandler Selection;
 
-        internal void MoveToNote() => Selection.View.MoveCardsToBoard(Selection.ids, Target.Id);
+        internal void MoveIntoBoard() => Selection.View.MoveCardsToBoard(Selection.ids, Target.Id);
     }
 
     private sealed class MoveToTargetHandler
@@ -297,16 +297,16 @@ internal sealed partial class BoardCanvas
             View.RebuildBoard();
         }
 
-        internal void OnRefreshClicked(object sender, RoutedEventArgs e) => View.ArrangeFreeCards();
+        internal void OnArrangeClicked(object sender, RoutedEventArgs e) => View.ArrangeFreeCards();
 
         internal void OnZoomOutClicked(object sender, RoutedEventArgs e) => View.StepZoom(-1);
 
         /// <summary>
         /// This handler resets zoom to 1.0 rather than stepping like the other two buttons.
         /// </summary>
-        internal void OnZoomInClicked(object sender, RoutedEventArgs e) => View.ZoomTo(1.0);
+        internal void OnZoomResetClicked(object sender, RoutedEventArgs e) => View.ZoomTo(1.0);
 
-        internal void OnStepForwardClicked(object sender, RoutedEventArgs e) => View.StepZoom(1);
+        internal void OnZoomInClicked(object sender, RoutedEventArgs e) => View.StepZoom(1);
 
         internal void OnCenterClicked(object sender, RoutedEventArgs e) => View.FitToContent();
     }
@@ -354,9 +354,9 @@ internal sealed partial class BoardCanvas
 
         internal void OpenCard() => View.SetCurrentBoard(board.Id);
 
-        internal void OpenCardById() => View.ActivateCardAsync(board.Id);
+        internal void RenameBoard() => View.RenameBoardAsync(board.Id);
 
-        internal void FoldCard() => View.DeleteBoard(board.Id);
+        internal void DeleteBoard() => View.DeleteBoard(board.Id);
 
         internal void OnDragOver(object sender, DragEventArgs e)
         {
@@ -390,7 +390,7 @@ internal sealed partial class BoardCanvas
         }
     }
 
-    private sealed class CardDragHandler
+    private sealed class CardLinkDragHandler
     {
         public Border card;
         public BoardCanvas View;
@@ -475,7 +475,7 @@ internal sealed partial class BoardCanvas
             if (View.FindLineNear(e.GetPosition(wall)) is { } line)
             {
                 e.Handled = true;
-                _ = View.ConnectCardsAsync(line.Item1, line.Item2);
+                _ = View.EditLinkLabelAsync(line.Item1, line.Item2);
             }
         }
 
@@ -506,7 +506,7 @@ internal sealed partial class BoardCanvas
         /// <summary>
         /// Runs the same call as a wall double tap on a line; the task is not awaited.
         /// </summary>
-        internal void DeleteLine() => View.ConnectCardsAsync(FromId, ToId);
+        internal void EditLabel() => View.EditLinkLabelAsync(FromId, ToId);
 
         internal void SetArrowStart() => View._manager.SetArrows(FromId, ToId, true, false);
 
@@ -516,7 +516,7 @@ internal sealed partial class BoardCanvas
 
         internal void SetArrowNone() => View._manager.SetArrows(FromId, ToId, false, false);
 
-        internal void SetDashed() => View._manager.RemoveLink(FromId, ToId, true);
+        internal void RemoveLink() => View._manager.RemoveLink(FromId, ToId, true);
     }
 
     private sealed class LineStyleSetter

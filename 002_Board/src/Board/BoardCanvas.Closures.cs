@@ -57,7 +57,7 @@ UseShellExecute = true
 });
 }
 
-internal void OpenDefaultNote()
+internal void SendFeedback()
 {
 FeedbackSender.SendFeedback(StringTable.CachedString117(), 0);
 }
@@ -355,7 +355,7 @@ public Guid SelectedId;
 
 public Rect slot;
 
-internal bool IsSelectedCard(Guid? id)
+internal bool HasArrowToSelected(Guid? id)
 {
 // id must have a value. A null id throws here.
 return canvas._manager.HasArrow(id.Value, SelectedId);
@@ -540,7 +540,7 @@ return false;
 }
 }
 
-private sealed class CardDragHandler2
+private sealed class CardMoveHandler
 {
 public BoardCanvas canvas;
 
@@ -714,7 +714,7 @@ public DragSession drag;
 
 public Point pointer;
 
-public CardDragHandler2 dragHandler;
+public CardMoveHandler dragHandler;
 
 internal bool ContainsPointerOnBoard(KeyValuePair<Guid, Rect> entry)
 {
@@ -748,7 +748,7 @@ internal void BuildItems(object sender, object e)
 {
 moreMenu!.Items.Clear();
 moreMenu!.Items.Add(UiHelpers.CreateToggleMenuItem(global::TackNote.Loc.Localize(StringTable.di()), global::TackNote.Prefs.Current.BoardCompact, canvas!.SetBoardCompact));
-moreMenu!.Items.Add(UiHelpers.CreateMenuItem(global::TackNote.Loc.Localize(StringTable.dk()), canvas.ShowNoteCount, null, true));
+moreMenu!.Items.Add(UiHelpers.CreateMenuItem(global::TackNote.Loc.Localize(StringTable.dk()), canvas.ReturnWindowsToDisplays, null, true));
 moreMenu!.Items.Add(new MenuFlyoutSeparator());
 moreMenu!.Items.Add(UiHelpers.CreateMenuItem(global::TackNote.Loc.Localize(StringTable.CachedString357()), canvas._manager.Refresh, null, true));
 }

@@ -99,31 +99,31 @@ internal sealed partial class BoardCanvas
             foreach (var project in projects)
             {
                 var projectItem = new ProjectMenuItem { Builder = this, ProjectName = project };
-                fileMenu.Items.Add(UiHelpers.CreateMenuItem(projectItem.ProjectName, projectItem.OpenProject, null, true));
+                fileMenu.Items.Add(UiHelpers.CreateMenuItem(projectItem.ProjectName, projectItem.MoveToProject, null, true));
                 // a subfolder nests under its project
                 if (Prefs.Current.Subfolders.TryGetValue(projectItem.ProjectName, out var subs))
                 {
                     foreach (var sub in subs)
                     {
                         var subItem = new SubfolderMenuItem { ProjectItem = projectItem, SubfolderName = sub };
-                        fileMenu.Items.Add(UiHelpers.CreateMenuItem(StringTable.CachedString1746() + subItem.SubfolderName, subItem.OpenSubfolder, null, true));
+                        fileMenu.Items.Add(UiHelpers.CreateMenuItem(StringTable.CachedString1746() + subItem.SubfolderName, subItem.MoveToSubfolder, null, true));
                     }
                 }
             }
             // The separator is added only when at least one project item precedes it, so an empty
             // menu never opens with a separator.
             if (fileMenu.Items.Count > 0) fileMenu.Items.Add(new MenuFlyoutSeparator());
-            fileMenu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString1043()), OpenAllNotes, null, true));
+            fileMenu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString1043()), MoveOutOfFolders, null, true));
             foreach (var item in EmailButton.Tray(Board._manager, Board.SelectedNotes)) fileMenu.Items.Add(item);
         }
 
-        internal void OpenAllNotes()
+        internal void MoveOutOfFolders()
         {
             // A null project and subfolder take the selected notes out of every folder.
             Board.MoveNotesToFolder(Board.SelectedNotes(), null, null);
         }
 
-        internal void ManageSelection(object sender, RoutedEventArgs e)
+        internal void DeleteSelection(object sender, RoutedEventArgs e)
         {
             List<Note> notes = Board.SelectedNotes();
             // The selection is cleared before deleting so no selected id refers to a removed note.
@@ -143,7 +143,7 @@ internal sealed partial class BoardCanvas
         public string ProjectName;
         public FileMenuBuilder Builder;
 
-        internal void OpenProject()
+        internal void MoveToProject()
         {
             Builder.Board.MoveNotesToFolder(Builder.Board.SelectedNotes(), ProjectName, null);
         }
@@ -154,7 +154,7 @@ internal sealed partial class BoardCanvas
         public string SubfolderName;
         public ProjectMenuItem ProjectItem;
 
-        internal void OpenSubfolder()
+        internal void MoveToSubfolder()
         {
             var board = ProjectItem.Builder.Board;
             board.MoveNotesToFolder(board.SelectedNotes(), ProjectItem.ProjectName, SubfolderName);
@@ -189,30 +189,30 @@ internal sealed partial class BoardCanvas
         internal void BuildMenu(object sender, object e)
         {
             menu.Items.Clear();
-            menu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString1747()), RunPrimary, StringTable.CachedString982(), true));
-            menu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString570()), RunSecondary, StringTable.CachedString984(), true));
+            menu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString1747()), OpenNote, StringTable.CachedString982(), true));
+            menu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString570()), OpenInWindow, StringTable.CachedString984(), true));
             // Anchorless and the home/board-only entries depend on the note's state at the moment
             // the menu opens, which is why the menu is rebuilt each time.
-            if (note.Anchorless) menu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString1748()), RunAnchorless, null, true));
-            if (note.NeedsHome) menu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString1749()), RunHome, StringTable.CachedString350(), true));
-            else if (note.BoardOnly) menu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString1750()), RunBoardOnly, StringTable.CachedString350(), true));
+            if (note.Anchorless) menu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString1748()), RecenterNote, null, true));
+            if (note.NeedsHome) menu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString1749()), RestickNeedingHome, StringTable.CachedString350(), true));
+            else if (note.BoardOnly) menu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString1750()), RestickBoardOnly, StringTable.CachedString350(), true));
             menu.Items.Add(new MenuFlyoutSeparator());
             foreach (var item in Board.BuildCardMenuItems(note.Id)) menu.Items.Add(item);
             menu.Items.Add(new MenuFlyoutSeparator());
-            menu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString415()), RunLast, StringTable.CachedString311(), true));
+            menu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString415()), TrashNote, StringTable.CachedString311(), true));
         }
 
-        internal void RunPrimary() => Board._manager.Lock(note);
+        internal void OpenNote() => Board._manager.Lock(note);
 
-        internal void RunSecondary() => Board._manager.Share(note);
+        internal void OpenInWindow() => Board._manager.Share(note);
 
-        internal void RunAnchorless() => Board._manager.RestickNote(note);
+        internal void RecenterNote() => Board._manager.RestickNote(note);
 
-        internal void RunHome() => Board._manager.Trash2(note);
+        internal void RestickNeedingHome() => Board._manager.Trash2(note);
 
-        internal void RunBoardOnly() => Board._manager.Trash2(note);
+        internal void RestickBoardOnly() => Board._manager.Trash2(note);
 
-        internal void RunLast() => Board._manager.Pin(note);
+        internal void TrashNote() => Board._manager.Pin(note);
     }
 
     private sealed class NoteDoubleTapHandler
@@ -268,12 +268,12 @@ internal sealed partial class BoardCanvas
         public Note note;
         public BoardCanvas Board;
 
-        internal void OnFirstClick(object sender, RoutedEventArgs e)
+        internal void OnOpenClicked(object sender, RoutedEventArgs e)
         {
             Board._manager.Lock(note);
         }
 
-        internal void OnSecondClick(object sender, RoutedEventArgs e)
+        internal void OnOpenInWindowClicked(object sender, RoutedEventArgs e)
         {
             Board._manager.Share(note);
         }
@@ -393,7 +393,7 @@ internal sealed partial class BoardCanvas
         }
     }
 
-    private sealed partial class FolderDeleter
+    private sealed partial class SubfolderActions
     {
         public string sub;
         public string project;

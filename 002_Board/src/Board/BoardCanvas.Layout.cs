@@ -32,7 +32,7 @@ internal sealed partial class BoardCanvas
 		appMenu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString362()), _app.Quit, null, true));
 
 		var file = new MenuBarItem { Title = Loc.Localize(StringTable.CachedString363()) };
-		file.Items.Add(AddKeyboardAccelerator(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString364()), ReloadNotes, StringTable.CachedString365(), true), VirtualKey.N));
+		file.Items.Add(AddKeyboardAccelerator(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString364()), CreateNoteAtCursor, StringTable.CachedString365(), true), VirtualKey.N));
 		file.Items.Add(new MenuFlyoutSeparator());
 		file.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString366()), PickProjectFile, null, true));
 		file.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString367()), PickProjectFiles, null, true));
@@ -42,24 +42,24 @@ internal sealed partial class BoardCanvas
 		file.Items.Add(AddKeyboardAccelerator(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString370()), CloseWindow, null, true), VirtualKey.W));
 
 		var editMenu = new MenuBarItem { Title = Loc.Localize(StringTable.CachedString371()) };
-		editMenu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString372()), BindEditorUndo, null, true));
-		editMenu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString373()), BindEditorRedo, null, true));
+		editMenu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString372()), UndoInEditor, null, true));
+		editMenu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString373()), RedoInEditor, null, true));
 		editMenu.Items.Add(new MenuFlyoutSeparator());
-		editMenu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString374()), BindEditorCut, null, true));
-		editMenu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString375()), BindEditorCopy, null, true));
-		editMenu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString376()), BindEditorPaste, null, true));
-		editMenu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString377()), BindEditorSelectAll, null, true));
+		editMenu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString374()), CutInEditor, null, true));
+		editMenu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString375()), CopyInEditor, null, true));
+		editMenu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString376()), PasteInEditor, null, true));
+		editMenu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString377()), SelectAllInEditor, null, true));
 		editMenu.Items.Add(new MenuFlyoutSeparator());
 		editMenu.Items.Add(AddKeyboardAccelerator(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString378()), FocusSearch, StringTable.CachedString379(), true), VirtualKey.F));
 
 		var view = new MenuBarItem { Title = Loc.Localize(StringTable.CachedString380()) };
 		view.Items.Add(UiHelpers.CreateToggleMenuItem(Loc.Localize(StringTable.CachedString381()), Prefs.Current.BoardCompact, SetBoardCompactMode));
 		view.Items.Add(new MenuFlyoutSeparator());
-		view.Items.Add(CreateGroupSubMenu(Loc.Localize(StringTable.CachedString382()), _group));
-		view.Items.Add(CreateGroupSubMenu(Loc.Localize(StringTable.CachedString383()), _sort));
-		view.Items.Add(CreateGroupSubMenu(Loc.Localize(StringTable.CachedString384()), _background));
+		view.Items.Add(CreateRadioSubMenu(Loc.Localize(StringTable.CachedString382()), _group));
+		view.Items.Add(CreateRadioSubMenu(Loc.Localize(StringTable.CachedString383()), _sort));
+		view.Items.Add(CreateRadioSubMenu(Loc.Localize(StringTable.CachedString384()), _background));
 		view.Items.Add(new MenuFlyoutSeparator());
-		view.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString385()), ShowNoteCountPopup, null, true));
+		view.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString385()), ReturnWindowsFromMenuBar, null, true));
 
 		var noteMenu = new MenuBarItem { Title = Loc.Localize(StringTable.CachedString386()) };
 		noteMenu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString387()), Stash, StringTable.CachedString350(), true));
@@ -72,7 +72,7 @@ internal sealed partial class BoardCanvas
 		var help = new MenuBarItem { Title = Loc.Localize(StringTable.CachedString393()) };
 		help.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString394()), CachedDelegates.Instance.OpenUrl, null, true));
 		help.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString360()), _app.Walkthrough, null, true));
-		help.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString395()), CachedDelegates.Instance.OpenDefaultNote, null, true));
+		help.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString395()), CachedDelegates.Instance.SendFeedback, null, true));
 
 		foreach (var it in new MenuBarItem[] { appMenu, file, editMenu, view, noteMenu, help }) menu.Items.Add(it);
 		return menu;
@@ -89,7 +89,7 @@ internal sealed partial class BoardCanvas
 	}
 
 	// A menu row that opens a submenu of radio choices, mirroring a board ComboBox by index.
-	static MenuFlyoutSubItem CreateGroupSubMenu(string text, ComboBox source)
+	static MenuFlyoutSubItem CreateRadioSubMenu(string text, ComboBox source)
 	{
 		var sync = new RadioMenuSync { source = source, sub = new MenuFlyoutSubItem { Text = text } };
 		// The combo box must be backed by a string array; the cast throws otherwise.
@@ -116,7 +116,7 @@ internal sealed partial class BoardCanvas
 		else if (f is RichEditBox r) rich(r);
 	}
 
-	bool ApplyCardPrivacyFromEditor(RichEditBox box, bool cut)
+	bool CopyPrivateRichSelection(RichEditBox box, bool cut)
 	{
 		var filter = new RichEditFocusFilter { box = box };
 		var card = _cards.Values.FirstOrDefault(filter.IsFocused);
@@ -127,7 +127,7 @@ internal sealed partial class BoardCanvas
 		return true;
 	}
 
-	bool ReplaceSelectionInPrivateCard(TextBox box, bool cut)
+	bool CopyPrivateTextSelection(TextBox box, bool cut)
 	{
 		var filter = new TextBoxFocusFilter { box = box };
 		var card = _cards.Values.FirstOrDefault(filter.IsFocused);
@@ -149,7 +149,7 @@ internal sealed partial class BoardCanvas
 		if (message != null) ToastPopup.Show(message, null, null, 7);
 	}
 
-	void CenterWindowOnDisplay()
+	void RestoreWindowBounds()
 	{
 		var rect = Prefs.Current.BoardBounds;
 		// A saved placement is reused only when it has exactly four values and both width and

@@ -73,7 +73,7 @@ internal sealed partial class BoardCanvas
             .ToList();
     }
 
-    private async Task ConnectCardsAsync(Guid fromId, Guid toId)
+    private async Task EditLinkLabelAsync(Guid fromId, Guid toId)
     {
         var label = await DialogPrompts.TextPrompt(Loc.Localize(StringTable.qt()), Loc.Localize(StringTable.qU()), _manager.GetLinkLabel(fromId, toId), Loc.Localize(StringTable.qu()));
         // A null label means the prompt was cancelled; an empty label is still applied.
@@ -112,25 +112,25 @@ internal sealed partial class BoardCanvas
         }
     }
 
-    private async Task ProcessIdsAsync(List<Guid> ids)
+    private async Task CreateBoardFromIdsAsync(List<Guid> ids)
     {
-        var creator = new NoteCreatorFromIds { Board = this, ids = ids };
+        var creator = new BoardFromIdsCreator { Board = this, ids = ids };
         creator.name = await DialogPrompts.TextPrompt(Loc.Localize(StringTable.qV()), Loc.Localize(StringTable.qv()), Loc.Localize(StringTable.qT()), Loc.Localize(StringTable.qJ()));
         // Cancelling the name prompt leaves the current selection untouched.
         if (creator.name == null) return;
         _selection.Clear();
-        RunWithHold(creator.CreateNoteWithIds);
+        RunWithHold(creator.CreateBoardWithIds);
     }
 
-    private async Task CreateNoteAsync()
+    private async Task CreateBoardAsync()
     {
-        var creator = new NoteCreator { Board = this };
+        var creator = new BoardCreator { Board = this };
         creator.name = await DialogPrompts.TextPrompt(Loc.Localize(StringTable.qV()), Loc.Localize(StringTable.qW()), Loc.Localize(StringTable.qT()), Loc.Localize(StringTable.qJ()));
         if (creator.name == null) return;
-        RunWithHold(creator.CreateNote);
+        RunWithHold(creator.CreateBoard);
     }
 
-    private async Task ActivateCardAsync(Guid id)
+    private async Task RenameBoardAsync(Guid id)
     {
         var current = _manager.FindNoteById(id)?.Title ?? StringTable.CachedString117();
         var title = await DialogPrompts.TextPrompt(Loc.Localize(StringTable.qw()), StringTable.CachedString117(), current, Loc.Localize(StringTable.qX()));

@@ -92,7 +92,7 @@ sealed partial class BoardCanvas
 
     private MenuFlyout BuildSubfolderMenu(string project, string sub)
     {
-        var actions = new FolderDeleter { sub = sub, project = project, Board = this };
+        var actions = new SubfolderActions { sub = sub, project = project, Board = this };
         return new()
         {
             Items =
@@ -277,7 +277,7 @@ sealed partial class BoardCanvas
     private void SetBoardBackground(string e) { Prefs.Current.BoardBackground = e; Prefs.Current.Save(); ApplyBoardBackground(); }
 
     private void OnAddClicked(object d, RoutedEventArgs ar) => GatherBoardCards();
-    private void OnOpenProjectClicked(object d, RoutedEventArgs e)
+    private void OnNewBoardNoteClicked(object d, RoutedEventArgs e)
     {
         // The new note's project comes only from a project filter. Under any other filter the
         // project is null.

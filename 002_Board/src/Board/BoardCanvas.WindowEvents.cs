@@ -54,7 +54,7 @@ internal sealed partial class BoardCanvas
     sealed record ImagesFilter() : SidebarFilter(Loc.Localize(T.BoardLegendOffscreen));
     sealed record NeedsHomeFilter() : SidebarFilter(Loc.Localize(T.BoardLegendReady));
     sealed partial record ProjectScope(string Project, string? Sub) : SidebarFilter(Project + (Sub == null ? "" : " · " + Sub));
-    void OnRefreshClicked2(object? sender, RoutedEventArgs e) => Stash();
+    void OnStashClicked(object? sender, RoutedEventArgs e) => Stash();
     /// The board's compact/expanded switch; same setting for every window (Prefs.BoardCompact) and
     /// persisted now.
     void SetBoardCompact(bool value)
@@ -63,7 +63,7 @@ internal sealed partial class BoardCanvas
         Prefs.Current.Save();
         RebuildBoard();
     }
-    void ShowNoteCount()
+    void ReturnWindowsToDisplays()
     {
         var n = _manager.ReturnWindowsToDisplays();
         // A count of zero shows the "nothing" message instead of a plural with 0.
@@ -119,32 +119,32 @@ internal sealed partial class BoardCanvas
         _manager.NotesChanged -= RequestRebuild;
         _manager.NoteChanged -= QueueReloadForNote;
     }
-    void ReloadNotes() => _manager.CreateDefaultNote();
+    void CreateNoteAtCursor() => _manager.CreateDefaultNote();
     void CloseWindow() => _window.Close();
-    void BindEditorUndo() => InvokeOnFocusedTextInput(t => t.Undo(), r => r.Document.Undo());
-    void BindEditorRedo() => InvokeOnFocusedTextInput(t => t.Redo(), r => r.Document.Redo());
-    void BindEditorCut() => InvokeOnFocusedTextInput(CutFromTextBox, CutFromRichEditBox);
+    void UndoInEditor() => InvokeOnFocusedTextInput(t => t.Undo(), r => r.Document.Undo());
+    void RedoInEditor() => InvokeOnFocusedTextInput(t => t.Redo(), r => r.Document.Redo());
+    void CutInEditor() => InvokeOnFocusedTextInput(CutFromTextBox, CutFromRichEditBox);
     void CutFromTextBox(TextBox box)
     {
         // The private-card path runs first, and the plain clipboard cut happens only when it
         // reports it did nothing.
-        if (!ReplaceSelectionInPrivateCard(box, true)) box.CutSelectionToClipboard();
+        if (!CopyPrivateTextSelection(box, true)) box.CutSelectionToClipboard();
     }
     void CutFromRichEditBox(RichEditBox box)
     {
-        if (!ApplyCardPrivacyFromEditor(box, true)) box.Document.Selection.Cut();
+        if (!CopyPrivateRichSelection(box, true)) box.Document.Selection.Cut();
     }
-    void BindEditorCopy() => InvokeOnFocusedTextInput(CopyFromTextBox, CopyFromRichEditBox);
+    void CopyInEditor() => InvokeOnFocusedTextInput(CopyFromTextBox, CopyFromRichEditBox);
     void CopyFromTextBox(TextBox box)
     {
-        if (!ReplaceSelectionInPrivateCard(box, false)) box.CopySelectionToClipboard();
+        if (!CopyPrivateTextSelection(box, false)) box.CopySelectionToClipboard();
     }
     void CopyFromRichEditBox(RichEditBox box)
     {
-        if (!ApplyCardPrivacyFromEditor(box, false)) box.Document.Selection.Copy();
+        if (!CopyPrivateRichSelection(box, false)) box.Document.Selection.Copy();
     }
-    void BindEditorPaste() => InvokeOnFocusedTextInput(t => t.PasteFromClipboard(), r => r.Document.Selection.Paste(0));
-    void BindEditorSelectAll() => InvokeOnFocusedTextInput(t => t.SelectAll(), r => r.Document.Selection.Expand(TextRangeUnit.Story));
+    void PasteInEditor() => InvokeOnFocusedTextInput(t => t.PasteFromClipboard(), r => r.Document.Selection.Paste(0));
+    void SelectAllInEditor() => InvokeOnFocusedTextInput(t => t.SelectAll(), r => r.Document.Selection.Expand(TextRangeUnit.Story));
     void FocusSearch() => _search.Focus(FocusState.Programmatic);
     void SetBoardCompactMode(bool value)
     {
@@ -152,7 +152,7 @@ internal sealed partial class BoardCanvas
         Prefs.Current.Save();
         RebuildBoard();
     }
-    void ShowNoteCountPopup()
+    void ReturnWindowsFromMenuBar()
     {
         var n = _manager.ReturnWindowsToDisplays();
         ToastPopup.Show(n == 0 ? Loc.Localize(T.BoardSortNothing) : Loc.Plural(T.BoardSortDone, n), null, null, 4);

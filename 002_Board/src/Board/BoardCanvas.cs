@@ -169,7 +169,7 @@ sealed partial class BoardCanvas
             MoveCardsToBoard(new List<Guid> { id }, target);
             return;
         }
-        _ = ProcessIdsAsync(new List<Guid> { target, id });
+        _ = CreateBoardFromIdsAsync(new List<Guid> { target, id });
     }
 
     private void MoveCardsToBoard(List<Guid> ids, Guid? board)
@@ -239,7 +239,7 @@ sealed partial class BoardCanvas
                 ids.Count > 1
                     ? TackNote.Loc.Plural(StringTable.CachedString261(), ids.Count)
                     : TackNote.Loc.Localize(StringTable.CachedString260()),
-                selection.MoveIds,
+                selection.CreateBoardFromSelection,
                 null,
                 true)
         };
@@ -465,7 +465,7 @@ sealed partial class BoardCanvas
                     Margin = new Thickness(0, 0, 8, 0)
                 };
             ToolTipService.SetToolTip(arrange, TackNote.Loc.Localize(StringTable.CachedString277()));
-            arrange.Click += options.OnRefreshClicked;
+            arrange.Click += options.OnArrangeClicked;
             toolbar.Children.Add(arrange);
         }
         var zoomOut =
@@ -493,10 +493,10 @@ sealed partial class BoardCanvas
         ToolTipService.SetToolTip(zoomReset, TackNote.Loc.Localize(StringTable.CachedString280()));
         AutomationProperties.SetName(zoomReset, TackNote.Loc.Localize(StringTable.CachedString280()));
         // The middle button shows the zoom percentage and resets the zoom to 1.
-        zoomReset.Click += options.OnZoomInClicked;
+        zoomReset.Click += options.OnZoomResetClicked;
         var zoomIn =
             CreateIconButton(StringTable.CachedString281(), TackNote.Loc.Localize(StringTable.CachedString282()), 30, 13);
-        zoomIn.Click += options.OnStepForwardClicked;
+        zoomIn.Click += options.OnZoomInClicked;
         var showBoard =
             new Button
             {

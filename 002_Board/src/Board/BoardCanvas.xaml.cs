@@ -24,7 +24,7 @@ internal sealed partial class BoardCanvas
 
     #endregion
 
-    async void Refresh() => await CreateNoteAsync();
+    async void Refresh() => await CreateBoardAsync();
 
     /// <summary>
     /// async void means an exception thrown after the await cannot be caught by the caller.
