@@ -364,7 +364,7 @@ return canvas._manager.HasArrow(id.Value, SelectedId);
 internal bool IsCardVisible(KeyValuePair<Guid, Rect> entry)
 {
 // Every key checked must also be present in _freeCards.
-return ((global::Microsoft.UI.Xaml.UIElement)canvas._freeCards[entry.Key]).Visibility == Visibility.Visible;
+return canvas._freeCards[entry.Key].Visibility == Visibility.Visible;
 }
 
 internal bool OverlapsSlot(Rect rect)
@@ -485,7 +485,7 @@ internal double ComputeSpan(Guid id)
 {
 List<Guid> children = kids.GetValueOrDefault(id) ?? new List<Guid>();
 double ownSpan = (down ? cardWidth : cardHeight);
-double childSpan = children.Sum(ComputeSpan) + (double)Math.Max(0, children.Count - 1) * across;
+double childSpan = children.Sum(ComputeSpan) + Math.Max(0, children.Count - 1) * across;
 return span[id] = Math.Max(ownSpan, childSpan);
 }
 
@@ -497,7 +497,7 @@ double ownSpan = (down ? cardWidth : cardHeight);
 double center = offset + (nodeSpan - ownSpan) / 2.0;
 // row is the depth. Laid out downward, y = row * (cardHeight + along). Otherwise the same formula
 // gives x.
-pos[id] = (down ? new Point(center, (double)row * (cardHeight + along)) : new Point((double)row * (cardWidth + along), center));
+pos[id] = (down ? new Point(center, row * (cardHeight + along)) : new Point(row * (cardWidth + along), center));
 double childOffset = offset;
 foreach (Guid item in kids.GetValueOrDefault(id) ?? new List<Guid>())
 {
@@ -640,12 +640,12 @@ foreach (var (id, origin) in finder.drag.Origins)
 // compress.
 Rect rect = new Rect(Math.Max(0.0, origin.X + dx), Math.Max(0.0, origin.Y + dy), cardWidth, cardHeight);
 canvas._rects[id] = rect;
-Canvas.SetLeft((global::Microsoft.UI.Xaml.UIElement)canvas._freeCards[id], rect.X);
-Canvas.SetTop((global::Microsoft.UI.Xaml.UIElement)canvas._freeCards[id], rect.Y);
+Canvas.SetLeft(canvas._freeCards[id], rect.X);
+Canvas.SetTop(canvas._freeCards[id], rect.Y);
 }
 
 // The target is the first board rect under the pointer that is not one of the dragged cards.
-Guid? target = (finder.drag.Outside ? ((Guid?)null) : canvas._rects.Where(finder.ContainsPointerOnBoard).Select((KeyValuePair<Guid, Rect> x) => (Guid?)x.Key).FirstOrDefault());
+Guid? target = (finder.drag.Outside ? null : canvas._rects.Where(finder.ContainsPointerOnBoard).Select((KeyValuePair<Guid, Rect> x) => (Guid?)x.Key).FirstOrDefault());
 Guid? overBoard = finder.drag.OverBoard;
 // Highlights only change when the board under the pointer changes, not on every move.
 if (!(overBoard.HasValue == target.HasValue) || (overBoard.HasValue && overBoard.GetValueOrDefault() != target.GetValueOrDefault()))
@@ -774,7 +774,7 @@ internal void SyncChecks(object sender, global::Microsoft.UI.Xaml.RoutedEventArg
 // cast throws.
 for (int i = 0; i < sub!.Items!.Count; i++)
 {
-((RadioMenuFlyoutItem)(object)sub!.Items![i]).IsChecked = source!.SelectedIndex == i;
+((RadioMenuFlyoutItem)sub!.Items![i]).IsChecked = source!.SelectedIndex == i;
 }
 }
 }

@@ -104,11 +104,11 @@ sealed partial class BoardCanvas
     }
 
     // Header above a group of sidebar rows. When onAdd is set it also carries a "+" button that runs it.
-    private void AddSectionHeader(string h, Func<Task>? onAdd)
+    private void AddSectionHeader(string title, Func<Task>? onAdd)
     {
         var row = UiHelpers.CreateColumnGrid([UiHelpers.Star, UiHelpers.Auto]);
         row.Margin = new(10, 14, 0, 2);
-        UiHelpers.AddToGrid(row, new TextBlock { Text = h, FontSize = 11, FontWeight = FontWeights.SemiBold, Opacity = .5,
+        UiHelpers.AddToGrid(row, new TextBlock { Text = title, FontSize = 11, FontWeight = FontWeights.SemiBold, Opacity = .5,
             VerticalAlignment = VerticalAlignment.Center, Foreground = new SolidColorBrush(_sideInk) }, 0, 0, 1, 1);
         if (onAdd != null)
         {
@@ -142,7 +142,7 @@ sealed partial class BoardCanvas
         var b = new Button
         {
             Content = grid, HorizontalAlignment = HorizontalAlignment.Stretch, HorizontalContentAlignment = HorizontalAlignment.Stretch,
-            Padding = new(10 + indent * 12, 6, 10, 6), Background = new SolidColorBrush(sel ? Color.FromArgb(255, 47, 124, 246) : Microsoft.UI.Colors.Transparent),
+            Padding = new(10 + indent * 12, 6, 10, 6), Background = new SolidColorBrush(sel ? Accent : Microsoft.UI.Colors.Transparent),
             BorderThickness = new(0), CornerRadius = new(7)
         };
         b.Click += handlers.ApplyFilter;
@@ -270,14 +270,14 @@ sealed partial class BoardCanvas
         return box;
     }
 
-    private void OnSearchTextChanged(object d, Microsoft.UI.Xaml.Controls.TextChangedEventArgs cu) => RebuildBoard();
+    private void OnSearchTextChanged(object sender, Microsoft.UI.Xaml.Controls.TextChangedEventArgs e) => RebuildBoard();
     // Each setting is saved right away and the board repaints with it.
-    private void SetBoardGroup(string e) { Prefs.Current.BoardGroup        = e; Prefs.Current.Save(); RebuildBoard(); }
-    private void SetBoardSort(string e) { Prefs.Current.BoardSort = e; Prefs.Current.Save(); RebuildBoard(); }
-    private void SetBoardBackground(string e) { Prefs.Current.BoardBackground = e; Prefs.Current.Save(); ApplyBoardBackground(); }
+    private void SetBoardGroup(string value) { Prefs.Current.BoardGroup        = value; Prefs.Current.Save(); RebuildBoard(); }
+    private void SetBoardSort(string value) { Prefs.Current.BoardSort = value; Prefs.Current.Save(); RebuildBoard(); }
+    private void SetBoardBackground(string value) { Prefs.Current.BoardBackground = value; Prefs.Current.Save(); ApplyBoardBackground(); }
 
-    private void OnAddClicked(object d, RoutedEventArgs ar) => GatherBoardCards();
-    private void OnNewBoardNoteClicked(object d, RoutedEventArgs e)
+    private void OnAddClicked(object sender, RoutedEventArgs e) => GatherBoardCards();
+    private void OnNewBoardNoteClicked(object sender, RoutedEventArgs e)
     {
         // The new note's project comes only from a project filter. Under any other filter the
         // project is null.
