@@ -245,18 +245,18 @@ internal sealed partial class BoardCanvas
 		_cardBorders.Clear();
 		ResetBoard();
 
-		var render = UiHelpers.CreateColumnGrid(new[] { UiHelpers.Star, UiHelpers.Auto });
-		render.ColumnSpacing = 12;
-		render.Padding = new Thickness(24, 2, Gap, 8);
+		var header = UiHelpers.CreateColumnGrid(new[] { UiHelpers.Star, UiHelpers.Auto });
+		header.ColumnSpacing = 12;
+		header.Padding = new Thickness(24, 2, Gap, 8);
 		_heading = new TextBlock {
 			Text = _filter.Label, FontSize = GridStep, FontWeight = FontWeights.SemiBold,
 			VerticalAlignment = VerticalAlignment.Center, Foreground = inkBrush,
 		};
-		_headerHost.Child = render;
+		_headerHost.Child = header;
 		if (_filter is not DefaultLabelItem) {
-			UiHelpers.AddToGrid(render, BuildBreadcrumbPanel(), 0, 0, 1, 1);
-			UiHelpers.AddToGrid(render, BuildToolbar(), 0, 1, 1, 1);
-		} else UiHelpers.AddToGrid(render, _heading, 0, 0, 1, 1);
+			UiHelpers.AddToGrid(header, BuildBreadcrumbPanel(), 0, 0, 1, 1);
+			UiHelpers.AddToGrid(header, BuildToolbar(), 0, 1, 1, 1);
+		} else UiHelpers.AddToGrid(header, _heading, 0, 0, 1, 1);
 
 		// The trash view renders its own content and returns before the notes are filtered, sorted
 		// or grouped.
@@ -265,7 +265,7 @@ internal sealed partial class BoardCanvas
 				var emptyTrash = new Button { Content = Loc.Localize(StringTable.CachedString396()) };
 				ToolTipService.SetToolTip(emptyTrash, Loc.Localize(StringTable.CachedString397()));
 				emptyTrash.Click += (_, _) => OnEmptyTrash();
-				UiHelpers.AddToGrid(render, emptyTrash, 0, 1, 1, 1);
+				UiHelpers.AddToGrid(header, emptyTrash, 0, 1, 1, 1);
 			}
 			RenderTrash();
 			return;
@@ -291,9 +291,9 @@ internal sealed partial class BoardCanvas
 				Text = $"{name}{StringTable.CachedString405()}{cards.Count}", FontSize = 14, FontWeight = FontWeights.SemiBold, Opacity = 0.75,
 				Foreground = inkBrush, Margin = new(2, 6, 0, -6),
 			});
-			var run = new WrapPanel { HorizontalSpacing = 18, VerticalSpacing = 18 };
-			foreach (var note in cards) run.Children.Add(CreateCardElement(note));
-			_content.Children.Add(run);
+			var panel = new WrapPanel { HorizontalSpacing = 18, VerticalSpacing = 18 };
+			foreach (var note in cards) panel.Children.Add(CreateCardElement(note));
+			_content.Children.Add(panel);
 		}
 	}
 
