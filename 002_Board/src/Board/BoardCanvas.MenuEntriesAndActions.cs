@@ -16,15 +16,15 @@ internal sealed partial class BoardCanvas
 
     private sealed partial record ProjectScope;
 
-    private sealed record AppEntry(string Key, string Name) : MenuEntry(Name);
+    private sealed record AppFilter(string Key, string Name) : SidebarFilter(Name);
 
-    private sealed record NoProjectEntry() : MenuEntry(Loc.Localize(StringTable.DEFAULT_PROJECT_ITEM));
+    private sealed record NoProjectFilter() : SidebarFilter(Loc.Localize(StringTable.DEFAULT_PROJECT_ITEM));
 
-    private sealed record TrashEntry() : MenuEntry(Loc.Localize(StringTable.DEFAULT_LABEL_ITEM));
+    private sealed record TrashFilter() : SidebarFilter(Loc.Localize(StringTable.DEFAULT_LABEL_ITEM));
 
     #endregion
 
-    async void PromptNewBoard() => await CreateNoteAsync();
+    async void PromptNewBoard() => await CreateBoardAsync();
 
     /// <summary>
     /// async void means an exception thrown after the await cannot be caught by the caller.

@@ -70,7 +70,7 @@ internal sealed partial class BoardCanvas
         inkBrush = new SolidColorBrush(UiHelpers.InkColor);
         _cards = new Dictionary<Guid, NoteCard>();
         _pendingReload = new HashSet<Guid>();
-        _filter = new PrimaryMenuEntry();
+        _filter = new AllNotesFilter();
         _sideInk = UiHelpers.InkColor;
         _cardNotes = new List<Note>();
         _selection = new HashSet<Guid>();
@@ -150,7 +150,7 @@ internal sealed partial class BoardCanvas
             Content = Loc.Localize(StringTable.CachedString346())
         };
         ToolTipService.SetToolTip(homelessNoteButton, Loc.Localize(StringTable.CachedString347()));
-        homelessNoteButton.Click += OnOpenProjectClicked;
+        homelessNoteButton.Click += OnNewBoardNoteClicked;
         Button newBoardButton = new Button
         {
             Content = Loc.Localize(StringTable.CachedString348())
@@ -158,7 +158,7 @@ internal sealed partial class BoardCanvas
         ToolTipService.SetToolTip(newBoardButton, Loc.Localize(StringTable.CachedString349()));
         newBoardButton.Click += (_, _) => PromptNewBoard();
         Button stashButton = UiHelpers.CreateIconButton(StringTable.CachedString350(), Loc.Localize(StringTable.CachedString351()), 34.0, 15.0);
-        stashButton.Click += OnRefreshClicked2;
+        stashButton.Click += OnStashClicked;
         stashButton.ContextFlyout = BuildBoardMenu();
         Button moreButton = UiHelpers.CreateIconButton(StringTable.CachedString352(), Loc.Localize(StringTable.CachedString353()), 34.0, 15.0);
         _boardMore = moreButton;
@@ -256,7 +256,7 @@ internal sealed partial class BoardCanvas
         _manager.NoteChanged += QueueReloadForNote;
         _window.Activated += OnWindowActivated;
         _window.Closed += OnWindowClosing;
-        CenterWindowOnDisplay();
+        RestoreWindowBounds();
         ApplyBoardBackground();
         RebuildBoard();
     }
@@ -335,7 +335,7 @@ internal sealed partial class BoardCanvas
     private void WireCardPointerEvents(UIElement handle, Note n, FrameworkElement card)
     {
         // Each card gets its own handler object, so drag state is kept per card and per handle.
-        CardDragHandler2 drag = new CardDragHandler2();
+        CardMoveHandler drag = new CardMoveHandler();
         drag.canvas = this;
         drag.handle = handle;
         drag.card = card;

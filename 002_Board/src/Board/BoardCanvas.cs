@@ -57,7 +57,7 @@ sealed partial class BoardCanvas
     private readonly Dictionary<Guid, NoteCard> _cards;
     private readonly HashSet<Guid> _pendingReload;
     private readonly DispatcherQueueTimer _reloadTimer;
-    private MenuEntry _filter;
+    private SidebarFilter _filter;
     private bool _closed;
     private readonly MenuCommands _app;
     private Grid _side;
@@ -79,20 +79,20 @@ sealed partial class BoardCanvas
     private Window _tab;
 
     /// <summary>
-    /// Free placement needs a board, an empty search and a filter that is not a TrashEntry.
+    /// Free placement needs a board, an empty search and a filter that is not the trash.
     /// If any of these fails, cards fall back to the flowing layout.
     /// </summary>
     private bool FreeLayout =>
         _currentBoard.HasValue
         && _search.Text.Trim().Length == 0
-        && _filter is not TrashEntry;
+        && _filter is not TrashFilter;
 
     /// <summary>
-    /// A TrashEntry filter turns titles-only mode off even when the preference is set.
+    /// The trash filter turns titles-only mode off even when the preference is set.
     /// </summary>
     private bool ShowingTitles =>
         TackNote.Prefs.Current.BoardTitles
-        && _filter is not TrashEntry;
+        && _filter is not TrashFilter;
 
     /// <summary>
     /// Floors the zoom at 0.2 so sizes derived from it stay positive, so a ZoomFactor of 0.1 reads
@@ -169,7 +169,7 @@ sealed partial class BoardCanvas
             MoveCardsToBoard(new List<Guid> { id }, target);
             return;
         }
-        _ = ProcessIdsAsync(new List<Guid> { target, id });
+        _ = CreateBoardFromIdsAsync(new List<Guid> { target, id });
     }
 
     private void MoveCardsToBoard(List<Guid> ids, Guid? board)
@@ -239,7 +239,7 @@ sealed partial class BoardCanvas
                 ids.Count > 1
                     ? TackNote.Loc.Plural(StringTable.CachedString261(), ids.Count)
                     : TackNote.Loc.Localize(StringTable.CachedString260()),
-                selection.MoveIds,
+                selection.CreateBoardFromSelection,
                 null,
                 true)
         };
@@ -465,7 +465,7 @@ sealed partial class BoardCanvas
                     Margin = new Thickness(0, 0, 8, 0)
                 };
             ToolTipService.SetToolTip(arrange, TackNote.Loc.Localize(StringTable.CachedString277()));
-            arrange.Click += options.OnRefreshClicked;
+            arrange.Click += options.OnArrangeClicked;
             toolbar.Children.Add(arrange);
         }
         var zoomOut =
@@ -493,10 +493,10 @@ sealed partial class BoardCanvas
         ToolTipService.SetToolTip(zoomReset, TackNote.Loc.Localize(StringTable.CachedString280()));
         AutomationProperties.SetName(zoomReset, TackNote.Loc.Localize(StringTable.CachedString280()));
         // The middle button shows the zoom percentage and resets the zoom to 1.
-        zoomReset.Click += options.OnZoomInClicked;
+        zoomReset.Click += options.OnZoomResetClicked;
         var zoomIn =
             CreateIconButton(StringTable.CachedString281(), TackNote.Loc.Localize(StringTable.CachedString282()), 30, 13);
-        zoomIn.Click += options.OnStepForwardClicked;
+        zoomIn.Click += options.OnZoomInClicked;
         var showBoard =
             new Button
             {

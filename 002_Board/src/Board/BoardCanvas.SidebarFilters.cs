@@ -42,14 +42,14 @@ sealed partial class BoardCanvas
         _moveDropZones.RemoveAll(z => z.Item3);          // sidebar zones are rebuilt below
 
         var all = _manager.Notes;
-        AddFilterButton(new PrimaryMenuEntry(), all.Count(n => !n.NeedsHome), null, StringTable.CachedString117());
-        AddFilterButton(new SecondaryMenuEntry(), all.Count(n => n.OpenTasks > 0), Color.FromArgb(255, 46, 154, 71), StringTable.CachedString435());
-        AddFilterButton(new TertiaryMenuEntry(), all.Count(n => n.ReminderAt != null || n.NudgeOnOpen), null, StringTable.CachedString424());
-        if (all.Any(n => n.Images.Count > 0)) AddFilterButton(new QuaternaryMenuEntry(), all.Count(n => n.Images.Count > 0), null, StringTable.CachedString436());
+        AddFilterButton(new AllNotesFilter(), all.Count(n => !n.NeedsHome), null, StringTable.CachedString117());
+        AddFilterButton(new OpenTasksFilter(), all.Count(n => n.OpenTasks > 0), Color.FromArgb(255, 46, 154, 71), StringTable.CachedString435());
+        AddFilterButton(new RemindersFilter(), all.Count(n => n.ReminderAt != null || n.NudgeOnOpen), null, StringTable.CachedString424());
+        if (all.Any(n => n.Images.Count > 0)) AddFilterButton(new ImagesFilter(), all.Count(n => n.Images.Count > 0), null, StringTable.CachedString436());
         // The needs-home row appears only when at least one note needs a home. The pattern keeps
         // the count in needsHome so the filter is not counted twice.
         if (all.Count(n => n.NeedsHome) is var needsHome and > 0)
-            AddFilterButton(new QuinaryMenuEntry(), needsHome, Color.FromArgb(255, 194, 90, 20), StringTable.CachedString437());
+            AddFilterButton(new NeedsHomeFilter(), needsHome, Color.FromArgb(255, 194, 90, 20), StringTable.CachedString437());
         AddSectionHeader(Loc.Localize(StringTable.CachedString438()).ToUpper(CultureInfo.CurrentCulture), OnCreateProject);
         // Projects saved in prefs and projects named only by notes are merged, so a project with
         // no notes still gets a row and a note's unsaved project still shows. Rows follow the
@@ -69,10 +69,10 @@ sealed partial class BoardCanvas
         // so ids that differ only in case share a row. The anchorless group comes first, then the
         // others by the app name of their first note.
         foreach (var grp in all.Where(n => !n.Homeless && !n.IsBoard).GroupBy(CachedDelegates.Instance.BundleKey).OrderBy(CachedDelegates.Instance.FirstAppName))
-            AddFilterButton(new AppEntry(grp.Key!, grp.Key == StringTable.CachedString117() ? Loc.Localize(StringTable.CachedString421()) : grp.First().AppName), grp.Count(), null, StringTable.CachedString117(), 1);
-        AddFilterButton(new NoProjectEntry(), all.Count(n => n.Project == null && !n.NeedsHome), null, StringTable.CachedString117());
+            AddFilterButton(new AppFilter(grp.Key!, grp.Key == StringTable.CachedString117() ? Loc.Localize(StringTable.CachedString421()) : grp.First().AppName), grp.Count(), null, StringTable.CachedString117(), 1);
+        AddFilterButton(new NoProjectFilter(), all.Count(n => n.Project == null && !n.NeedsHome), null, StringTable.CachedString117());
         AddSectionHeader(Loc.Localize(StringTable.CachedString440()).ToUpper(CultureInfo.CurrentCulture), null);
-        AddFilterButton(new TrashEntry(), _manager.Trash.Count, null, StringTable.CachedString441());
+        AddFilterButton(new TrashFilter(), _manager.Trash.Count, null, StringTable.CachedString441());
     }
 
     // Handlers are bound to the project passed in, not the filter at menu-open time.
@@ -92,7 +92,7 @@ sealed partial class BoardCanvas
 
     private MenuFlyout BuildSubfolderMenu(string project, string sub)
     {
-        var actions = new FolderDeleter { sub = sub, project = project, Board = this };
+        var actions = new SubfolderActions { sub = sub, project = project, Board = this };
         return new()
         {
             Items =
@@ -104,11 +104,11 @@ sealed partial class BoardCanvas
     }
 
     // Header above a group of sidebar rows. When onAdd is set it also carries a "+" button that runs it.
-    private void AddSectionHeader(string h, Func<Task>? onAdd)
+    private void AddSectionHeader(string title, Func<Task>? onAdd)
     {
         var row = UiHelpers.CreateColumnGrid([UiHelpers.Star, UiHelpers.Auto]);
         row.Margin = new(10, 14, 0, 2);
-        UiHelpers.AddToGrid(row, new TextBlock { Text = h, FontSize = 11, FontWeight = FontWeights.SemiBold, Opacity = .5,
+        UiHelpers.AddToGrid(row, new TextBlock { Text = title, FontSize = 11, FontWeight = FontWeights.SemiBold, Opacity = .5,
             VerticalAlignment = VerticalAlignment.Center, Foreground = new SolidColorBrush(_sideInk) }, 0, 0, 1, 1);
         if (onAdd != null)
         {
@@ -123,7 +123,7 @@ sealed partial class BoardCanvas
     /// A row is drawn selected when its filter equals the current one, so the filter types need
     /// value equality for a rebuilt row to show as selected. The count is hidden when it is zero.
     /// </summary>
-    private void AddFilterButton(MenuEntry filter, int count, Color? color, string prefix = "", int indent = 0, MenuFlyout? menu = null)
+    private void AddFilterButton(SidebarFilter filter, int count, Color? color, string prefix = "", int indent = 0, MenuFlyout? menu = null)
     {
         var handlers = new FilterHandlers { filter = filter, Board = this };
         var sel = filter == _filter;
@@ -142,7 +142,7 @@ sealed partial class BoardCanvas
         var b = new Button
         {
             Content = grid, HorizontalAlignment = HorizontalAlignment.Stretch, HorizontalContentAlignment = HorizontalAlignment.Stretch,
-            Padding = new(10 + indent * 12, 6, 10, 6), Background = new SolidColorBrush(sel ? Color.FromArgb(255, 47, 124, 246) : Microsoft.UI.Colors.Transparent),
+            Padding = new(10 + indent * 12, 6, 10, 6), Background = new SolidColorBrush(sel ? Accent : Microsoft.UI.Colors.Transparent),
             BorderThickness = new(0), CornerRadius = new(7)
         };
         b.Click += handlers.ApplyFilter;
@@ -155,7 +155,7 @@ sealed partial class BoardCanvas
             EnableFolderDrop(b, pr.Project, pr.Sub);
             RegisterDropZone(b, handlers.MoveIdsToFolder, true);
         }
-        else if (filter is NoProjectEntry)
+        else if (filter is NoProjectFilter)
         {
             EnableFolderDrop(b, null, null);
             RegisterDropZone(b, handlers.MoveIdsToRoot, true);
@@ -213,19 +213,19 @@ sealed partial class BoardCanvas
         }
         // "All notes" and the no-project row hide notes that sit on a board. Every other filter
         // only drops the board notes themselves.
-        return _filter is PrimaryMenuEntry or NoProjectEntry ? inView.Where(membership.HasNoBoard) : inView.Where(n => !n.IsBoard);
+        return _filter is AllNotesFilter or NoProjectFilter ? inView.Where(membership.HasNoBoard) : inView.Where(n => !n.IsBoard);
     }
 
     private bool MatchesFilter(Note n) => _filter switch
     {
-        PrimaryMenuEntry => !n.NeedsHome,
-        SecondaryMenuEntry => n.OpenTasks > 0,
-        TertiaryMenuEntry => n.ReminderAt != null || n.NudgeOnOpen,
-        QuaternaryMenuEntry => n.Images.Count > 0,
-        QuinaryMenuEntry => n.NeedsHome,
+        AllNotesFilter => !n.NeedsHome,
+        OpenTasksFilter => n.OpenTasks > 0,
+        RemindersFilter => n.ReminderAt != null || n.NudgeOnOpen,
+        ImagesFilter => n.Images.Count > 0,
+        NeedsHomeFilter => n.NeedsHome,
         ProjectScope p => n.Project == p.Project && (p.Sub == null || n.Subfolder == p.Sub),
-        AppEntry app => !n.Homeless && !n.IsBoard && (app.Key == StringTable.CachedString117() ? n.Anchorless : !n.Anchorless && string.Equals(n.BundleID, app.Key, StringComparison.OrdinalIgnoreCase)),
-        NoProjectEntry => n.Project == null && !n.NeedsHome,
+        AppFilter app => !n.Homeless && !n.IsBoard && (app.Key == StringTable.CachedString117() ? n.Anchorless : !n.Anchorless && string.Equals(n.BundleID, app.Key, StringComparison.OrdinalIgnoreCase)),
+        NoProjectFilter => n.Project == null && !n.NeedsHome,
         _ => true
     };
 
@@ -270,14 +270,14 @@ sealed partial class BoardCanvas
         return box;
     }
 
-    private void OnSearchTextChanged(object d, Microsoft.UI.Xaml.Controls.TextChangedEventArgs cu) => RebuildBoard();
+    private void OnSearchTextChanged(object sender, Microsoft.UI.Xaml.Controls.TextChangedEventArgs e) => RebuildBoard();
     // Each setting is saved right away and the board repaints with it.
-    private void SetBoardGroup(string e) { Prefs.Current.BoardGroup        = e; Prefs.Current.Save(); RebuildBoard(); }
-    private void SetBoardSort(string e) { Prefs.Current.BoardSort = e; Prefs.Current.Save(); RebuildBoard(); }
-    private void SetBoardBackground(string e) { Prefs.Current.BoardBackground = e; Prefs.Current.Save(); ApplyBoardBackground(); }
+    private void SetBoardGroup(string value) { Prefs.Current.BoardGroup        = value; Prefs.Current.Save(); RebuildBoard(); }
+    private void SetBoardSort(string value) { Prefs.Current.BoardSort = value; Prefs.Current.Save(); RebuildBoard(); }
+    private void SetBoardBackground(string value) { Prefs.Current.BoardBackground = value; Prefs.Current.Save(); ApplyBoardBackground(); }
 
-    private void OnAddClicked(object d, RoutedEventArgs ar) => AddNoteAtCursor();
-    private void OnOpenProjectClicked(object d, RoutedEventArgs e)
+    private void OnAddClicked(object sender, RoutedEventArgs e) => AddNoteAtCursor();
+    private void OnNewBoardNoteClicked(object sender, RoutedEventArgs e)
     {
         // The new note's project comes only from a project filter. Under any other filter the
         // project is null.
