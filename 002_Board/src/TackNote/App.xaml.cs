@@ -21,7 +21,7 @@ public sealed class App : Application, IXamlMetadataProvider
     private NoteStore _store = null!;
     private TrayWindow _tray = null!;
     private MouseHook _mouse = null!;
-    private HotkeyTracker _tracker = null!;
+    private ForegroundTracker _tracker = null!;
     private NoteManager _manager = null!;
     private GripPlacement _reminders = null!;
     private NoteSyncService _sync = null!;
@@ -71,7 +71,7 @@ public sealed class App : Application, IXamlMetadataProvider
         _tray.RecentNotes = () => _manager.GetRecentNotes(8).ToList();
         _tray.SessionLocked += () => _manager?.LockPrivate();
         _mouse = new MouseHook(queue, ExecuteAction);
-        _tracker = new HotkeyTracker();
+        _tracker = new ForegroundTracker();
         _manager = new NoteManager(_store, _tracker);
         _manager.OpenSettingsRequested += ShowSettings;
         _manager.LicenseNeeded += ShowLicense;

@@ -26,7 +26,7 @@ internal sealed class NoteManager : INoteActions
     private const int SwRestore = 9;
 
     private readonly NoteStore _store;
-    private readonly HotkeyTracker _tracker;
+    private readonly ForegroundTracker _tracker;
     private DispatcherQueueTimer? _desktopTimer;
     private bool _pillsWired;
     private int _pillTick;
@@ -433,7 +433,7 @@ internal sealed class NoteManager : INoteActions
     private readonly List<WindowEntry> _expanded = [];
     private readonly ChatPillOverlay _pills = new();
 
-    public NoteManager(NoteStore store, HotkeyTracker tracker)
+    public NoteManager(NoteStore store, ForegroundTracker tracker)
     {
         _store = store;
         _tracker = tracker;

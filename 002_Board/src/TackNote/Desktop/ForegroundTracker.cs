@@ -10,7 +10,7 @@ namespace TackNote.Desktop;
 /// hidden or shown by a desktop switch; TargetMoved fires as it moves or resizes. Windows reports
 /// these through WinEvent hooks on this (the UI) thread.
 /// </summary>
-internal sealed class HotkeyTracker : IDisposable
+internal sealed class ForegroundTracker : IDisposable
 {
     private const uint EventForeground = 0x0003, EventMinimizeStart = 0x0016, EventMinimizeEnd = 0x0017;
     private const uint EventLocationChange = 0x800B, EventNameChange = 0x800C, EventCloaked = 0x8017, EventUncloaked = 0x8018;
@@ -36,7 +36,7 @@ internal sealed class HotkeyTracker : IDisposable
     public event Action? TargetChanged;
     public event Action? TargetMoved;
 
-    public HotkeyTracker()
+    public ForegroundTracker()
     {
         _proc = OnEvent;
         _hooks =
