@@ -48,11 +48,11 @@ internal sealed partial class BoardCanvas
     /// <summary>
     /// Each entry's label is localized when the entry is constructed, not when the menu is shown.
     /// </summary>
-    sealed record PrimaryMenuEntry() : MenuEntry(Loc.Localize(T.BoardLegendOutline));
-    sealed record SecondaryMenuEntry() : MenuEntry(Loc.Localize(T.BoardLegendGoing));
-    sealed record TertiaryMenuEntry() : MenuEntry(Loc.Localize(T.BoardLegendCall));
-    sealed record QuaternaryMenuEntry() : MenuEntry(Loc.Localize(T.BoardLegendOffscreen));
-    sealed record QuinaryMenuEntry() : MenuEntry(Loc.Localize(T.BoardLegendReady));
+    sealed record PrimaryMenuEntry() : MenuEntry(Loc.Localize(BoardTexts.FilterAll));
+    sealed record SecondaryMenuEntry() : MenuEntry(Loc.Localize(BoardTexts.FilterOpenTasks));
+    sealed record TertiaryMenuEntry() : MenuEntry(Loc.Localize(BoardTexts.FilterReminders));
+    sealed record QuaternaryMenuEntry() : MenuEntry(Loc.Localize(BoardTexts.FilterPictures));
+    sealed record QuinaryMenuEntry() : MenuEntry(Loc.Localize(BoardTexts.FilterNeedsHome));
     sealed partial record ProjectScope(string Project, string? Sub) : MenuEntry(Project + (Sub == null ? "" : " · " + Sub));
     void OnRefreshClicked2(object? sender, RoutedEventArgs e) => Stash();
     /// The board's compact/expanded switch; same setting for every window (Prefs.BoardCompact) and
@@ -67,7 +67,7 @@ internal sealed partial class BoardCanvas
     {
         var n = _manager.ReturnWindowsToDisplays();
         // A count of zero shows the "nothing" message instead of a plural with 0.
-        ToastPopup.Show(n == 0 ? Loc.Localize(T.BoardSortNothing) : Loc.Plural(T.BoardSortDone, n), null, null, 4);
+        ToastPopup.Show(n == 0 ? Loc.Localize(BoardTexts.AllOnScreen) : Loc.Plural(BoardTexts.ReturnedToScreen, n), null, null, 4);
     }
     void OnSettingsClicked(object sender, RoutedEventArgs e) => _app.Settings();
     void OnViewChanged(object sender, ScrollViewerViewChangedEventArgs e)
@@ -155,7 +155,7 @@ internal sealed partial class BoardCanvas
     void ShowNoteCountPopup()
     {
         var n = _manager.ReturnWindowsToDisplays();
-        ToastPopup.Show(n == 0 ? Loc.Localize(T.BoardSortNothing) : Loc.Plural(T.BoardSortDone, n), null, null, 4);
+        ToastPopup.Show(n == 0 ? Loc.Localize(BoardTexts.AllOnScreen) : Loc.Plural(BoardTexts.ReturnedToScreen, n), null, null, 4);
     }
     void MinimizeWindow()
     {
