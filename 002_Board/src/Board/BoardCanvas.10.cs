@@ -217,7 +217,7 @@ internal sealed partial class BoardCanvas
         public BoardCanvas View;
         public Guid Id;
 
-        internal void Delete() => View._manager.DeleteNote(Id);
+        internal void Delete() => View._manager.DeleteBoard(Id);
     }
 
     private sealed class NoteSelectionHandler

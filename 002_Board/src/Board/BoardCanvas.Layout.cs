@@ -65,8 +65,8 @@ internal sealed partial class BoardCanvas
 		noteMenu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString387()), Stash, StringTable.CachedString350(), true));
 		noteMenu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString388()), MinimizeWindow, null, true));
 		noteMenu.Items.Add(new MenuFlyoutSeparator());
-		noteMenu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString389()), _manager.RecenterFloatingWindows, null, true));
-		noteMenu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString390()), _manager.RefreshFloatingWindows, null, true));
+		noteMenu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString389()), _manager.BringFloatingWindowsToFront, null, true));
+		noteMenu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString390()), _manager.SendFloatingWindowsToBack, null, true));
 		noteMenu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString391()), _manager.LockPrivate, StringTable.CachedString392(), true));
 
 		var help = new MenuBarItem { Title = Loc.Localize(StringTable.CachedString393()) };

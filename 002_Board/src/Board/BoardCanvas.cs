@@ -188,7 +188,7 @@ sealed partial class BoardCanvas
     private void DeleteBoard(Guid id)
     {
         _selection.Clear();
-        RunWithHold(() => _manager.DeleteNote(id));
+        RunWithHold(() => _manager.DeleteBoard(id));
     }
 
     private void SetCurrentBoard(Guid? board)

@@ -363,11 +363,11 @@ public sealed class App : Application, IXamlMetadataProvider
         {
             case TrayWindow.TrayCommand.TackToWindow: _manager.CreateNoteAtTarget(); break;
             case TrayWindow.TrayCommand.NewDesktopNote: _manager.CreateDefaultNote(); break;
-            case TrayWindow.TrayCommand.CaptureText: _manager.PromptAndCreateNoteAsync(); break;
-            case TrayWindow.TrayCommand.StackOnto: _manager.FocusOrCreateNote(); break;
+            case TrayWindow.TrayCommand.CaptureText: _manager.CreateNoteFromScreenTextAsync(); break;
+            case TrayWindow.TrayCommand.StackOnto: _manager.AddCardOrCreateNote(); break;
             case TrayWindow.TrayCommand.ShowBoard: ShowBoard(); break;
-            case TrayWindow.TrayCommand.BringDesktopFront: _manager.RecenterFloatingWindows(); break;
-            case TrayWindow.TrayCommand.SendDesktopBack: _manager.RefreshFloatingWindows(); break;
+            case TrayWindow.TrayCommand.BringDesktopFront: _manager.BringFloatingWindowsToFront(); break;
+            case TrayWindow.TrayCommand.SendDesktopBack: _manager.SendFloatingWindowsToBack(); break;
             case TrayWindow.TrayCommand.TidyDesktop: _manager.ArrangeWindowsGrid(); break;
             case TrayWindow.TrayCommand.LockPrivate: _manager.LockPrivate(); break;
             case TrayWindow.TrayCommand.Settings: ShowSettings(); break;

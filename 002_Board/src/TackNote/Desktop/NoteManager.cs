@@ -90,14 +90,14 @@ internal sealed class NoteManager : INoteActions
     /// Set which way the arrows between p and q point: p's outgoing list
     /// loses the arrow, q's loses the opposite one, then each flag puts its
     /// arrow back.
-    public void SetArrows(Guid p, Guid q, bool add, bool bIntoA)
+    public void SetArrows(Guid p, Guid q, bool aIntoB, bool bIntoA)
     {
         if (FindNoteById(p) is { } a)
         {
             // RemoveAll rather than Remove, so any duplicate arrows are cleared as well before the
             // flag decides whether one comes back.
             a.ArrowsTo.RemoveAll(id => id == q);
-            if (add) a.ArrowsTo.Add(q);
+            if (aIntoB) a.ArrowsTo.Add(q);
             a.Touch();
         }
         if (FindNoteById(q) is { } b)
@@ -303,7 +303,7 @@ internal sealed class NoteManager : INoteActions
     }
 
     /// A note's whole stack, or the note alone.
-    private IEnumerable<Note> _units(Note n) =>
+    private IEnumerable<Note> _stackOf(Note n) =>
         n.StackID is { } s ? _store.Notes.Where(o => o.StackID == s) : [n];
 
     /// Moves whole stacks onto board (null = top level), skipping any move
@@ -318,7 +318,7 @@ internal sealed class NoteManager : INoteActions
             if (FindNoteById(id) is not { } seed) continue;
             // The stack is copied to a list before edits, and all its cards move together so a
             // stack never spans two boards.
-            foreach (Note m in _units(seed).ToList())
+            foreach (Note m in _stackOf(seed).ToList())
             {
                 if (m.BoardID == board) continue;
                 // Board coordinates are cleared so the board lays the moved note out afresh.
@@ -369,7 +369,7 @@ internal sealed class NoteManager : INoteActions
         {
             Note? n = FindNoteById(seed);
             if (n == null) continue;
-            foreach (Note m in _units(n))
+            foreach (Note m in _stackOf(n))
             {
                 // Exact equality: a stack already at the point is left untouched and not marked as
                 // edited.
@@ -392,7 +392,7 @@ internal sealed class NoteManager : INoteActions
 
     /// Deletes a board, moving its contents up to the board that held it
     /// (or the top level) and leaving a tombstone for it.
-    public void DeleteNote(Guid id)
+    public void DeleteBoard(Guid id)
     {
         // Only boards are handled here; any other id is ignored.
         if (FindNoteById(id) is not { IsBoard: true } board) return;
@@ -958,7 +958,7 @@ internal sealed class NoteManager : INoteActions
     public void CreateDefaultNote() => CreateNoteAtCursor(true, StringTable.CachedString117());
 
     /// A floating note holding the text recognised in a screen selection.
-    public async Task PromptAndCreateNoteAsync()
+    public async Task CreateNoteFromScreenTextAsync()
     {
         if (TrialExpired()) return;
         string text = await ScreenCapture.RecognizeSelection();
@@ -1005,7 +1005,7 @@ internal sealed class NoteManager : INoteActions
         return note;
     }
 
-    public void FocusOrCreateNote()
+    public void AddCardOrCreateNote()
     {
         // With an anchored note already showing on the front window, a card is added to its stack
         // instead of creating a new note.
@@ -1765,7 +1765,7 @@ internal sealed class NoteManager : INoteActions
         }
     }
 
-    public void RecenterFloatingWindows()
+    public void BringFloatingWindowsToFront()
     {
         foreach (StackWindow w in _windows.Where(w => w.Anchor.Anchorless))
         {
@@ -1774,7 +1774,7 @@ internal sealed class NoteManager : INoteActions
         }
     }
 
-    public void RefreshFloatingWindows()
+    public void SendFloatingWindowsToBack()
     {
         foreach (StackWindow w in _windows.Where(w => w.Anchor.Anchorless && !w.Anchor.FloatOnTop))
             w.SendToBottom();
