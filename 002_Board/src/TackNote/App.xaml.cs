@@ -21,7 +21,7 @@ public sealed class App : Application, IXamlMetadataProvider
     private NoteStore _store = null!;
     private TrayWindow _tray = null!;
     private MouseHook _mouse = null!;
-    private HotkeyTracker _tracker = null!;
+    private ForegroundTracker _tracker = null!;
     private NoteManager _manager = null!;
     private GripPlacement _reminders = null!;
     private NoteSyncService _sync = null!;
@@ -71,7 +71,7 @@ public sealed class App : Application, IXamlMetadataProvider
         _tray.RecentNotes = () => _manager.GetRecentNotes(8).ToList();
         _tray.SessionLocked += () => _manager?.LockPrivate();
         _mouse = new MouseHook(queue, ExecuteAction);
-        _tracker = new HotkeyTracker();
+        _tracker = new ForegroundTracker();
         _manager = new NoteManager(_store, _tracker);
         _manager.OpenSettingsRequested += ShowSettings;
         _manager.LicenseNeeded += ShowLicense;
@@ -363,11 +363,11 @@ public sealed class App : Application, IXamlMetadataProvider
         {
             case TrayWindow.TrayCommand.TackToWindow: _manager.CreateNoteAtTarget(); break;
             case TrayWindow.TrayCommand.NewDesktopNote: _manager.CreateDefaultNote(); break;
-            case TrayWindow.TrayCommand.CaptureText: _manager.PromptAndCreateNoteAsync(); break;
-            case TrayWindow.TrayCommand.StackOnto: _manager.FocusOrCreateNote(); break;
+            case TrayWindow.TrayCommand.CaptureText: _manager.CreateNoteFromScreenTextAsync(); break;
+            case TrayWindow.TrayCommand.StackOnto: _manager.AddCardOrCreateNote(); break;
             case TrayWindow.TrayCommand.ShowBoard: ShowBoard(); break;
-            case TrayWindow.TrayCommand.BringDesktopFront: _manager.RecenterFloatingWindows(); break;
-            case TrayWindow.TrayCommand.SendDesktopBack: _manager.RefreshFloatingWindows(); break;
+            case TrayWindow.TrayCommand.BringDesktopFront: _manager.BringFloatingWindowsToFront(); break;
+            case TrayWindow.TrayCommand.SendDesktopBack: _manager.SendFloatingWindowsToBack(); break;
             case TrayWindow.TrayCommand.TidyDesktop: _manager.ArrangeWindowsGrid(); break;
             case TrayWindow.TrayCommand.LockPrivate: _manager.LockPrivate(); break;
             case TrayWindow.TrayCommand.Settings: ShowSettings(); break;
