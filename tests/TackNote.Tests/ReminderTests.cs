@@ -20,7 +20,7 @@ public class ReminderTests
         return d;
     }
 
-    // The repeat keys are the ones the bell menu stores (NoteCard.4).
+    // The repeat keys are the ones the bell menu stores (NoteCard.Actions).
     [Fact]
     public void RepeatingReminder_MovesToItsFirstTimeAfterNow()
     {
