@@ -242,7 +242,7 @@ sealed partial class NoteCard : Grid
         {
             // Text recognised in the image replaces the body only when validation accepts it.
             // Otherwise only the image is kept.
-            bool claimed = await ValidateTextAsync(image.OcrText);
+            bool claimed = await KeepRecognizedTextAsync(image.OcrText);
             if (claimed) SetBodyText(image.OcrText);
         }
 

@@ -29,7 +29,7 @@ internal sealed partial class NoteCard : Grid
         _compact = compact;
     }
 
-    public List<(string Name, FrameworkElement Element)> Pages () => new List<(string Name, FrameworkElement Element)>
+    public List<(string Name, FrameworkElement Element)> TourTargets () => new List<(string Name, FrameworkElement Element)>
     {
         ( "Tour.Minimize", _minimizeTourTarget ),
         ( "Tour.Notes", _tabNotes ), ( "BarControl.Checklist", _tabTodo ),

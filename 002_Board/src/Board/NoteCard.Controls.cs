@@ -88,7 +88,7 @@ internal sealed partial class NoteCard : Grid
         if (!isCard)
         {
             Button minimize = CreateIconButton(StringTable.CachedString956(), Loc.Localize(StringTable.CachedString957()), 26, 13);
-            minimize.Click += OnShowNoteClicked;
+            minimize.Click += OnMinimizeClicked;
             lead.Children.Add(minimize);
             _minimizeTourTarget = minimize;
         }
@@ -98,10 +98,10 @@ internal sealed partial class NoteCard : Grid
         _tabSplit = CreateIconToggleButton(StringTable.CachedString962(), Loc.Localize(StringTable.CachedString963()), 26, 13);
         _tabSketch = CreateIconToggleButton(StringTable.CachedString964(), Loc.Localize(StringTable.CachedString965()), 26, 13);
 
-        _tabNotes.Click += OnPlainFormatClicked;
-        _tabTodo.Click += OnBoldClicked;
-        _tabSplit.Click += OnItalicClicked;
-        _tabSketch.Click += OnUnderlineClicked;
+        _tabNotes.Click += OnNotesTabClicked;
+        _tabTodo.Click += OnTodoTabClicked;
+        _tabSplit.Click += OnSplitTabClicked;
+        _tabSketch.Click += OnSketchTabClicked;
         lead.Children.Add(_tabNotes);
         lead.Children.Add(_tabTodo);
         lead.Children.Add(_tabSplit);
@@ -114,17 +114,17 @@ internal sealed partial class NoteCard : Grid
         _colorButton.Click += OnColorClicked;
         _colorButton.ContextFlyout = BuildColorFlyout();
         _bellButton = CreateIconButton(StringTable.CachedString970(), Loc.Localize(StringTable.CachedString971()), 26, 13);
-        _bellButton.Flyout = CreateProjectFlyout();
+        _bellButton.Flyout = CreateReminderFlyout();
         _micButton = CreateIconButton(StringTable.CachedString972(), Loc.Localize(StringTable.CachedString973()), 26, 13);
-        _micButton.Click += OnExportClickedAsync;
+        _micButton.Click += OnMicClickedAsync;
         _captureButton = CreateIconButton(StringTable.CachedString974(), Loc.Localize(StringTable.CachedString975()), 26, 13);
-        _captureButton.Click += OnCommandClickedAsync;
+        _captureButton.Click += OnCaptureClicked;
         _lockButton = CreateIconButton(StringTable.CachedString976(), Loc.Localize(StringTable.CachedString977()), 26, 13);
-        _lockButton.Click += OnActionClickedAsync;
+        _lockButton.Click += OnLockClickedAsync;
         _folderButton = CreateIconButton(StringTable.CachedString978(), Loc.Localize(StringTable.CachedString979()), 26, 13);
         // Created empty; its items are supplied by the Opening handler each time the menu opens.
         _folderButton.Flyout = new MenuFlyout { ShouldConstrainToRootBounds = false };
-        _folderButton.Flyout.Opening += OnMenuFlyoutOpening;
+        _folderButton.Flyout.Opening += OnProjectMenuOpening;
         _moreButton = CreateIconButton(StringTable.CachedString352(), Loc.Localize(StringTable.CachedString980()), 26, 13);
         var moreHandler = new MoreMenuHandler { Editor = this };
         // ShouldConstrainToRootBounds false lets the menu extend past the note window's bounds,
@@ -133,7 +133,7 @@ internal sealed partial class NoteCard : Grid
         moreHandler.moreMenu.Opening += moreHandler.ShowMoreMenu;
         _moreButton.Flyout = moreHandler.moreMenu;
         _deleteButton = CreateIconButton(StringTable.CachedString311(), Loc.Localize(StringTable.CachedString981()), 26, 13);
-        _deleteButton.Click += OnEditClicked;
+        _deleteButton.Click += OnDeleteClicked;
 
         trail.Children.Add(_formatButton);
         trail.Children.Add(_colorButton);
@@ -146,12 +146,12 @@ internal sealed partial class NoteCard : Grid
         // delete buttons, keeping those two last in the trailing group.
         if (isCard)
         {
-            Button compact = CreateIconButton(StringTable.CachedString982(), Loc.Localize(StringTable.CachedString983()), 26, 13);
-            compact.Click += OnDeleteNoteClicked;
-            trail.Children.Add(compact);
-            Button hideCard = CreateIconButton(StringTable.CachedString984(), Loc.Localize(StringTable.CachedString985()), 26, 13);
-            hideCard.Click += OnMoveNoteClicked;
-            trail.Children.Add(hideCard);
+            Button openNote = CreateIconButton(StringTable.CachedString982(), Loc.Localize(StringTable.CachedString983()), 26, 13);
+            openNote.Click += OnOpenNoteClicked;
+            trail.Children.Add(openNote);
+            Button expand = CreateIconButton(StringTable.CachedString984(), Loc.Localize(StringTable.CachedString985()), 26, 13);
+            expand.Click += OnExpandClicked;
+            trail.Children.Add(expand);
         }
         trail.Children.Add(_moreButton);
         trail.Children.Add(_deleteButton);
@@ -175,7 +175,7 @@ internal sealed partial class NoteCard : Grid
             MinHeight = 0,
         };
         ApplyThemeResources(_titleBox, InkColor);
-        _titleBox.PreviewKeyDown += OnBodyKeyDown2;
+        _titleBox.PreviewKeyDown += OnTitleKeyDown;
         _titleBox.TextChanged += OnTitleTextChanged;
         _titleBox.CopyingToClipboard += OnTitleCopying;
         _titleBox.CuttingToClipboard += OnTitleCutting;
@@ -188,7 +188,7 @@ internal sealed partial class NoteCard : Grid
             VerticalAlignment = VerticalAlignment.Center,
             Margin = new Thickness(6, 0, 0, 0),
         };
-        _pill.Tapped += OnCardTapped;
+        _pill.Tapped += OnPillTapped;
         AddToGrid(_titleRow, _titleBox, 0, 0, 1, 1);
         AddToGrid(_titleRow, _pill, 0, 1, 1, 1);
         AddToGrid(this, _titleRow, 1, 0, 1, 1);
@@ -202,9 +202,9 @@ internal sealed partial class NoteCard : Grid
         Button bold = CreateIconButton(StringTable.CachedString987(), Loc.Localize(StringTable.CachedString988()), 26, 12);
         Button italic = CreateIconButton(StringTable.CachedString989(), Loc.Localize(StringTable.CachedString990()), 26, 12);
         Button underline = CreateIconButton(StringTable.CachedString991(), Loc.Localize(StringTable.CachedString992()), 26, 12);
-        bold.Click += OnHighlightClicked;
-        italic.Click += OnClearFormatClicked;
-        underline.Click += OnClearCharacterColorClicked;
+        bold.Click += OnBoldClicked;
+        italic.Click += OnItalicClicked;
+        underline.Click += OnUnderlineClicked;
         _fontBox = new ComboBox
         {
             ItemsSource = Fonts,
@@ -228,9 +228,9 @@ internal sealed partial class NoteCard : Grid
         _sizeBox.TextSubmitted += OnSizeSubmitted;
         _sizeBox.SelectionChanged += OnSizeChanged;
         Button bullet = CreateIconButton(StringTable.CachedString993(), Loc.Localize(StringTable.CachedString994()), 26, 12);
-        bullet.Click += OnToggleViewClicked;
-        Button numbered = CreateIconButton(StringTable.CachedString995(), Loc.Localize(StringTable.CachedString996()), 26, 12);
-        numbered.Flyout = BuildInkFlyout();
+        bullet.Click += OnBulletClicked;
+        Button textColor = CreateIconButton(StringTable.CachedString995(), Loc.Localize(StringTable.CachedString996()), 26, 12);
+        textColor.Flyout = BuildInkFlyout();
         _smaller = CreateIconButton(StringTable.CachedString997(), Loc.Localize(StringTable.CachedString998()), OneLine, 11);
         _bigger = CreateIconButton(StringTable.CachedString365(), Loc.Localize(StringTable.CachedString999()), OneLine, 11);
         _smaller.Click += OnDecreaseSizeClicked;
@@ -240,7 +240,7 @@ internal sealed partial class NoteCard : Grid
             GetSelectionBackground, SetSelectionBackground);
         // The array order is the left-to-right order of controls in the format bar.
         foreach (FrameworkElement f in new FrameworkElement[]
-            { bold, italic, underline, bullet, _fontBox, _smaller, _sizeBox, _bigger, numbered, mark })
+            { bold, italic, underline, bullet, _fontBox, _smaller, _sizeBox, _bigger, textColor, mark })
             _formatBar.Children.Add(f);
         AddToGrid(this, _formatBar, 2, 0, 1, 1);
 
@@ -264,9 +264,9 @@ internal sealed partial class NoteCard : Grid
         _mdCover.Tapped += OnCoverTapped;
         // Gaining focus dismisses the cover, so keyboard entry into the page and tapping the cover
         // both end in the editable view.
-        _body.GotFocus += OnCoverDismissed;
-        _body.LostFocus += OnFinishEditClicked;
-        _body.TextChanged += OnReloadClicked;
+        _body.GotFocus += OnBodyGotFocus;
+        _body.LostFocus += OnBodyLostFocus;
+        _body.TextChanged += OnBodyTextChanged;
         _body.CopyingToClipboard += OnBodyCopying;
         _body.CuttingToClipboard += OnBodyCutting;
 
@@ -341,7 +341,7 @@ internal sealed partial class NoteCard : Grid
             HorizontalAlignment = HorizontalAlignment.Center,
         });
         _privacyCover = new Border { Child = hint, Visibility = Visibility.Collapsed };
-        _privacyCover.Tapped += OnCardTappedAsync;
+        _privacyCover.Tapped += OnPrivacyCoverTappedAsync;
         // Spans rows 1 through 4 (title, format bar, body, media), leaving row 0 and the footer
         // uncovered so the window and tool buttons stay usable while the content is hidden.
         AddToGrid(this, _privacyCover, 1, 0, 1, 4);
@@ -371,15 +371,15 @@ internal sealed partial class NoteCard : Grid
 
     bool IsPrivateNote() => Note.IsPrivate;
 
-    void OnShowNoteClicked(object sender, RoutedEventArgs e) => _host.Unpin(Note);
+    void OnMinimizeClicked(object sender, RoutedEventArgs e) => _host.Unpin(Note);
 
-    void OnPlainFormatClicked(object sender, RoutedEventArgs e) => SetViewMode(false, false, false);
+    void OnNotesTabClicked(object sender, RoutedEventArgs e) => SetViewMode(false, false, false);
 
-    void OnBoldClicked(object sender, RoutedEventArgs e) => SetViewMode(true, false, false);
+    void OnTodoTabClicked(object sender, RoutedEventArgs e) => SetViewMode(true, false, false);
 
-    void OnItalicClicked(object sender, RoutedEventArgs e) => SetViewMode(false, true, false);
+    void OnSplitTabClicked(object sender, RoutedEventArgs e) => SetViewMode(false, true, false);
 
-    void OnUnderlineClicked(object sender, RoutedEventArgs e) => SetViewMode(false, false, true);
+    void OnSketchTabClicked(object sender, RoutedEventArgs e) => SetViewMode(false, false, true);
 
     void OnFormatToggled(object sender, RoutedEventArgs e) => SetFormatBarVisible(_formatButton.IsChecked == true);
 
@@ -391,32 +391,32 @@ internal sealed partial class NoteCard : Grid
         NotifyNoteChanged();
     }
 
-    async void OnExportClickedAsync(object sender, RoutedEventArgs e) => await ToggleRecordingAsync();
+    async void OnMicClickedAsync(object sender, RoutedEventArgs e) => await ToggleRecordingAsync();
 
-    async void ReloadBodyAsync() => await ToggleRecordingAsync();
+    async void ToggleRecording() => await ToggleRecordingAsync();
 
-    void OnCommandClickedAsync(object sender, RoutedEventArgs e) => RefreshLayoutAsync();
+    void OnCaptureClicked(object sender, RoutedEventArgs e) => CaptureTextAsync();
 
     /// <summary>
     /// Recognises the text in a screen selection and types it in at the caret.
     /// </summary>
-    async void RefreshLayoutAsync()
+    async void CaptureTextAsync()
     {
         string text = await TackNote.Desktop.ScreenCapture.RecognizeSelection();
         if (string.IsNullOrWhiteSpace(text) || _body.IsReadOnly) return;
         _body.Document.Selection.TypeText(text.Trim());
     }
 
-    async void OnActionClickedAsync(object sender, RoutedEventArgs e) => await TogglePrivacyAsync();
+    async void OnLockClickedAsync(object sender, RoutedEventArgs e) => await TogglePrivacyAsync();
 
-    async void SyncChecklistAsync() => await PickImagesAsync();
+    async void PickImages() => await PickImagesAsync();
 
-    void OnMenuFlyoutOpening(object sender, object e) => FillProjectMenu((MenuFlyout)sender);
+    void OnProjectMenuOpening(object sender, object e) => FillProjectMenu((MenuFlyout)sender);
 
     /// <summary>
     /// Asks for a project name as the board's new-project button does, and files the note there.
     /// </summary>
-    async void SaveChangesAsync()
+    async void NewProjectAsync()
     {
         string? name = await DialogPrompts.TextPrompt(
             Loc.Localize(StringTable.NEW_PROJECT_TITLE), Loc.Localize(StringTable.NEW_PROJECT_CREATE), StringTable.CachedString117(),
@@ -430,15 +430,15 @@ internal sealed partial class NoteCard : Grid
         MoveToFolder(name.Trim(), null);
     }
 
-    void ClearFormatting() => MoveToFolder(null, null);
+    void RemoveFromProject() => MoveToFolder(null, null);
 
-    void OnEditClicked(object sender, RoutedEventArgs e) => _host.Pin(Note);
+    void OnDeleteClicked(object sender, RoutedEventArgs e) => _host.Pin(Note);
 
-    void OnDeleteNoteClicked(object sender, RoutedEventArgs e) => _host.Lock(Note);
+    void OnOpenNoteClicked(object sender, RoutedEventArgs e) => _host.Lock(Note);
 
-    void OnMoveNoteClicked(object sender, RoutedEventArgs e) => _host.Share(Note);
+    void OnExpandClicked(object sender, RoutedEventArgs e) => _host.Share(Note);
 
-    void OnBodyKeyDown2(object sender, KeyRoutedEventArgs e)
+    void OnTitleKeyDown(object sender, KeyRoutedEventArgs e)
     {
         // Enter in the title goes on to the page instead of adding a line.
         if (e.Key != Windows.System.VirtualKey.Enter) return;
@@ -477,20 +477,20 @@ internal sealed partial class NoteCard : Grid
         CopyRichSelection(true);
     }
 
-    void OnCardTapped(object sender, TappedRoutedEventArgs e) => ShowContextMenu();
+    void OnPillTapped(object sender, TappedRoutedEventArgs e) => ShowContextMenu();
 
-    async void OnCardTappedAsync(object sender, TappedRoutedEventArgs e)
+    async void OnPrivacyCoverTappedAsync(object sender, TappedRoutedEventArgs e)
     {
         // Tapping the privacy cover asks to unlock private notes, then redraws the cover.
         await _host.CheckUnlockAsync();
         UpdatePrivacyCover();
     }
 
-    void OnHighlightClicked(object sender, RoutedEventArgs e) => ApplyFormatToSelection(f => f.Bold = Toggled(f.Bold), n => n.Bold = !n.Bold);
+    void OnBoldClicked(object sender, RoutedEventArgs e) => ApplyFormatToSelection(f => f.Bold = Toggled(f.Bold), n => n.Bold = !n.Bold);
 
-    void OnClearFormatClicked(object sender, RoutedEventArgs e) => ApplyFormatToSelection(f => f.Italic = Toggled(f.Italic), n => n.Italic = !n.Italic);
+    void OnItalicClicked(object sender, RoutedEventArgs e) => ApplyFormatToSelection(f => f.Italic = Toggled(f.Italic), n => n.Italic = !n.Italic);
 
-    void OnClearCharacterColorClicked(object sender, RoutedEventArgs e) =>
+    void OnUnderlineClicked(object sender, RoutedEventArgs e) =>
         ApplyFormatToSelection(f => f.Underline = f.Underline == Microsoft.UI.Text.UnderlineType.None ? Microsoft.UI.Text.UnderlineType.Single : Microsoft.UI.Text.UnderlineType.None, null);
 
     void OnFontChanged(object sender, SelectionChangedEventArgs e)
@@ -512,7 +512,7 @@ internal sealed partial class NoteCard : Grid
         if (int.TryParse(e.Text, out int size)) SetNoteSize(Math.Clamp(size, 6, 96));
     }
 
-    void OnToggleViewClicked(object sender, RoutedEventArgs e) => ToggleTodoLine();
+    void OnBulletClicked(object sender, RoutedEventArgs e) => ToggleTodoLine();
 
     void OnDecreaseSizeClicked(object sender, RoutedEventArgs e) => ChangeFontSize(-1);
 
@@ -520,11 +520,11 @@ internal sealed partial class NoteCard : Grid
 
     void OnCoverTapped(object sender, TappedRoutedEventArgs e) => _body.Focus(FocusState.Pointer);
 
-    void OnCoverDismissed(object sender, RoutedEventArgs e) => RefreshMarkdownView();
+    void OnBodyGotFocus(object sender, RoutedEventArgs e) => RefreshMarkdownView();
 
-    void OnFinishEditClicked(object sender, RoutedEventArgs e) => RefreshMarkdownView();
+    void OnBodyLostFocus(object sender, RoutedEventArgs e) => RefreshMarkdownView();
 
-    void OnReloadClicked(object sender, RoutedEventArgs e) => SaveBodyText();
+    void OnBodyTextChanged(object sender, RoutedEventArgs e) => SaveBodyText();
 
     void OnBodySizeChanged(object sender, SizeChangedEventArgs e) => EnsureSurfaceLayer();
 

@@ -25,49 +25,49 @@ namespace Board
             _host.Restore(Note);
         }
 
-        void ApplyPinState(bool on)
+        void SetOnAllDesktops(bool on)
         {
             // The on value is passed to the host unchanged, so true and false both go through
             // SetLocked.
             _host.SetLocked(Note, on);
         }
 
-        void ApplyHostFlag(bool on)
+        void SetAppScoped(bool on)
         {
             _host.SetPinned(Note, on);
             // The pill is refreshed after the host call so it shows the updated state.
             UpdatePillText();
         }
 
-        void ArchiveNote()
+        void MakeFloating()
         {
             _host.Unlock(Note);
             UpdatePillText();
         }
 
-        void SyncNoteWithHost()
+        void StartRestick()
         {
             _host.Trash2(Note);
         }
 
-        void SyncNoteFromHost()
+        void AddStackCard()
         {
             _host.Export(Note);
         }
 
-        async void RunRefreshAsync()
+        async void CopyAsText()
         {
             // As async void, callers cannot await this, and an exception from CopyMarkdown is not
             // returned to them.
             await CopyMarkdown();
         }
 
-        void OnPrimaryTimerTick(DispatcherQueueTimer timer, object args)
+        void OnPlayTimerTick(DispatcherQueueTimer timer, object args)
         {
             UpdateMemoChips();
         }
 
-        void OnSecondaryTimerTick(DispatcherQueueTimer timer, object args)
+        void OnRecordTimerTick(DispatcherQueueTimer timer, object args)
         {
             RebuildMediaRow();
         }

@@ -130,7 +130,7 @@ internal sealed partial class NoteCard : Grid {
         if (playing && _playTimer == null) {
             _playTimer = DispatcherQueue.CreateTimer();
             _playTimer.Interval = TimeSpan.FromSeconds(1);
-            _playTimer.Tick += OnPrimaryTimerTick;
+            _playTimer.Tick += OnPlayTimerTick;
         }
         if (playing) {
             _playTimer.Start();
@@ -180,7 +180,7 @@ internal sealed partial class NoteCard : Grid {
     /// Returns whether recognized text should be kept. A stored preference of either fixed value
     /// answers without asking; any other value shows a prompt.
     /// </summary>
-    private static async Task<bool> ValidateTextAsync(string text) {
+    private static async Task<bool> KeepRecognizedTextAsync(string text) {
         string mode = Prefs.Current.ImageText;
         if (mode == StringTable.mC()) {
             return true;
@@ -263,7 +263,7 @@ internal sealed partial class NoteCard : Grid {
                 // A fresh timer is created on each start, ticking every second while recording.
                 _recordTimer = DispatcherQueue.CreateTimer();
                 _recordTimer.Interval = TimeSpan.FromSeconds(1);
-                _recordTimer.Tick += OnSecondaryTimerTick;
+                _recordTimer.Tick += OnRecordTimerTick;
                 _recordTimer.Start();
                 RebuildMediaRow();
             }

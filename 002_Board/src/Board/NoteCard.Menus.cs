@@ -255,7 +255,7 @@ sealed partial class NoteCard : Grid
         else { _sizeBox.SelectedItem = null; _sizeBox.Text = size.ToString(); }
         _loading = false;
     }
-    MenuFlyout CreateProjectFlyout()
+    MenuFlyout CreateReminderFlyout()
     {
         var builder = new ReminderMenuBuilder();
         builder.Editor = this;
@@ -279,25 +279,25 @@ sealed partial class NoteCard : Grid
         var projects = TackNote.Prefs.Current.Projects;
         foreach (var p in projects)
         {
-            var project = new FontNameHandler();
+            var project = new ProjectItemHandler();
             project.Editor = this;
             project.Name = p;
             // A project with no subfolder entry counts as having none and gets a single radio
             // item.
             var folders = TackNote.Prefs.Current.Subfolders.GetValueOrDefault(project.Name) ?? [];
             if (folders.Count == 0)
-                menu.Items.Add(UiHelpers.CreateRadioMenuItem(project.Name, StringTable.CachedString326(), Note.Project == project.Name, project.ApplyFontName));
+                menu.Items.Add(UiHelpers.CreateRadioMenuItem(project.Name, StringTable.CachedString326(), Note.Project == project.Name, project.MoveToProject));
             else
             {
                 var sub = new MenuFlyoutSubItem { Text = project.Name };
                 // The project's own entry is checked only when no subfolder is set.
-                sub.Items.Add(UiHelpers.CreateRadioMenuItem(TackNote.Loc.Localize(StringTable.CachedString1042()), StringTable.CachedString326(), Note.Project == project.Name && Note.Subfolder is null, project.ApplyFontNameDefault));
+                sub.Items.Add(UiHelpers.CreateRadioMenuItem(TackNote.Loc.Localize(StringTable.CachedString1042()), StringTable.CachedString326(), Note.Project == project.Name && Note.Subfolder is null, project.MoveToProjectRoot));
                 foreach (var s in folders)
                 {
-                    var folder = new FontNameFallbackHandler();
+                    var folder = new SubfolderItemHandler();
                     folder.Parent = project;
-                    folder.Fallback = s;
-                    sub.Items.Add(UiHelpers.CreateRadioMenuItem(folder.Fallback, StringTable.CachedString326(), Note.Project == folder.Parent.Name && Note.Subfolder == folder.Fallback, folder.ApplyFontWithFallback));
+                    folder.Subfolder = s;
+                    sub.Items.Add(UiHelpers.CreateRadioMenuItem(folder.Subfolder, StringTable.CachedString326(), Note.Project == folder.Parent.Name && Note.Subfolder == folder.Subfolder, folder.MoveToSubfolder));
                 }
                 menu.Items.Add(sub);
             }
@@ -305,9 +305,9 @@ sealed partial class NoteCard : Grid
 
         // The separator is added only when there are project items above it.
         if (projects.Count > 0) menu.Items.Add(new MenuFlyoutSeparator());
-        menu.Items.Add(UiHelpers.CreateMenuItem(TackNote.Loc.Localize(StringTable.CachedString447()), SaveChangesAsync, StringTable.CachedString365(), true));
+        menu.Items.Add(UiHelpers.CreateMenuItem(TackNote.Loc.Localize(StringTable.CachedString447()), NewProjectAsync, StringTable.CachedString365(), true));
         if (Note.Project is not null)
-            menu.Items.Add(UiHelpers.CreateMenuItem(TackNote.Loc.Localize(StringTable.CachedString1043()), ClearFormatting, null, true));
+            menu.Items.Add(UiHelpers.CreateMenuItem(TackNote.Loc.Localize(StringTable.CachedString1043()), RemoveFromProject, null, true));
     }
 
     void MoveToFolder(string? project, string? sub)
@@ -323,9 +323,9 @@ sealed partial class NoteCard : Grid
         // Compact cards lack a toolbar, so its actions are repeated at the top of the menu.
         if (_compact)
         {
-            menu.Items.Add(UiHelpers.CreateMenuItem(_recording ? TackNote.Loc.Localize(StringTable.CachedString1045()) : TackNote.Loc.Localize(StringTable.CachedString1044()), ReloadBodyAsync, StringTable.CachedString972(), true));
-            menu.Items.Add(UiHelpers.CreateMenuItem(TackNote.Loc.Localize(StringTable.CachedString1046()), SyncChecklistAsync, StringTable.CachedString1047(), true));
-            menu.Items.Add(UiHelpers.CreateMenuItem(TackNote.Loc.Localize(StringTable.CachedString1048()), RefreshLayoutAsync, StringTable.CachedString974(), true));
+            menu.Items.Add(UiHelpers.CreateMenuItem(_recording ? TackNote.Loc.Localize(StringTable.CachedString1045()) : TackNote.Loc.Localize(StringTable.CachedString1044()), ToggleRecording, StringTable.CachedString972(), true));
+            menu.Items.Add(UiHelpers.CreateMenuItem(TackNote.Loc.Localize(StringTable.CachedString1046()), PickImages, StringTable.CachedString1047(), true));
+            menu.Items.Add(UiHelpers.CreateMenuItem(TackNote.Loc.Localize(StringTable.CachedString1048()), CaptureTextAsync, StringTable.CachedString974(), true));
             var markers = new MenuFlyoutSubItem { Text = TackNote.Loc.Localize(StringTable.CachedString1049()), Icon = new FontIcon { Glyph = StringTable.CachedString978(), FontFamily = UiHelpers.IconFont } };
             var flyout = new MenuFlyout();
             FillProjectMenu(flyout);
@@ -354,20 +354,20 @@ sealed partial class NoteCard : Grid
         if (Note.Anchorless)
         {
             menu.Items.Add(UiHelpers.CreateToggleMenuItem(TackNote.Loc.Localize(StringTable.CachedString1054()), Note.FloatOnTop, SetFloatOnTop));
-            var allDesktops = UiHelpers.CreateToggleMenuItem(TackNote.Loc.Localize(StringTable.CachedString1055()), Note.OnAllDesktops, ApplyPinState);
+            var allDesktops = UiHelpers.CreateToggleMenuItem(TackNote.Loc.Localize(StringTable.CachedString1055()), Note.OnAllDesktops, SetOnAllDesktops);
             ToolTipService.SetToolTip(allDesktops, TackNote.Loc.Localize(StringTable.CachedString1056()));
             menu.Items.Add(allDesktops);
         }
         else if (!Note.Homeless)
         {
-            menu.Items.Add(UiHelpers.CreateToggleMenuItem(TackNote.Loc.Localize(StringTable.CachedString1057(), Note.AppName), Note.AppScoped, ApplyHostFlag));
-            menu.Items.Add(UiHelpers.CreateMenuItem(TackNote.Loc.Localize(StringTable.CachedString1058()), ArchiveNote, StringTable.CachedString1059(), true));
+            menu.Items.Add(UiHelpers.CreateToggleMenuItem(TackNote.Loc.Localize(StringTable.CachedString1057(), Note.AppName), Note.AppScoped, SetAppScoped));
+            menu.Items.Add(UiHelpers.CreateMenuItem(TackNote.Loc.Localize(StringTable.CachedString1058()), MakeFloating, StringTable.CachedString1059(), true));
         }
 
-        menu.Items.Add(UiHelpers.CreateMenuItem(TackNote.Loc.Localize(StringTable.CachedString1060()), SyncNoteWithHost, StringTable.CachedString350(), true));
-        menu.Items.Add(UiHelpers.CreateMenuItem(TackNote.Loc.Localize(StringTable.CachedString1061()), SyncNoteFromHost, StringTable.CachedString1062(), true));
+        menu.Items.Add(UiHelpers.CreateMenuItem(TackNote.Loc.Localize(StringTable.CachedString1060()), StartRestick, StringTable.CachedString350(), true));
+        menu.Items.Add(UiHelpers.CreateMenuItem(TackNote.Loc.Localize(StringTable.CachedString1061()), AddStackCard, StringTable.CachedString1062(), true));
         menu.Items.Add(new MenuFlyoutSeparator());
-        menu.Items.Add(UiHelpers.CreateMenuItem(TackNote.Loc.Localize(StringTable.CachedString1063()), RunRefreshAsync, null, true));
+        menu.Items.Add(UiHelpers.CreateMenuItem(TackNote.Loc.Localize(StringTable.CachedString1063()), CopyAsText, null, true));
         menu.Items.Add(UiHelpers.CreateMenuItem(TackNote.Loc.Localize(StringTable.CachedString357()), _host.Refresh, null, true));
     }
     void ShowContextMenu()
@@ -466,22 +466,22 @@ sealed partial class NoteCard : Grid
         }
     }
 
-    private sealed class FontNameHandler
+    private sealed class ProjectItemHandler
     {
         public NoteCard Editor;
         public string Name;
 
-        internal void ApplyFontName() => Editor.MoveToProjectAction(Name)();
+        internal void MoveToProject() => Editor.MoveToProjectAction(Name)();
 
-        internal void ApplyFontNameDefault() => Editor.MoveToProjectAction(Name)();
+        internal void MoveToProjectRoot() => Editor.MoveToProjectAction(Name)();
     }
 
-    private sealed class FontNameFallbackHandler
+    private sealed class SubfolderItemHandler
     {
-        public FontNameHandler Parent;
-        public string Fallback;
+        public ProjectItemHandler Parent;
+        public string Subfolder;
 
-        internal void ApplyFontWithFallback() => Parent.Editor.MoveToFolderAction(Parent.Name, Fallback)();
+        internal void MoveToSubfolder() => Parent.Editor.MoveToFolderAction(Parent.Name, Subfolder)();
     }
 
     private sealed class PriorityHandler

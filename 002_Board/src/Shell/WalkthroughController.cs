@@ -156,7 +156,7 @@ sealed class WalkthroughController
                         _watch = _coach.ScheduleAction(300, Update);            // the window hasn't caught up yet — try again in a beat
                         break;
                     }
-                    var controls = window?.View.Pages() ?? new List<(string, FrameworkElement)>();
+                    var controls = window?.View.TourTargets() ?? new List<(string, FrameworkElement)>();
                     // A tack with no anatomy controls has nothing to point at, so the whole step
                     // is skipped.
                     if (controls.Count == 0) { Advance(); break; }
@@ -251,7 +251,7 @@ sealed class WalkthroughController
                     // This uses _demo as it is, without recreating it. If the demo is gone, count
                     // is 0 and Next moves on.
                     var window = _demo is null ? null : _manager.FindWindowForNote(_demo);
-                    var count = window is null ? 0 : window.View.Pages().Count;
+                    var count = window is null ? 0 : window.View.TourTargets().Count;
                     if (_control + 1 < count)
                     {
                         _control++;
@@ -313,7 +313,7 @@ sealed class WalkthroughController
             var window = _demo is null ? null : _manager.FindWindowForNote(_demo);
             window?.WidenForTour(480);
             // Without a window the count falls back to 1, so _control becomes 0.
-            _control = Math.Max(0, (window?.View.Pages().Count ?? 1) - 1);
+            _control = Math.Max(0, (window?.View.TourTargets().Count ?? 1) - 1);
         }
         Update();
     }
@@ -388,7 +388,7 @@ sealed class WalkthroughController
             return;
         }
         WindowInterop.ForceForeground(window.Hwnd);
-        var element = window.View.Pages().FirstOrDefault(c => c.Item1 == id).Item2;
+        var element = window.View.TourTargets().FirstOrDefault(c => c.Item1 == id).Item2;
         Spotlight(element is null ? WindowInterop.GetWindowRect(window.Hwnd) : UiHelpers.GetScreenBounds(element, window.Hwnd));
     }
 
