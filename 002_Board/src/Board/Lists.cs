@@ -135,8 +135,8 @@ internal sealed class ChecklistView : Grid {
             _progress.Visibility = Visibility.Visible;
             _rows.Children.Add(_progress);
             if (_showCompleted)
-                foreach (ChecklistItem done2 in (_note.Checklist ?? []).Where(i => i.Done))
-                    _rows.Children.Add(Row(done2));
+                foreach (ChecklistItem doneItem in (_note.Checklist ?? []).Where(i => i.Done))
+                    _rows.Children.Add(Row(doneItem));
         }
         // Records what was built so that Refresh can skip rebuilding when nothing has changed.
         _builtFrom = Snapshot();
@@ -206,7 +206,7 @@ internal sealed class ChecklistView : Grid {
             // text box being typed in and lose its focus and caret.
             UpdateProgress();
         };
-        box.PreviewKeyDown += (_, ev) => Key(item, row, box, ev);
+        box.PreviewKeyDown += (_, ev) => OnItemKeyDown(item, row, box, ev);
         // In private mode copy and cut go through Copy instead of the default handling.
         box.CopyingToClipboard += (_, ev) => {
             if (IsPrivate?.Invoke() == true) {
@@ -265,7 +265,7 @@ internal sealed class ChecklistView : Grid {
             Items.Add(item);
     }
 
-    private void Key(ChecklistItem item, Grid row, TextBox box, KeyRoutedEventArgs key) {
+    private void OnItemKeyDown(ChecklistItem item, Grid row, TextBox box, KeyRoutedEventArgs key) {
         bool shift = Microsoft.UI.Input.InputKeyboardSource
             .GetKeyStateForCurrentThread(VirtualKey.Shift)
             .HasFlag(CoreVirtualKeyStates.Down);
@@ -365,7 +365,7 @@ internal sealed class TransparentBackdrop : SystemBackdrop {
     private static nint _queueController;
 
     [System.Runtime.InteropServices.DllImport("CoreMessaging.dll")]
-    private static extern int CreateDispatcherQueueController(DispatcherQueueOptions p, out nint handle);
+    private static extern int CreateDispatcherQueueController(DispatcherQueueOptions options, out nint handle);
 
     private struct DispatcherQueueOptions { public int dwSize; public int threadType; public int apartmentType; }
 

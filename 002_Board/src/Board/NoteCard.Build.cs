@@ -56,13 +56,13 @@ internal sealed partial class NoteCard : Grid
         // The body counts as being edited only while the window is active and the editor holds
         // focus; then the markdown cover is hidden.
         bool editing = _windowActive && _body.FocusState != FocusState.Unfocused;
-        bool snap = !_rich && !editing && MarkdownRenderer.HasMarkdown( Note.Text );
-        if ( snap ) MarkdownRenderer.RenderMarkdown( markdownView, Note.Text, new FontFamily( Note.FontName ?? "Segoe UI" ),
+        bool showMarkdown = !_rich && !editing && MarkdownRenderer.HasMarkdown( Note.Text );
+        if ( showMarkdown ) MarkdownRenderer.RenderMarkdown( _markdownView, Note.Text, new FontFamily( Note.FontName ?? "Segoe UI" ),
             Note.FontSize + 1, InkColor );
-        _mdCover.Visibility = snap ? Visibility.Visible : Visibility.Collapsed;
+        _mdCover.Visibility = showMarkdown ? Visibility.Visible : Visibility.Collapsed;
         // The editor is made transparent rather than collapsed under the cover, so it keeps its
         // layout and can still take focus.
-        _body.Opacity = snap ? 0 : 1;
+        _body.Opacity = showMarkdown ? 0 : 1;
     }
 
     public void LoadNote ()
@@ -104,25 +104,25 @@ internal sealed partial class NoteCard : Grid
     void TrimBodyTrailingBreaks ()
     {
         _body.Document.GetText( TextGetOptions.None, out string v );
-        int fat = 0;
-        while ( fat < v.Length && v[v.Length - 1 - fat] == '\r' ) fat++;
-        int thin = 0;
-        while ( thin < Note.Text.Length && Note.Text[Note.Text.Length - 1 - thin] == '\n' ) thin++;
+        int editorBreaks = 0;
+        while ( editorBreaks < v.Length && v[v.Length - 1 - editorBreaks] == '\r' ) editorBreaks++;
+        int noteBreaks = 0;
+        while ( noteBreaks < Note.Text.Length && Note.Text[Note.Text.Length - 1 - noteBreaks] == '\n' ) noteBreaks++;
         // The editor always keeps one final paragraph mark of its own, so it may hold one more
-        // trailing '\r' than the note has '\n'. Example: note text "a\n\n" gives thin 2, want 3.
-        int want = thin + 1;
+        // trailing '\r' than the note has '\n'. Example: note text "a\n\n" gives noteBreaks 2, want 3.
+        int want = noteBreaks + 1;
         // Past 20 trailing newlines the trim keeps only the editor's own final mark and flags the
         // note for repair instead of preserving them.
-        if ( thin > 20 )
+        if ( noteBreaks > 20 )
         {
             want = 1;
             _repairPending = true;
         }
-        if ( fat <= want ) return;
+        if ( editorBreaks <= want ) return;
         int end = v.Length - 1;
-        // Removes the surplus marks just before the final one. Example: fat 5 and want 3 clears
+        // Removes the surplus marks just before the final one. Example: editorBreaks 5 and want 3 clears
         // the range from end-2 to end, leaving the last mark in place.
-        _body.Document.GetRange( end - ( fat - want ), end ).Text = string.Empty;
+        _body.Document.GetRange( end - ( editorBreaks - want ), end ).Text = string.Empty;
     }
 
     void LoadBodyContent ()
@@ -447,16 +447,16 @@ internal sealed partial class NoteCard : Grid
         var fill = FillColor;
         var palette = ColorPalette.Current;
         Background = new SolidColorBrush( palette.WithTintAlpha( fill, Note.Opacity ) );
-        var (bordB, bordT) = palette.CreateStrokeBrush( fill );
-        BorderBrush = bordB; BorderThickness = new Thickness( bordT );
+        var (strokeBrush, strokeThickness) = palette.CreateStrokeBrush( fill );
+        BorderBrush = strokeBrush; BorderThickness = new Thickness( strokeThickness );
         if ( IsCard ) CornerRadius = new CornerRadius( palette.Radius );
         RequestedTheme = palette.DarkInk ? ElementTheme.Dark : ElementTheme.Light;
         EnsureSurfaceLayer();
-        OpacityChanged?.Invoke();
+        AppearanceChanged?.Invoke();
         _pill.Background = new SolidColorBrush( UiHelpers.ScaleColor( fill, 0.9 ) );
         _privacyCover.Background = new SolidColorBrush( fill );
     }
-    public event Action? OpacityChanged;
+    public event Action? AppearanceChanged;
 
     void EnsureSurfaceLayer ()
     {
@@ -469,7 +469,7 @@ internal sealed partial class NoteCard : Grid
             Children.Insert( 0, _surface );
             // Subscribed once, together with creating the layer, so repeated appearance changes
             // never add duplicate handlers.
-            SizeChanged += OnBodySizeChanged;
+            SizeChanged += OnSurfaceSizeChanged;
         }
         _surface.Child = ColorPalette.Current.BuildPaperTexture( new Windows.Foundation.Size( ActualWidth, ActualHeight ), FillColor );
     }

@@ -20,7 +20,7 @@ internal sealed partial class NoteCard : Grid
     /// built in the constructor.
     /// </summary>
     private readonly StackPanel _mediaRow = new() { Orientation = Orientation.Horizontal, Spacing = 6 };
-    private RichTextBlock markdownView = new()
+    private RichTextBlock _markdownView = new()
     {
         TextWrapping = TextWrapping.Wrap,
         IsTextSelectionEnabled = false,
@@ -130,7 +130,7 @@ internal sealed partial class NoteCard : Grid
         // ShouldConstrainToRootBounds false lets the menu extend past the note window's bounds,
         // which matters for a small note window.
         moreHandler.moreMenu = new MenuFlyout { ShouldConstrainToRootBounds = false };
-        moreHandler.moreMenu.Opening += moreHandler.ShowMoreMenu;
+        moreHandler.moreMenu.Opening += moreHandler.FillMoreMenu;
         _moreButton.Flyout = moreHandler.moreMenu;
         _deleteButton = CreateIconButton(StringTable.CachedString311(), Loc.Localize(StringTable.CachedString981()), 26, 13);
         _deleteButton.Click += OnDeleteClicked;
@@ -256,7 +256,7 @@ internal sealed partial class NoteCard : Grid
         ScrollViewer.SetVerticalScrollBarVisibility(_body, ScrollBarVisibility.Auto);
         ApplyThemeResources(_body, InkColor);
         _body.PreviewKeyDown += OnBodyKeyDown;
-        _mdCover.Child = new ScrollViewer { Content = markdownView, VerticalScrollBarVisibility = ScrollBarVisibility.Auto };
+        _mdCover.Child = new ScrollViewer { Content = _markdownView, VerticalScrollBarVisibility = ScrollBarVisibility.Auto };
         _bodyHost.Children.Add(_body);
         // Added after the RichEditBox so the cover sits above it in the same cell; while visible
         // it takes taps meant for the page.
@@ -526,7 +526,7 @@ internal sealed partial class NoteCard : Grid
 
     void OnBodyTextChanged(object sender, RoutedEventArgs e) => SaveBodyText();
 
-    void OnBodySizeChanged(object sender, SizeChangedEventArgs e) => EnsureSurfaceLayer();
+    void OnSurfaceSizeChanged(object sender, SizeChangedEventArgs e) => EnsureSurfaceLayer();
 
     void OnPriorityClicked(object sender, RoutedEventArgs e) => SetPriorityAction((Note.Priority + 1) % 3)();
 

@@ -25,8 +25,8 @@ internal sealed partial class NoteCard : Grid {
                 // Only files whose lowercased extension is in the accepted picture types are
                 // added; folders and other files are skipped without a notice.
                 if (item is StorageFile file && PictureTypes.Contains(file.FileType.ToLowerInvariant())) {
-                    NoteImage p = await ImageHelper.CreateNoteImageFromFileAsync(file.Path);
-                    await AddImageAsync(p);
+                    NoteImage image = await ImageHelper.CreateNoteImageFromFileAsync(file.Path);
+                    await AddImageAsync(image);
                     added++;
                 }
             }
@@ -34,8 +34,8 @@ internal sealed partial class NoteCard : Grid {
             RandomAccessStreamReference r = await data.GetBitmapAsync();
             IRandomAccessStreamWithContentType reader = await r.OpenReadAsync();
             try {
-                NoteImage p = await ImageHelper.CreateNoteImageAsync(reader);
-                await AddImageAsync(p);
+                NoteImage image = await ImageHelper.CreateNoteImageAsync(reader);
+                await AddImageAsync(image);
                 added++;
             } finally {
                 if (reader != null) {

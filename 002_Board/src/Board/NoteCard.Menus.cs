@@ -505,6 +505,6 @@ sealed partial class NoteCard : Grid
         public NoteCard Editor;
         public MenuFlyout moreMenu;
 
-        internal void ShowMoreMenu(object sender, object e) => Editor.FillContextMenu(moreMenu);
+        internal void FillMoreMenu(object sender, object e) => Editor.FillContextMenu(moreMenu);
     }
 }

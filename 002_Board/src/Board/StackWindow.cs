@@ -125,7 +125,7 @@ internal sealed class StackWindow
         // code still calls it through the subclass; a local would be collected and the next
         // message would crash.
         _subclass = WindowProc;
-        WindowInterop.SetWindowSubclass(Hwnd, _subclass, (nuint)1, UIntPtr.Zero);
+        WindowInterop.SetWindowSubclass(Hwnd, _subclass, 1, UIntPtr.Zero);
 
         _window.Activated += (_, a) => _view.SetWindowActive(a.WindowActivationState != WindowActivationState.Deactivated);
         // Focus the editor on the first real activation after ShowAndActivate.
@@ -217,7 +217,7 @@ internal sealed class StackWindow
     {
         var view = new NoteCard(Active, _host, false);
         foreach (var z in view.DragZones) Drag(z, null, stripOnly: true);
-        view.OpacityChanged += ApplyAppearance;
+        view.AppearanceChanged += ApplyAppearance;
         return view;
     }
 
@@ -227,16 +227,16 @@ internal sealed class StackWindow
     /// for a see-through note, or none) and its corner rounding.</summary>
     public void ApplyAppearance()
     {
-        var m = ColorPalette.Current;
+        var palette = ColorPalette.Current;
         // A collapsed pin never gets a backdrop, glass or transparent, whatever the palette says.
-        bool glass = m.IsGlassy && !Anchor.Collapsed;
+        bool glass = palette.IsGlassy && !Anchor.Collapsed;
         // Slightly below full opacity counts as see-through, so a stored 0.9995 still keeps the
         // plain backdrop.
         bool flat = !glass && Active.Opacity < 0.999 && !Anchor.Collapsed;
 
         if (glass)
         {
-            _root.RequestedTheme = m.GlassLight ? ElementTheme.Light : ElementTheme.Dark;
+            _root.RequestedTheme = palette.GlassLight ? ElementTheme.Light : ElementTheme.Dark;
             // Backdrops are only replaced when their type changes, so repeated calls do not
             // recreate one.
             if (_window.SystemBackdrop is not DesktopAcrylicBackdrop)
@@ -257,7 +257,7 @@ internal sealed class StackWindow
         }
 
         // The window is frameless, so set the corner ourselves.
-        int corner = m.Radius <= 0 ? 1 : m.Radius <= 8 ? 3 : 2;   // Square / Small / Round
+        int corner = palette.Radius <= 0 ? 1 : palette.Radius <= 8 ? 3 : 2;   // Square / Small / Round
         _ = DwmSetWindowAttribute(Hwnd, 33 /*DWMWA_WINDOW_CORNER_PREFERENCE*/, ref corner, 4);
     }
 
