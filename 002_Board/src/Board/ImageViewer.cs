@@ -37,7 +37,7 @@ internal sealed class ImageViewer
     private int _pixelH;
     private readonly nint _hwnd;
 
-    private bool _private => _note.IsPrivate;
+    private bool IsPrivate => _note.IsPrivate;
 
     /// <summary>Opens the note's images viewer, starting at <paramref name="start"/>, closing any viewer that is
     /// already open; does nothing while the note is locked.</summary>
@@ -55,10 +55,10 @@ internal sealed class ImageViewer
         var viewer = _open;
         if (viewer is null) return;
         if (AppLock.IsNoteLocked(viewer._note)) { viewer._window.Close(); return; }
-        CaptureProtection.SetCaptureExcluded(viewer._hwnd, viewer._private);
+        CaptureProtection.SetCaptureExcluded(viewer._hwnd, viewer.IsPrivate);
         // A private note's title is replaced with the generic one, so it never appears in the
         // window caption; a note that is no longer private gets its own title back.
-        viewer._window.Title = viewer._private || string.IsNullOrWhiteSpace(viewer._note.Title) ? Loc.Localize("Image — tack note") : Loc.Localize("{0} — tack note", viewer._note.Title.Trim());
+        viewer._window.Title = viewer.IsPrivate || string.IsNullOrWhiteSpace(viewer._note.Title) ? Loc.Localize("Image — tack note") : Loc.Localize("{0} — tack note", viewer._note.Title.Trim());
     }
 
     private ImageViewer(Note note, NoteImage start)
@@ -106,7 +106,7 @@ internal sealed class ImageViewer
             if (file is null) return;
             var package = new Windows.ApplicationModel.DataTransfer.DataPackage();
             package.SetBitmap(RandomAccessStreamReference.CreateFromStream(file));
-            ClipboardHelper.CopyToClipboard(package, _private);
+            ClipboardHelper.CopyToClipboard(package, IsPrivate);
         };
 
         var bottom = new StackPanel
@@ -122,14 +122,14 @@ internal sealed class ImageViewer
         bottom.Children.Add(copy);
         // Private notes get no Open button, because it writes the picture to a temp file and hands
         // it to another app.
-        if (!_private)
+        if (!IsPrivate)
         {
             var openExt = new Button { Content = Loc.Localize("Open") };
             ToolTipService.SetToolTip(openExt, Loc.Localize("Open this image in the default app"));
             openExt.Click += (_, _) =>
             {
                 // The note may have been made private while the window stayed open.
-                if (_private) return;
+                if (IsPrivate) return;
                 var original = ImageHelper.SaveToTempFile(ProjectFiles.ImagesDir, _images[_index].Filename);
                 if (original is not null)
                     System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(original) { UseShellExecute = true });
@@ -219,10 +219,10 @@ internal sealed class ImageViewer
 
     private async Task NavigateTo(int index)
     {
-        bool any = _images.Count > 1;
+        bool canFlip = _images.Count > 1;
         // The arrows and counter are shown only when there is more than one picture to flip
         // through.
-        _prev.Visibility = _next.Visibility = _count.Visibility = any ? Visibility.Visible : Visibility.Collapsed;
+        _prev.Visibility = _next.Visibility = _count.Visibility = canFlip ? Visibility.Visible : Visibility.Collapsed;
         _count.Text = Loc.Localize("{0} / {1}", index + 1, _images.Count);
         if (_images.Count == 0) return;
 

@@ -195,17 +195,17 @@ sealed partial class NoteCard : Grid
             c => c.Size = value,
             n => n.FontSize = value);
     }
-    void ShowQuickActions(Control target)
+    void FocusEditorWhenLoaded(Control target)
     {
         // A control that is not loaded yet cannot take focus, so focusing waits for Loaded. The
         // handler removes itself so it runs only once.
         if (!target.IsLoaded)
         {
-            target.Loaded += DoQuick;
+            target.Loaded += OnTargetLoaded;
 
-            void DoQuick(object s, RoutedEventArgs a)
+            void OnTargetLoaded(object s, RoutedEventArgs a)
             {
-                target.Loaded -= DoQuick;
+                target.Loaded -= OnTargetLoaded;
                 FocusEditor();
             }
 
@@ -215,7 +215,7 @@ sealed partial class NoteCard : Grid
         FocusEditor();
     }
 
-    void NearestLanguageMode(string lang)
+    void RememberLanguageMode(string lang)
     {
         string current = LastMarkdownMode;
         // Comparison ignores case, so "CSS" and "css" count as the same mode. A new entry is added

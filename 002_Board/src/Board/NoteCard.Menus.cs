@@ -326,28 +326,28 @@ sealed partial class NoteCard : Grid
             menu.Items.Add(UiHelpers.CreateMenuItem(_recording ? TackNote.Loc.Localize(StringTable.CachedString1045()) : TackNote.Loc.Localize(StringTable.CachedString1044()), ToggleRecording, StringTable.CachedString972(), true));
             menu.Items.Add(UiHelpers.CreateMenuItem(TackNote.Loc.Localize(StringTable.CachedString1046()), PickImages, StringTable.CachedString1047(), true));
             menu.Items.Add(UiHelpers.CreateMenuItem(TackNote.Loc.Localize(StringTable.CachedString1048()), CaptureTextAsync, StringTable.CachedString974(), true));
-            var markers = new MenuFlyoutSubItem { Text = TackNote.Loc.Localize(StringTable.CachedString1049()), Icon = new FontIcon { Glyph = StringTable.CachedString978(), FontFamily = UiHelpers.IconFont } };
+            var projectMenu = new MenuFlyoutSubItem { Text = TackNote.Loc.Localize(StringTable.CachedString1049()), Icon = new FontIcon { Glyph = StringTable.CachedString978(), FontFamily = UiHelpers.IconFont } };
             var flyout = new MenuFlyout();
             FillProjectMenu(flyout);
             // The items are moved rather than shared, because a menu item can have only one
             // parent. ToList snapshots them so the collection is not changed while it is being
             // iterated.
-            foreach (var mi in flyout.Items.ToList()) { flyout.Items.Remove(mi); markers.Items.Add(mi); }
-            menu.Items.Add(markers);
+            foreach (var mi in flyout.Items.ToList()) { flyout.Items.Remove(mi); projectMenu.Items.Add(mi); }
+            menu.Items.Add(projectMenu);
             menu.Items.Add(UiHelpers.CreateToggleMenuItem(TackNote.Loc.Localize(StringTable.CachedString1050()), _formatOn, SetFormatBarVisible));
             menu.Items.Add(new MenuFlyoutSeparator());
         }
 
-        var order = new MenuFlyoutSubItem { Text = TackNote.Loc.Localize(StringTable.CachedString1051()) };
+        var priorityMenu = new MenuFlyoutSubItem { Text = TackNote.Loc.Localize(StringTable.CachedString1051()) };
         foreach (var (level, name) in new[] { (0, TackNote.Loc.Localize(StringTable.CachedString1002())), (1, TackNote.Loc.Localize(StringTable.CachedString1052())), (2, TackNote.Loc.Localize(StringTable.CachedString1053())) })
         {
             var priority = new PriorityHandler();
             priority.Editor = this;
             priority.level = level;
-            order.Items.Add(UiHelpers.CreateRadioMenuItem(name, StringTable.CachedString335(), Note.Priority == priority.level, priority.SetPriority));
+            priorityMenu.Items.Add(UiHelpers.CreateRadioMenuItem(name, StringTable.CachedString335(), Note.Priority == priority.level, priority.SetPriority));
         }
 
-        menu.Items.Add(order);
+        menu.Items.Add(priorityMenu);
         menu.Items.Add(new MenuFlyoutSeparator());
         // Anchorless notes get window options. Anchored notes get app-scope and archive options.
         // Homeless notes get neither.
