@@ -386,7 +386,7 @@ internal sealed partial class BoardCanvas
         internal void OnNoteDoubleTapped(object sender, DoubleTappedRoutedEventArgs e)
         {
             e.Handled = true;
-            View._manager.Lock(note);
+            View._manager.Open(note);
         }
     }
 

@@ -202,17 +202,17 @@ internal sealed partial class BoardCanvas
             menu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString415()), RunLast, StringTable.CachedString311(), true));
         }
 
-        internal void RunPrimary() => Board._manager.Lock(note);
+        internal void RunPrimary() => Board._manager.Open(note);
 
-        internal void RunSecondary() => Board._manager.Share(note);
+        internal void RunSecondary() => Board._manager.OpenExpanded(note);
 
         internal void RunAnchorless() => Board._manager.RestickNote(note);
 
-        internal void RunHome() => Board._manager.Trash2(note);
+        internal void RunHome() => Board._manager.StartRestick(note);
 
-        internal void RunBoardOnly() => Board._manager.Trash2(note);
+        internal void RunBoardOnly() => Board._manager.StartRestick(note);
 
-        internal void RunLast() => Board._manager.Pin(note);
+        internal void RunLast() => Board._manager.TrashNote(note);
     }
 
     private sealed class NoteDoubleTapHandler
@@ -222,7 +222,7 @@ internal sealed partial class BoardCanvas
 
         internal void OnDoubleTapped(object sender, DoubleTappedRoutedEventArgs e)
         {
-            Board._manager.Lock(note);
+            Board._manager.Open(note);
         }
     }
 
@@ -270,12 +270,12 @@ internal sealed partial class BoardCanvas
 
         internal void OnFirstClick(object sender, RoutedEventArgs e)
         {
-            Board._manager.Lock(note);
+            Board._manager.Open(note);
         }
 
         internal void OnSecondClick(object sender, RoutedEventArgs e)
         {
-            Board._manager.Share(note);
+            Board._manager.OpenExpanded(note);
         }
     }
 

@@ -750,7 +750,7 @@ moreMenu!.Items.Clear();
 moreMenu!.Items.Add(UiHelpers.CreateToggleMenuItem(global::TackNote.Loc.Localize(StringTable.di()), global::TackNote.Prefs.Current.BoardCompact, canvas!.SetBoardCompact));
 moreMenu!.Items.Add(UiHelpers.CreateMenuItem(global::TackNote.Loc.Localize(StringTable.dk()), canvas.ShowNoteCount, null, true));
 moreMenu!.Items.Add(new MenuFlyoutSeparator());
-moreMenu!.Items.Add(UiHelpers.CreateMenuItem(global::TackNote.Loc.Localize(StringTable.CachedString357()), canvas._manager.Refresh, null, true));
+moreMenu!.Items.Add(UiHelpers.CreateMenuItem(global::TackNote.Loc.Localize(StringTable.CachedString357()), canvas._manager.OpenSettings, null, true));
 }
 
 internal void OnBarSizeChanged(object sender, global::Microsoft.UI.Xaml.SizeChangedEventArgs e)

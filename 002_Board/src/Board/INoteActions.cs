@@ -8,25 +8,25 @@ namespace Board;
 /// </summary>
 interface INoteActions
 {
-    void ApplyOptions(Note note, NoteCard card);
-    void Pin(Note note);
-    void Unpin(Note note);
-    void Lock(Note note);
-    void Unlock(Note note);
-    void Trash2(Note note);
-    void SetPinned(Note note, bool value);
-    void Restore(Note note);
-    void Export(Note note);
-    void Attach(StackWindow window);
-    bool IsAttached(StackWindow window);
-    void AttachTo(StackWindow window, Note note);
-    void SetLocked(Note note, bool value);
-    void Share(Note note);
+    void ApplyChange(Note note, NoteCard card);
+    void TrashNote(Note note);
+    void Collapse(Note note);
+    void Open(Note note);
+    void MakeFloating(Note note);
+    void StartRestick(Note note);
+    void SetAppScoped(Note note, bool appScoped);
+    void UpdateTopmost(Note note);
+    void AddCard(Note note);
+    void UpdateDropTarget(StackWindow window);
+    bool TryDropOnTarget(StackWindow window);
+    void DetachCard(StackWindow window, Note note);
+    void SetOnAllDesktops(Note note, bool allDesktops);
+    void OpenExpanded(Note note);
     /// <summary>
     /// Check this before showing private note content.
     /// </summary>
     bool PrivateUnlocked { get; }
     Task<bool> CheckUnlockAsync();
-    void Rename(Note note);
-    void Refresh();
+    void UpdatePrivacy(Note note);
+    void OpenSettings();
 }

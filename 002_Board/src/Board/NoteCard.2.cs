@@ -371,7 +371,7 @@ internal sealed partial class NoteCard : Grid
 
     bool IsPrivateNote() => Note.IsPrivate;
 
-    void OnShowNoteClicked(object sender, RoutedEventArgs e) => _host.Unpin(Note);
+    void OnShowNoteClicked(object sender, RoutedEventArgs e) => _host.Collapse(Note);
 
     void OnPlainFormatClicked(object sender, RoutedEventArgs e) => SetViewMode(false, false, false);
 
@@ -432,11 +432,11 @@ internal sealed partial class NoteCard : Grid
 
     void ClearFormatting() => MoveToFolder(null, null);
 
-    void OnEditClicked(object sender, RoutedEventArgs e) => _host.Pin(Note);
+    void OnEditClicked(object sender, RoutedEventArgs e) => _host.TrashNote(Note);
 
-    void OnDeleteNoteClicked(object sender, RoutedEventArgs e) => _host.Lock(Note);
+    void OnDeleteNoteClicked(object sender, RoutedEventArgs e) => _host.Open(Note);
 
-    void OnMoveNoteClicked(object sender, RoutedEventArgs e) => _host.Share(Note);
+    void OnMoveNoteClicked(object sender, RoutedEventArgs e) => _host.OpenExpanded(Note);
 
     void OnBodyKeyDown2(object sender, KeyRoutedEventArgs e)
     {

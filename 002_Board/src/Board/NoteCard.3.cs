@@ -368,7 +368,7 @@ sealed partial class NoteCard : Grid
         menu.Items.Add(UiHelpers.CreateMenuItem(TackNote.Loc.Localize(StringTable.CachedString1061()), SyncNoteFromHost, StringTable.CachedString1062(), true));
         menu.Items.Add(new MenuFlyoutSeparator());
         menu.Items.Add(UiHelpers.CreateMenuItem(TackNote.Loc.Localize(StringTable.CachedString1063()), RunRefreshAsync, null, true));
-        menu.Items.Add(UiHelpers.CreateMenuItem(TackNote.Loc.Localize(StringTable.CachedString357()), _host.Refresh, null, true));
+        menu.Items.Add(UiHelpers.CreateMenuItem(TackNote.Loc.Localize(StringTable.CachedString357()), _host.OpenSettings, null, true));
     }
     void ShowContextMenu()
     {

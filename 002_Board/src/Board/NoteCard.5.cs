@@ -229,7 +229,7 @@ internal sealed partial class NoteCard : Grid {
         NotifyNoteChanged();
         UpdateIndicators();
         UpdatePrivacyCover();
-        _host.Rename(Note);
+        _host.UpdatePrivacy(Note);
     }
 
     private async Task ToggleRecordingAsync() {

@@ -220,7 +220,7 @@ internal sealed partial class NoteCard : Grid
     {
         if ( _loading ) return;
         Note.Touch();
-        _host.ApplyOptions( Note, this );
+        _host.ApplyChange( Note, this );
     }
 
     void OnBodyKeyDown ( object sender, KeyRoutedEventArgs e )

@@ -22,37 +22,37 @@ namespace Board
             Note.FloatOnTop = on;
             NotifyNoteChanged();
             UpdatePillText();
-            _host.Restore(Note);
+            _host.UpdateTopmost(Note);
         }
 
         void ApplyPinState(bool on)
         {
             // The on value is passed to the host unchanged, so true and false both go through
-            // SetLocked.
-            _host.SetLocked(Note, on);
+            // SetOnAllDesktops.
+            _host.SetOnAllDesktops(Note, on);
         }
 
         void ApplyHostFlag(bool on)
         {
-            _host.SetPinned(Note, on);
+            _host.SetAppScoped(Note, on);
             // The pill is refreshed after the host call so it shows the updated state.
             UpdatePillText();
         }
 
         void ArchiveNote()
         {
-            _host.Unlock(Note);
+            _host.MakeFloating(Note);
             UpdatePillText();
         }
 
         void SyncNoteWithHost()
         {
-            _host.Trash2(Note);
+            _host.StartRestick(Note);
         }
 
         void SyncNoteFromHost()
         {
-            _host.Export(Note);
+            _host.AddCard(Note);
         }
 
         async void RunRefreshAsync()

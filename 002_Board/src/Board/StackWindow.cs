@@ -414,7 +414,7 @@ internal sealed class StackWindow
 
             var contextMenu = new MenuFlyout { ShouldConstrainToRootBounds = false };
             contextMenu.Items.Add(UiHelpers.CreateMenuItem(
-                Loc.Localize(StringTable.CachedString1101()), () => _host.AttachTo(this, note), null, true));
+                Loc.Localize(StringTable.CachedString1101()), () => _host.DetachCard(this, note), null, true));
             flap.ContextFlyout = contextMenu;
             _flaps.Children.Add(flap);
         }
@@ -577,7 +577,7 @@ internal sealed class StackWindow
         if (!Anchor.Collapsed) return;
         Anchor.Collapsed = false;
         SetCollapsed(false, moveWindow: true);
-        _host.ApplyOptions(Anchor, _view);
+        _host.ApplyChange(Anchor, _view);
     }
 
     private void SetCollapsed(bool collapsed, bool moveWindow)
@@ -671,7 +671,7 @@ internal sealed class StackWindow
                 SwpNoSize | SwpNoZOrder | SwpNoActivate);
             // Each move lets the host check this window against other stacks, for the drop ring
             // and attaching.
-            _host.Attach(this);
+            _host.UpdateDropTarget(this);
         };
 
         void Finish(bool release)
@@ -685,7 +685,7 @@ internal sealed class StackWindow
                 UserDragging = false;
                 // A drag that ended over another stack leaves it to the host; only a free drop
                 // saves the new position.
-                if (!_host.IsAttached(this))
+                if (!_host.TryDropOnTarget(this))
                 {
                     PersistGeometry();
                     return;

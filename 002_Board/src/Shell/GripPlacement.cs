@@ -135,7 +135,7 @@ internal sealed class GripPlacement : IDisposable
          // The snooze time is computed in local time and stored as UTC.
          if (action == StringTable.sH()) _manager.SetReminderAt(note, ComputeSnoozeTime(snooze, firedAt, DateTime.Now).ToUniversalTime());
          else if (action == StringTable.si()) _manager.ClearReminder(note);
-         else _manager.Lock(note);
+         else _manager.Open(note);
       });
    }
 

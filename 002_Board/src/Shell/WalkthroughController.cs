@@ -355,7 +355,7 @@ sealed class WalkthroughController
         if (_demo is not null && _manager.Notes.Contains(_demo))
         {
             var window = _manager.FindWindowForNote(_demo);
-            if (window is not null && !window.IsShown) _manager.Unlock(_demo);
+            if (window is not null && !window.IsShown) _manager.MakeFloating(_demo);
             return _demo;
         }
         var work = _display.WorkArea;

@@ -67,7 +67,7 @@ public sealed class App : Application, IXamlMetadataProvider
         _tray.Invoked += ExecuteAction;
         // These lambdas read _manager when the tray raises them, not now, so assigning _manager a
         // few lines below is early enough as long as the tray raises nothing during construction.
-        _tray.JumpRequested += note => _manager.Lock(note);
+        _tray.JumpRequested += note => _manager.Open(note);
         _tray.RecentNotes = () => _manager.GetRecentNotes(8).ToList();
         _tray.SessionLocked += () => _manager?.LockPrivate();
         _mouse = new MouseHook(queue, ExecuteAction);
@@ -442,7 +442,7 @@ public sealed class App : Application, IXamlMetadataProvider
             // A note link whose id is missing or unknown falls through to showing the board.
             if (noteId is Guid id && _manager.FindNoteById(id) is Note note)
             {
-                _manager.Lock(note);
+                _manager.Open(note);
                 return;
             }
         }

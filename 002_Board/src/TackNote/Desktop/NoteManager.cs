@@ -498,7 +498,7 @@ internal sealed class NoteManager : INoteActions
     }
 
     /// Opens the note in a large standalone window centred on the primary display.
-    public void Share(Note note)
+    public void OpenExpanded(Note note)
     {
         var window = new Window { Title = WindowTitleFor(note) };
         window.AppWindow.SetIcon(Path.Combine(AppContext.BaseDirectory, StringTable.CachedString318()));
@@ -571,7 +571,7 @@ internal sealed class NoteManager : INoteActions
         // An anchored note that isn't being restuck is opened at its app instead of being moved.
         if (!w.Anchor.Anchorless && !w.Resticking)
         {
-            Lock(note);
+            Open(note);
             return;
         }
         RectInt32 area = DisplayArea.Primary.WorkArea;
@@ -586,7 +586,7 @@ internal sealed class NoteManager : INoteActions
     }
 
     /// Shows the note on all virtual desktops, or pins it to the one its window is on.
-    public void SetLocked(Note note, bool allDesktops)
+    public void SetOnAllDesktops(Note note, bool allDesktops)
     {
         StackWindow? w = WindowOf(note);
         note.OnAllDesktops = allDesktops;
@@ -875,7 +875,7 @@ internal sealed class NoteManager : INoteActions
         if (answer is not { } choice) return;
         // The second option scopes the note to the whole app. The check flag remembers the choice
         // as the default.
-        if (choice.Item1 == 1) SetPinned(note, true);
+        if (choice.Item1 == 1) SetAppScoped(note, true);
         if (choice.Item2)
         {
             Prefs.Current.DocumentScope = choice.Item1 == 1 ? StringTable.CachedString325() : StringTable.CachedString1294();
@@ -1015,7 +1015,7 @@ internal sealed class NoteManager : INoteActions
             CreateNoteAtTarget();
             return;
         }
-        Export(w.Active);
+        AddCard(w.Active);
     }
 
     public void CreateWelcomeNote()
@@ -1034,7 +1034,7 @@ internal sealed class NoteManager : INoteActions
         AddWindowForNote(note, false);
     }
 
-    public void ApplyOptions(Note note, NoteCard? source)
+    public void ApplyChange(Note note, NoteCard? source)
     {
         _store.RestartSaveTimer();
         StackWindow? w = WindowOf(note);
@@ -1049,7 +1049,7 @@ internal sealed class NoteManager : INoteActions
     }
 
     /// Moves the note to the trash, offering an undo.
-    public void Pin(Note note)
+    public void TrashNote(Note note)
     {
         StackWindow? w = WindowOf(note);
         if (w != null && !w.RemoveNote(note))
@@ -1068,10 +1068,10 @@ internal sealed class NoteManager : INoteActions
     public void DeleteNotesWithUndo(List<Note> notes)
     {
         if (notes.Count == 0) return;
-        // A single note uses Pin, so it gets the singular message.
+        // A single note uses TrashNote, so it gets the singular message.
         if (notes.Count == 1)
         {
-            Pin(notes[0]);
+            TrashNote(notes[0]);
             return;
         }
         foreach (Note n in notes)
@@ -1133,7 +1133,7 @@ internal sealed class NoteManager : INoteActions
     }
 
     /// Collapses the note's window.
-    public void Unpin(Note note)
+    public void Collapse(Note note)
     {
         WindowOf(note)?.Collapse();
         _store.RestartSaveTimer();
@@ -1141,12 +1141,12 @@ internal sealed class NoteManager : INoteActions
 
     /// Opens the note, and for an anchored one brings up or starts the app,
     /// document or page it belongs to.
-    public void Lock(Note note)
+    public void Open(Note note)
     {
         StackWindow? w = WindowOf(note);
         if (w == null)
         {
-            if (note.Homeless && !note.IsBoard) Share(note);
+            if (note.Homeless && !note.IsBoard) OpenExpanded(note);
             return;
         }
         int index = w.Notes.IndexOf(note);
@@ -1321,7 +1321,7 @@ internal sealed class NoteManager : INoteActions
     }
 
     /// Turns the note's stack into a floating window where it stands.
-    public void Unlock(Note note)
+    public void MakeFloating(Note note)
     {
         StackWindow? w = WindowOf(note);
         if (w == null) return;
@@ -1346,7 +1346,7 @@ internal sealed class NoteManager : INoteActions
     }
 
     /// Puts the note into restick mode, giving it a window first if it has none.
-    public void Trash2(Note note)
+    public void StartRestick(Note note)
     {
         StackWindow? w = WindowOf(note);
         if (w == null)
@@ -1418,7 +1418,7 @@ internal sealed class NoteManager : INoteActions
     }
 
     /// Scopes the note's stack to the whole app rather than one title.
-    public void SetPinned(Note note, bool appScoped)
+    public void SetAppScoped(Note note, bool appScoped)
     {
         // A note without a window is scoped alone.
         List<Note> notes = WindowOf(note)?.Notes ?? [note];
@@ -1432,7 +1432,7 @@ internal sealed class NoteManager : INoteActions
         NotesChanged?.Invoke();
     }
 
-    public void Restore(Note note)
+    public void UpdateTopmost(Note note)
     {
         StackWindow? w = WindowOf(note);
         if (w == null) return;
@@ -1445,7 +1445,7 @@ internal sealed class NoteManager : INoteActions
     }
 
     /// Adds a new card to the note's stack, in the next colour along.
-    public void Export(Note note)
+    public void AddCard(Note note)
     {
         if (TrialExpired()) return;
         StackWindow? w = WindowOf(note);
@@ -1481,7 +1481,7 @@ internal sealed class NoteManager : INoteActions
     }
 
     /// While a window is dragged, rings the window under its centre as a drop target.
-    public void Attach(StackWindow w)
+    public void UpdateDropTarget(StackWindow w)
     {
         var rect = w.WindowRect;
         // The hit test uses the dragged window's centre against each other window's half-open
@@ -1510,7 +1510,7 @@ internal sealed class NoteManager : INoteActions
     }
 
     /// On drop, merges the dragged window into the ringed one, if any.
-    public bool IsAttached(StackWindow w)
+    public bool TryDropOnTarget(StackWindow w)
     {
         StackWindow? target = _stickHover;
         // The hover is cleared on every drop, whether or not a merge happens.
@@ -1566,7 +1566,7 @@ internal sealed class NoteManager : INoteActions
     }
 
     /// Pulls one card out of a stack into a window of its own.
-    public void AttachTo(StackWindow w, Note note)
+    public void DetachCard(StackWindow w, Note note)
     {
         // A stack must keep at least one card, and the note must belong to this window.
         if (w.Notes.Count < 2 || !w.Notes.Contains(note)) return;
@@ -1607,9 +1607,9 @@ internal sealed class NoteManager : INoteActions
         NotesChanged?.Invoke();
     }
 
-    public void Rename(Note note) => RefreshPrivacy();
+    public void UpdatePrivacy(Note note) => RefreshPrivacy();
 
-    public void Refresh() => OpenSettingsRequested?.Invoke();
+    public void OpenSettings() => OpenSettingsRequested?.Invoke();
 
     public void RefreshWindowChrome()
     {
@@ -1925,7 +1925,7 @@ internal sealed class NoteManager : INoteActions
         if (++_pillTick % 3 == 0) RefreshPills();
     }
 
-    private void OnCloseRequested(StackWindow w) => Pin(w.Active);
+    private void OnCloseRequested(StackWindow w) => TrashNote(w.Active);
 
     private async void CheckLicenseNeeded()
     {
