@@ -82,7 +82,7 @@ internal sealed class ChecklistView : Grid {
     /// </summary>
     private string Snapshot() =>
         string.Join(
-            Nl.S0,
+            Separators.Newline,
             (_note.Checklist ?? [])
                 .Select(i => $"{i.Id}{""}{i.Text}{""}{i.Done}{""}{i.Indent}")
         ) + ""

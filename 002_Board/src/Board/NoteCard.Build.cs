@@ -138,7 +138,7 @@ internal sealed partial class NoteCard : Grid
         }
         // The editor uses '\r' as its paragraph break, and the note's line separator is swapped
         // for the soft break; SaveBodyText reverses both mappings.
-        _body.Document.SetText( TextSetOptions.None, Note.Text.Replace( Sync.LineSep, Sync.Soft ).Replace( '\n', '\r' ) );
+        _body.Document.SetText( TextSetOptions.None, Note.Text.Replace( LineBreaks.LineSep, LineBreaks.Soft ).Replace( '\n', '\r' ) );
         ApplyDefaultFormat();
     }
 
@@ -163,7 +163,7 @@ internal sealed partial class NoteCard : Grid
         // Drops the final paragraph mark the editor always appends, so an unchanged body compares
         // equal to Note.Text.
         if ( raw.EndsWith( '\r' ) ) raw = raw[..^1];
-        string text = raw.Replace( Sync.LineSep, Sync.Newline ).Replace( Sync.Soft, Sync.LineSep ).Replace( '\r', '\n' );
+        string text = raw.Replace( LineBreaks.LineSep, LineBreaks.Newline ).Replace( LineBreaks.Soft, LineBreaks.LineSep ).Replace( '\r', '\n' );
         byte[]? rich = null;
         if ( _rich )
         {

@@ -1,7 +1,7 @@
 namespace Board;
 
 /// <summary>Line breaks between a note's stored text and the editor's text.</summary>
-internal static class Sync
+internal static class LineBreaks
 {
     /// <summary>The note's line separator (U+2028) inside a paragraph.</summary>
     public const string LineSep = "\u2028";
@@ -16,7 +16,7 @@ internal static class MathLine
     public const string EqualsSign = " = ";
 }
 
-internal static class Nl
+internal static class Separators
 {
-    public const string S0 = "\n";
+    public const string Newline = "\n";
 }
