@@ -41,14 +41,14 @@ internal static class AppLock
             {
                 // Any result other than Verified (cancelled, busy, device missing) counts as
                 // refusal.
-                if (await UserConsentVerifierInterop.RequestVerificationForWindowAsync(WindowInterop.MainWindowHandle(), message)
+                if (await UserConsentVerifierInterop.RequestVerificationForWindowAsync(WindowInterop.GetActiveWindow(), message)
                        != UserConsentVerificationResult.Verified) return false;
             }
             else
             {
                 // Hello unavailable: fall back to the Windows credential prompt.
                 Logger.WriteLine($"Security.Unlock: Hello {availability} — trying credential prompt");
-                if (!await CredentialPrompt.PromptForCredentialsAsync(WindowInterop.MainWindowHandle(), message)) return false;
+                if (!await CredentialPrompt.PromptForCredentialsAsync(WindowInterop.GetActiveWindow(), message)) return false;
             }
         }
         catch (Exception ex) { Logger.WriteLine("Security.Unlock: " + ex.Message); return false; }

@@ -450,7 +450,7 @@ internal static class DialogPrompts
        // AppWindow sizes are physical pixels, so the logical size is scaled.
        nint hWnd = WinRT.Interop.WindowNative.GetWindowHandle(window);
        double scale = WindowInterop.GetDpiScale(hWnd);
-       WindowInterop.MonitorWorkArea cursor;
+       WindowInterop.ScreenPoint cursor;
 
        WindowInterop.GetCursorPos(out cursor);
 

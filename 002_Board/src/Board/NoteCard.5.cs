@@ -167,7 +167,7 @@ internal sealed partial class NoteCard : Grid {
         foreach (string format in PictureTypes) {
             picker.FileTypeFilter.Add(format);
         }
-        InitializeWithWindow.Initialize(picker, WindowInterop.MainWindowHandle());
+        InitializeWithWindow.Initialize(picker, WindowInterop.GetActiveWindow());
         // A cancelled picker yields an empty list, so nothing is added.
         IReadOnlyList<StorageFile> files = await picker.PickMultipleFilesAsync();
         foreach (StorageFile file in files) {

@@ -33,10 +33,10 @@ internal static class WindowInterop
     public struct NativePoint { public int X, Y; }
 
     /// <summary>POINT: a cursor position, a client origin, the point of a low-level mouse hook.</summary>
-    public struct MonitorWorkArea
+    public struct ScreenPoint
     {
         public int X, Y;
-        public static implicit operator NativePoint(MonitorWorkArea p) => new() { X = p.X, Y = p.Y };
+        public static implicit operator NativePoint(ScreenPoint p) => new() { X = p.X, Y = p.Y };
     }
 
     /// <summary>NOTIFYICONDATAW</summary>
@@ -149,7 +149,7 @@ internal static class WindowInterop
     [DllImport("kernel32.dll")] private static extern bool CloseHandle(nint handle);
 
     /// <summary>GetActiveWindow: this (the UI) thread's active window, the one the user is working in.</summary>
-    [DllImport("user32.dll", EntryPoint = "GetActiveWindow")] public static extern nint MainWindowHandle();
+    [DllImport("user32.dll", EntryPoint = "GetActiveWindow")] public static extern nint GetActiveWindow();
 
     // ---- position and style
 
@@ -165,19 +165,19 @@ internal static class WindowInterop
     /// <summary>GetDpiForSystem</summary>
     [DllImport("user32.dll", EntryPoint = "GetDpiForSystem")] public static extern uint GetSystemDpi();
     /// <summary>ClientToScreen on a zero point: the client area's top-left in screen pixels.</summary>
-    [DllImport("user32.dll", EntryPoint = "ClientToScreen")] public static extern bool GetClientOrigin(nint hWnd, ref MonitorWorkArea point);
+    [DllImport("user32.dll", EntryPoint = "ClientToScreen")] public static extern bool GetClientOrigin(nint hWnd, ref ScreenPoint point);
 
     // ---- rectangles and cursor
 
     [DllImport("user32.dll")] public static extern bool GetWindowRect(nint hWnd, out WindowRect rect);
-    [DllImport("user32.dll")] public static extern bool GetCursorPos(out MonitorWorkArea point);
+    [DllImport("user32.dll")] public static extern bool GetCursorPos(out ScreenPoint point);
 
     // ---- resize drag: the pointer is released and the press handed to Windows as a border press
 
     /// <summary>ReleaseCapture</summary>
-    [DllImport("user32.dll", EntryPoint = "ReleaseCapture")] public static extern bool B();
+    [DllImport("user32.dll", EntryPoint = "ReleaseCapture")] public static extern bool ReleaseCapture();
     /// <summary>SendMessageW</summary>
-    [DllImport("user32.dll", EntryPoint = "SendMessageW")] public static extern nint B(nint hWnd, uint msg, nint wParam, nint lParam);
+    [DllImport("user32.dll", EntryPoint = "SendMessageW")] public static extern nint SendMessage(nint hWnd, uint msg, nint wParam, nint lParam);
 
     // ---- hooks, subclassing, tray
 

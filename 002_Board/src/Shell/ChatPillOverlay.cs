@@ -233,7 +233,7 @@ internal sealed class ChatPillOverlay
 		{
 			// Only the X and Y at the start of the hook structure are read, in screen coordinates,
 			// to test against the list rectangles.
-			var pt = Marshal.PtrToStructure<WindowInterop.MonitorWorkArea>(r);
+			var pt = Marshal.PtrToStructure<WindowInterop.ScreenPoint>(r);
 			if (_lists.Any(l => pt.X >= l.Left && pt.X < l.Right && pt.Y >= l.Top && pt.Y < l.Bottom))
 				OnWheel();
 		}

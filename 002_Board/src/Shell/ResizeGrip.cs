@@ -34,8 +34,8 @@ internal sealed class ResizeGrip : Grid
          if (!e.GetCurrentPoint(this).Properties.IsLeftButtonPressed) return;
          // Marking the press handled stops it bubbling to parent handlers such as window dragging.
          e.Handled = true;
-         WindowInterop.B();
-         WindowInterop.B(hwnd, WmNcLButtonDown, hitTest, IntPtr.Zero);
+         WindowInterop.ReleaseCapture();
+         WindowInterop.SendMessage(hwnd, WmNcLButtonDown, hitTest, IntPtr.Zero);
       };
    }
 

@@ -27,7 +27,7 @@ internal static class TreeRowScanner
     private static readonly ConcurrentDictionary<nint, UiAutomation.IUIAutomationElement> Trees = new();
 
     [DllImport("user32.dll")]
-    private static extern nint WindowFromPoint(WindowInterop.MonitorWorkArea point);
+    private static extern nint WindowFromPoint(WindowInterop.ScreenPoint point);
     [DllImport("user32.dll")]
     private static extern nint GetAncestor(nint hwnd, uint flags);
 
@@ -108,7 +108,7 @@ internal static class TreeRowScanner
     /// <summary>Whether the window itself, not one above it, is what shows at the row's middle.</summary>
     private static bool OnTop(nint hwnd, WindowInterop.WindowRect r)
     {
-        var mid = new WindowInterop.MonitorWorkArea { X = (r.Left + r.Right) / 2, Y = (r.Top + r.Bottom) / 2 };
+        var mid = new WindowInterop.ScreenPoint { X = (r.Left + r.Right) / 2, Y = (r.Top + r.Bottom) / 2 };
         return GetAncestor(WindowFromPoint(mid), GaRoot) == hwnd;
     }
 }

@@ -28,7 +28,7 @@ static class UiHelpers
         // RasterizationScale converts those units to physical pixels. At a scale of 1.5, an
         // element 100 wide becomes 150 pixels.
         double s = el.XamlRoot.RasterizationScale;
-        var o = default(WindowInterop.MonitorWorkArea);
+        var o = default(WindowInterop.ScreenPoint);
         // The target window's client origin is added so the result is in screen coordinates rather
         // than window-relative ones.
         WindowInterop.GetClientOrigin(target, ref o);

@@ -973,7 +973,7 @@ internal sealed class NoteManager : INoteActions
     public void CreateNoteAtCursor(bool onTop, string text = "")
     {
         if (TrialExpired()) return;
-        WindowInterop.GetCursorPos(out WindowInterop.MonitorWorkArea cursor);
+        WindowInterop.GetCursorPos(out WindowInterop.ScreenPoint cursor);
         double scale = SystemScale;
         // Floating notes cascade 24 DIP per window and wrap after six. For example, the 7th window
         // has no offset.
@@ -1355,7 +1355,7 @@ internal sealed class NoteManager : INoteActions
             note.Homeless = false;
             w = new StackWindow([note], this);
             Track(w);
-            WindowInterop.GetCursorPos(out WindowInterop.MonitorWorkArea cursor);
+            WindowInterop.GetCursorPos(out WindowInterop.ScreenPoint cursor);
             double scale = SystemScale;
             // The new window is centred horizontally on the cursor, 60 DIP above it.
             note.OffsetX = Math.Round(cursor.X / scale) - 170;
