@@ -14,7 +14,7 @@ static partial class MarkdownRenderer
 {
     // Detection only: # heading, ``` fence, **bold**, *italic*, `code`, [text](url).
     public static bool HasMarkdown(string t) =>
-        MdHead().IsMatch(t) || t.Contains("```") || MdBold2().IsMatch(t) || MdBold().IsMatch(t)
+        MdHead().IsMatch(t) || t.Contains("```") || MdBold().IsMatch(t) || MdItalic().IsMatch(t)
         || MdCode().IsMatch(t) || MdLink().IsMatch(t);
 
     public static void RenderMarkdown(RichTextBlock box, string text, FontFamily font, double baseSize, Color fg)
@@ -86,10 +86,10 @@ static partial class MarkdownRenderer
     private static partial Regex MdHead();
 
     [GeneratedRegex(@"\*\*[^*\n]+\*\*")]
-    private static partial Regex MdBold2();
+    private static partial Regex MdBold();
 
     [GeneratedRegex(@"(?<!\*)\*[^*\n]+\*(?!\*)")]
-    private static partial Regex MdBold();
+    private static partial Regex MdItalic();
 
     [GeneratedRegex(@"`[^`\n]+`")]
     private static partial Regex MdCode();
