@@ -21,9 +21,9 @@ internal static class DialogPrompts
        private set;
    }
 
-   public static Task<string?> TextPrompt(string title, string message, string placeholder, string confirm)
+   public static Task<string?> TextPrompt(string title, string message, string initialText, string confirm)
    {
-       TextBox box = new() { Text = placeholder, PlaceholderText = title };
+       TextBox box = new() { Text = initialText, PlaceholderText = title };
        StackPanel panel = new() { Spacing = 12 };
 
        panel.Children.Add(new TextBlock { Text = message, TextWrapping = TextWrapping.Wrap });
@@ -268,7 +268,7 @@ internal static class DialogPrompts
            });
    }
 
-   public static Task<BackupManager.BackupEntry?> ItemListPrompt(IReadOnlyList<BackupManager.BackupEntry> all)
+   public static Task<BackupManager.BackupEntry?> BackupPrompt(IReadOnlyList<BackupManager.BackupEntry> all)
    {
        ListView list = new() { SelectionMode = ListViewSelectionMode.Single, Height = 300 };
 
@@ -357,10 +357,10 @@ internal static class DialogPrompts
        app.SetIcon(Path.Combine(AppContext.BaseDirectory, StringTable.CachedString318()));
 
        Button ok = new() { Content = confirm, Style = (Style)Application.Current.Resources[StringTable.CachedString344()], MinWidth = 96 };
-       Button ko = new() { Content = TackNote.Loc.Localize(StringTable.fh()), MinWidth = 96 };
+       Button cancel = new() { Content = TackNote.Loc.Localize(StringTable.fh()), MinWidth = 96 };
        StackPanel buttons = new() { Orientation = Orientation.Horizontal, Spacing = 8, HorizontalAlignment = HorizontalAlignment.Right };
 
-       buttons.Children.Add(ko);
+       buttons.Children.Add(cancel);
        buttons.Children.Add(ok);
 
        Grid root = UiHelpers.CreateRowGrid([UiHelpers.Auto, UiHelpers.Auto, UiHelpers.Auto]);
@@ -401,7 +401,7 @@ internal static class DialogPrompts
                Finish(true);
            }
        };
-       ko.Click += (_, _) =>
+       cancel.Click += (_, _) =>
        {
            Finish(false);
        };

@@ -625,7 +625,7 @@ sealed class SettingsWindow
                 status.Text = Licensing.CheckInStanding.Kind == Licensing.StandingKind.Lapsed ? Loc.Localize(StringTable.LicenseLapsed()) : Loc.Localize(StringTable.LicenseNeeded());
                 return;
             }
-            var backup = await DialogPrompts.ItemListPrompt(BackupManager.ListBackups());
+            var backup = await DialogPrompts.BackupPrompt(BackupManager.ListBackups());
             if (backup == null) return;
             // The restore is only scheduled here; the app restarts so it can be applied before
             // notes load.
