@@ -18,7 +18,7 @@ internal static class AppLauncher
             var pm = new PackageManager();
             // When exe equals this marker, matching switches from executable lookup to
             // display-name lookup against title.
-            bool exeSpecified = string.Equals(exe, StringTable.QY(), StringComparison.OrdinalIgnoreCase);
+            bool matchByName = string.Equals(exe, StringTable.QY(), StringComparison.OrdinalIgnoreCase);
             var packages = pm.FindPackagesForUser("");
             foreach (var pkg in packages)
             {
@@ -33,13 +33,13 @@ internal static class AppLauncher
                     continue;
                 }
                 if (locPath == null) continue;
-                bool matchByExe = !exeSpecified && exe != null && exe.Length > 0 &&
+                bool matchByExe = !matchByName && exe != null && exe.Length > 0 &&
                     File.Exists(Path.Combine(locPath, exe));
 
                 var appEntries = await pkg.GetAppListEntriesAsync();
                 foreach (var entry in appEntries)
                 {
-                    if (!matchByExe && (!exeSpecified || !string.Equals(entry.DisplayInfo.DisplayName, title, StringComparison.OrdinalIgnoreCase)))
+                    if (!matchByExe && (!matchByName || !string.Equals(entry.DisplayInfo.DisplayName, title, StringComparison.OrdinalIgnoreCase)))
                         continue;
 
                     // Only the first qualifying entry is launched; its result ends the search.

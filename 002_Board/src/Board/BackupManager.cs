@@ -37,7 +37,7 @@ internal static class BackupManager
         {
             // Runs before the snapshot below, so a restored store is what gets compared and
             // copied.
-            ApplyPendingMove();
+            ApplyPendingRestore();
             var last = Prefs.Current.LastRunVersion;
             // The version marker alone can miss a snapshot; a daily cadence catches that
             // without nagging on every restart.
@@ -139,7 +139,7 @@ internal static class BackupManager
     }
 
     /// <summary>Apply a restore queued earlier, before anything writes the live store.</summary>
-    private static void ApplyPendingMove()
+    private static void ApplyPendingRestore()
     {
         if (!File.Exists(PendingPath)) return;
 

@@ -114,7 +114,7 @@ internal sealed partial class BoardCanvas
             // menu never opens with a separator.
             if (fileMenu.Items.Count > 0) fileMenu.Items.Add(new MenuFlyoutSeparator());
             fileMenu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString1043()), OpenAllNotes, null, true));
-            foreach (var item in EmailButton.Tray(Board._manager, Board.SelectedNotes)) fileMenu.Items.Add(item);
+            foreach (var item in EmailButton.MenuItems(Board._manager, Board.SelectedNotes)) fileMenu.Items.Add(item);
         }
 
         internal void OpenAllNotes()

@@ -10,7 +10,7 @@ namespace Board;
 internal static class EmailButton
 {
     /// <summary>The items, reading the selection only when clicked.</summary>
-    public static List<MenuFlyoutItemBase> Tray(NoteManager manager, Func<List<Note>> notes) =>
+    public static List<MenuFlyoutItemBase> MenuItems(NoteManager manager, Func<List<Note>> notes) =>
     [
         UiHelpers.CreateMenuItem(Loc.Localize("Send by e-mail"), () => Send(manager, notes())),
     ];

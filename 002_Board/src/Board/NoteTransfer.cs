@@ -75,7 +75,7 @@ internal static class NoteTransfer
         {
             // This seal kind cannot be opened here, so it is reported rather than treated as plain
             // data.
-            if (SecretBox.HasMagic(raw)) return ImportResult.MacOnly;
+            if (SecretBox.HasMacMagic(raw)) return ImportResult.MacOnly;
             if (SecretBox.HasLocalMagic(raw))
             {
                 try
@@ -145,7 +145,7 @@ internal static class NoteTransfer
             ? (passphrase == null ? null : SecretBox.DecryptWithPassword(raw, passphrase))
             : SecretBox.HasLocalMagic(raw)
                 ? SecretBox.UnprotectLocal(raw)
-                : SecretBox.HasMagic(raw) ? null : raw;
+                : SecretBox.HasMacMagic(raw) ? null : raw;
         if (data != null)
             ProjectFiles.SaveFile(targetDir, filename, data);
     }

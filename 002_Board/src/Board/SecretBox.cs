@@ -17,7 +17,7 @@ internal static class SecretBox
 
     public static bool HasPassMagic(ReadOnlySpan<byte> data) => data.StartsWith(PassMagic);
 
-    public static bool HasMagic(ReadOnlySpan<byte> data) => data.StartsWith("TACKENC1"u8);
+    public static bool HasMacMagic(ReadOnlySpan<byte> data) => data.StartsWith("TACKENC1"u8);
 
     // ---- Password encryption (portable, versioned magic "TACKPWD1") ----
 
