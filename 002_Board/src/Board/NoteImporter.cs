@@ -26,8 +26,8 @@ static partial class NoteImporter
         {
             // The import ID is built from the full path, so relative and absolute forms of the
             // same file match as duplicates.
-            string im = StringTable.CachedString589() + Path.GetFullPath(p);
-            if (existing.Contains(im)) continue;
+            string importId = StringTable.CachedString589() + Path.GetFullPath(p);
+            if (existing.Contains(importId)) continue;
             string ext = Path.GetExtension(p).ToLowerInvariant();
             if (!Extensions.Contains(ext)) continue;
             if (ext == StringTable.CachedString590())
@@ -43,15 +43,15 @@ static partial class NoteImporter
             var note = new Note
             {
                 Title = Path.GetFileNameWithoutExtension(p), Homeless = true,
-                Project = ImportedProject, Subfolder = string.IsNullOrWhiteSpace(subfolder) ? null : subfolder.Trim(), ImportID = im,
+                Project = ImportedProject, Subfolder = string.IsNullOrWhiteSpace(subfolder) ? null : subfolder.Trim(), ImportID = importId,
                 CreatedAt = File.GetCreationTimeUtc(p), UpdatedAt = File.GetLastWriteTimeUtc(p)
             };
             if (ext == StringTable.CachedString593() || ext == StringTable.CachedString594())
             {
                 note.Text = HtmlToText(t);
                 // A non-blank HTML title replaces the file name as the note title.
-                string? ho = TitleRegex().Match(t) is { Success: true } hm ? WebUtility.HtmlDecode(hm.Groups[1].Value).Trim() : null;
-                if (!string.IsNullOrWhiteSpace(ho)) note.Title = ho;
+                string? htmlTitle = TitleRegex().Match(t) is { Success: true } titleMatch ? WebUtility.HtmlDecode(titleMatch.Groups[1].Value).Trim() : null;
+                if (!string.IsNullOrWhiteSpace(htmlTitle)) note.Title = htmlTitle;
             }
             else if (ext == StringTable.CachedString595())
             {
@@ -91,25 +91,25 @@ static partial class NoteImporter
                         // ReadElementContentAsString already moves past the element, so Read is
                         // called only in the else branch. Calling it in both places would skip a
                         // sibling.
-                        string k = note.Name, vv = note.ReadElementContentAsString();
-                        if (k == StringTable.CachedString334()) title = vv;
-                        else if (k == StringTable.CachedString596()) body = vv;
-                        else if (k == StringTable.CachedString333()) created = vv;
-                        else modified = vv;
+                        string name = note.Name, value = note.ReadElementContentAsString();
+                        if (name == StringTable.CachedString334()) title = value;
+                        else if (name == StringTable.CachedString596()) body = value;
+                        else if (name == StringTable.CachedString333()) created = value;
+                        else modified = value;
                     }
                     else note.Read();
                 }
                 // The index is appended to the file path. It counts every note element, including
                 // skipped ones, so IDs stay stable when the file is imported again.
-                string im = StringTable.CachedString597() + Path.GetFullPath(path) + StringTable.CachedString487() + (i++);
+                string importId = StringTable.CachedString597() + Path.GetFullPath(path) + StringTable.CachedString487() + (i++);
                 string clean = HtmlToText(body);
                 // Notes with neither a title nor any body text are dropped.
-                if (existing.Contains(im) || (title.Trim().Length == 0 && clean.Length == 0)) continue;
+                if (existing.Contains(importId) || (title.Trim().Length == 0 && clean.Length == 0)) continue;
                 notes.Add(new Note
                 {
                     Title = title.Trim(), Text = clean,
                     Homeless = true, Project = ImportedProject,
-                    Subfolder = string.IsNullOrWhiteSpace(subfolder) ? StringTable.CachedString598() : subfolder.Trim(), ImportID = im,
+                    Subfolder = string.IsNullOrWhiteSpace(subfolder) ? StringTable.CachedString598() : subfolder.Trim(), ImportID = importId,
                     CreatedAt = ParseDate(created),
                     UpdatedAt = ParseDate(modified) ?? ParseDate(created)
                 });
@@ -133,9 +133,9 @@ static partial class NoteImporter
     /// before the tags go. Entities are decoded last, so an encoded &lt; can't be stripped as a
     /// tag.
     /// </summary>
-    static string HtmlToText(string m)
+    static string HtmlToText(string html)
     {
-        string t = HeadRegex().Replace(m, StringTable.CachedString117());
+        string t = HeadRegex().Replace(html, StringTable.CachedString117());
         t = ScriptStyleRegex().Replace(t, StringTable.CachedString117());
         t = ListItemRegex().Replace(t, StringTable.CachedString601());
         t = BreakTagRegex().Replace(t, StringTable.CachedString420());
@@ -145,12 +145,12 @@ static partial class NoteImporter
         return t.Trim();
     }
 
-    static string RtfToText(string m)
+    static string RtfToText(string rtf)
     {
         // A RichEditBox is used to convert RTF to text, so this method needs to run on the UI
         // thread.
         var b = new Microsoft.UI.Xaml.Controls.RichEditBox();
-        b.Document.SetText(TextSetOptions.FormatRtf, m);
+        b.Document.SetText(TextSetOptions.FormatRtf, rtf);
         b.Document.GetText(TextGetOptions.None, out string t);
         return BlankLinesRegex().Replace(t.TrimEnd('\r')
             .Replace(StringTable.CachedString567(), StringTable.CachedString420()).Replace('\r', '\n'), StringTable.CachedString602()).Trim();
