@@ -48,10 +48,10 @@ internal static class ToastPopup
 
         // Two or more actions make a block: the message above, the buttons below it.
         // Otherwise a tight single-row capsule with the message and its button side by side.
-        bool hardAlert = actions.Length > 1;
-        var col = new StackPanel { Orientation = Orientation.Horizontal,
-            Spacing = hardAlert ? 6 : 14, VerticalAlignment = VerticalAlignment.Center,
-            Padding = hardAlert ? new Thickness(0) : new Thickness(18, 0, 10, 0) };
+        bool blockLayout = actions.Length > 1;
+        var row = new StackPanel { Orientation = Orientation.Horizontal,
+            Spacing = blockLayout ? 6 : 14, VerticalAlignment = VerticalAlignment.Center,
+            Padding = blockLayout ? new Thickness(0) : new Thickness(18, 0, 10, 0) };
         // Caption widths: Latin ~8px/char in the message, ~10 on a button; CJK ~15 / ~17.
         double Wide(char c) => c < 0x1100 || char.IsSurrogate(c) ? 8 : 15;
         double textWidth = message.Sum(Wide);
@@ -62,14 +62,14 @@ internal static class ToastPopup
         var msg = new TextBlock { Text = message,
             Foreground = new SolidColorBrush(Colors.White), VerticalAlignment = VerticalAlignment.Center,
             FontSize = 14, TextWrapping = TextWrapping.Wrap };
-        if (!hardAlert) col.Children.Add(msg);
+        if (!blockLayout) row.Children.Add(msg);
 
         // The first action in gold, the rest in grey.
         foreach (var (label, handler) in actions)
         {
             // In the single-row layout the message is already child 0, so the first button is the
             // one that arrives at index 1; in the block layout it arrives at index 0.
-            var primary = col.Children.Count == (hardAlert ? 0 : 1);
+            var primary = row.Children.Count == (blockLayout ? 0 : 1);
             var b = new Button { Content = label,
                 Foreground = new SolidColorBrush(primary ? Windows.UI.Color.FromArgb(255, 255, 216, 77)
                                                          : Windows.UI.Color.FromArgb(255, 216, 210, 200)),
@@ -79,16 +79,16 @@ internal static class ToastPopup
             // Running the handler before Close lets it act while the toast still exists; the
             // window then closes, and its Closed handler stops the timer.
             b.Click += (_, _) => { handler(); window.Close(); };
-            col.Children.Add(b);
+            row.Children.Add(b);
         }
-        UIElement body = col;
-        if (hardAlert)
+        UIElement body = row;
+        if (blockLayout)
         {
-            col.HorizontalAlignment = HorizontalAlignment.Right;
+            row.HorizontalAlignment = HorizontalAlignment.Right;
             var block = new StackPanel { Spacing = 6, Padding = new Thickness(18, 14, 10, 8),
                 VerticalAlignment = VerticalAlignment.Center };
             block.Children.Add(msg);
-            block.Children.Add(col);
+            block.Children.Add(row);
             body = block;
         }
         window.Content = new Grid { Background = new SolidColorBrush(Windows.UI.Color.FromArgb(255, 42, 39, 36)),
@@ -98,7 +98,7 @@ internal static class ToastPopup
         var wa = DisplayArea.Primary.WorkArea;
         double scale = WindowInterop.GetDpiScale(WindowNative.GetWindowHandle(window));
         double screen = wa.Width / scale - 120;
-        if (hardAlert)
+        if (blockLayout)
         {
             // Size to fit the message and the action row, and nothing beyond the screen.
             // Never narrower than 360px of message.
