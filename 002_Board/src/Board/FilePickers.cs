@@ -9,7 +9,7 @@ namespace Board;
 internal static class FilePickers
 {
     /// <summary>Pick a folder and export the notes into it with a password; returns a status line or null if cancelled.</summary>
-    public static async Task<string?> PickProjectFolderAsync(nint owner, NoteManager manager)
+    public static async Task<string?> ExportToFolderAsync(nint owner, NoteManager manager)
     {
         // If any note is private, exporting requires a successful unlock first.
         if (!await CheckPrivateNotesAsync(manager))
@@ -46,7 +46,7 @@ internal static class FilePickers
         }
     }
 
-    public static async Task<string?> PickProjectFileAsync(nint owner, NoteManager manager)
+    public static async Task<string?> ImportFileAsync(nint owner, NoteManager manager)
     {
         FileOpenPicker picker = new()
         {
@@ -65,7 +65,7 @@ internal static class FilePickers
     }
 
     /// <summary>Pick one or more project files and import their notes.</summary>
-    public static async Task<string?> PickProjectFilesAsync(nint owner, NoteManager manager)
+    public static async Task<string?> ImportFilesAsync(nint owner, NoteManager manager)
     {
         FileOpenPicker picker = new()
         {

@@ -593,19 +593,19 @@ sealed class SettingsWindow
         var projectFolder = new Button { Content = Loc.Localize(StringTable.CachedString368()) };
         projectFolder.Click += async (_, _) =>
         {
-            var result = await FilePickers.PickProjectFolderAsync(_hwnd, _manager);
+            var result = await FilePickers.ExportToFolderAsync(_hwnd, _manager);
             if (result != null) status.Text = result;
         };
         var projectFile = new Button { Content = Loc.Localize(StringTable.CachedString366()) };
         projectFile.Click += async (_, _) =>
         {
-            var result = await FilePickers.PickProjectFileAsync(_hwnd, _manager);
+            var result = await FilePickers.ImportFileAsync(_hwnd, _manager);
             if (result != null) status.Text = result;
         };
         var projectFiles = new Button { Content = Loc.Localize(StringTable.CachedString367()) };
         projectFiles.Click += async (_, _) =>
         {
-            var result = await FilePickers.PickProjectFilesAsync(_hwnd, _manager);
+            var result = await FilePickers.ImportFilesAsync(_hwnd, _manager);
             if (result != null) status.Text = result;
         };
         var configFolder = new Button { Content = Loc.Localize(StringTable.CachedString369()) };
