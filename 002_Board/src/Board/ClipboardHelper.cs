@@ -16,15 +16,15 @@ internal static class ClipboardHelper
         if (!sensitive) { Clipboard.SetContent(pkg); return true; }
         // Keeping the copy out of history and roaming applies to this copy only; nothing is copied
         // when the options write is refused.
-        bool options = Clipboard.SetContentWithOptions(pkg,
+        bool copied = Clipboard.SetContentWithOptions(pkg,
             new() { IsAllowedInHistory = false, IsRoamable = false });
-        if (!options)
+        if (!copied)
         {
             Logger.WriteLine("SecureClipboard: options write refused — cannot hide this copy");
             // The user is told nothing was copied, so the clipboard is not assumed to hold the
             // text.
             ToastPopup.Show(Loc.Localize("Secure copy unavailable — nothing copied"), null, null, 3);
         }
-        return options;
+        return copied;
     }
 }

@@ -136,7 +136,7 @@ namespace Board
                     var bg = UiHelpers.ParseColor(hex);
                     // Matching is tolerant, not exact, so a colour that drifted slightly through
                     // hex round-trips still highlights its pill.
-                    var selected = now.HasValue && Equal(now.Value, bg);
+                    var selected = now.HasValue && IsNear(now.Value, bg);
 
                     var pill = new Button
                     {
@@ -221,7 +221,7 @@ namespace Board
         // ---------------------------------------------------------------
         // Hex + color comparison helpers.
         // ---------------------------------------------------------------
-        private static bool Equal(Color a, Color b) =>
+        private static bool IsNear(Color a, Color b) =>
             Math.Abs(a.R - b.R) < 3 && Math.Abs(a.G - b.G) < 3 && Math.Abs(a.B - b.B) < 3;
 
         /// <summary>

@@ -22,7 +22,7 @@ internal static partial class UnitConverter
     // ---------- Math ----------
 
     [GeneratedRegex(@"(\d*\.?\d+)\s*%\s*of\s*(\d*\.?\d+)")] private static partial Regex PercentOf();
-    [GeneratedRegex(@"(?<=\d)\s*x\s*(?=\d)")] private static partial Regex TimesList();
+    [GeneratedRegex(@"(?<=\d)\s*x\s*(?=\d)")] private static partial Regex TimesSign();
     [GeneratedRegex(@"[a-z_]+")] private static partial Regex Ident();
     [GeneratedRegex(@"(?<=\d),(?=\d)")] private static partial Regex ThousandsSeparators();
     [GeneratedRegex(@"^[0-9\s+\-*/^().]+$")] private static partial Regex MathCharsOnly();
@@ -33,7 +33,7 @@ internal static partial class UnitConverter
         var s = expr.ToLowerInvariant().Replace(StringTable.CachedString749(), "*").Replace(StringTable.CachedString751(), "*")
             .Replace(StringTable.CachedString752(), StringTable.CachedString471());
         s = PercentOf().Replace(s, "($1*$2/100)");
-        s = TimesList().Replace(s, "*");
+        s = TimesSign().Replace(s, "*");
         s = Ident().Replace(s, StringTable.CachedString557());
         s = ThousandsSeparators().Replace(s, "");
         var clean = s.Trim();
