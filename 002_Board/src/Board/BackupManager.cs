@@ -27,7 +27,7 @@ internal static class BackupManager
     /// assembly without a version yields an empty string, which still differs from any stored
     /// marker.
     /// </summary>
-    private static string Current => typeof(BackupManager).Assembly.GetName().Version?.ToString(3) ?? "";
+    private static string AppVersion => typeof(BackupManager).Assembly.GetName().Version?.ToString(3) ?? "";
 
     /// <summary>Finishes a queued restore, then snapshots on the first run, after an upgrade,
     /// or when the last automatic snapshot is more than a day old.</summary>
@@ -43,8 +43,8 @@ internal static class BackupManager
             // without nagging on every restart.
             bool stale = Prefs.Current.LastAutoBackup is not { } lastBackup
                       || DateTime.UtcNow - lastBackup > TimeSpan.FromDays(1);
-            string? reason = last != Current
-                ? last is null ? "first run" : last + " → " + Current
+            string? reason = last != AppVersion
+                ? last is null ? "first run" : last + " → " + AppVersion
                 : stale ? "periodic" : null;
             // With no main store file there is nothing to protect, so no snapshot is taken and the
             // daily clock is not reset.
@@ -56,7 +56,7 @@ internal static class BackupManager
             }
             // Saved even when no snapshot was taken, so an upgrade is recorded once and a failed
             // snapshot falls back to the daily cadence.
-            Prefs.Current.LastRunVersion = Current;
+            Prefs.Current.LastRunVersion = AppVersion;
             Prefs.Current.Save();
         }
         catch (Exception ex)
@@ -90,7 +90,7 @@ internal static class BackupManager
             CopyDir(Path.Combine(NoteStore.Dir, dir), Path.Combine(folder, dir), overwrite: false);
 
         // A count of -1 means the copied store file could not be read.
-        var meta = new BackupMeta(Current, reason, automatic, DateTime.UtcNow, CountNotes(folder));
+        var meta = new BackupMeta(AppVersion, reason, automatic, DateTime.UtcNow, CountNotes(folder));
         File.WriteAllText(Path.Combine(folder, "meta.json"), JsonSerializer.Serialize(meta));
         Logger.WriteLine($"Snapshot saved: {reason} ({meta.NoteCount} notes)");
         return folder;
