@@ -114,7 +114,7 @@ internal sealed partial class BoardCanvas
             // menu never opens with a separator.
             if (fileMenu.Items.Count > 0) fileMenu.Items.Add(new MenuFlyoutSeparator());
             fileMenu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString1043()), MoveOutOfFolders, null, true));
-            foreach (var item in EmailButton.Tray(Board._manager, Board.SelectedNotes)) fileMenu.Items.Add(item);
+            foreach (var item in EmailButton.MenuItems(Board._manager, Board.SelectedNotes)) fileMenu.Items.Add(item);
         }
 
         internal void MoveOutOfFolders()
@@ -202,17 +202,17 @@ internal sealed partial class BoardCanvas
             menu.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString415()), TrashNote, StringTable.CachedString311(), true));
         }
 
-        internal void OpenNote() => Board._manager.Lock(note);
+        internal void OpenNote() => Board._manager.Open(note);
 
-        internal void OpenInWindow() => Board._manager.Share(note);
+        internal void OpenInWindow() => Board._manager.OpenExpanded(note);
 
         internal void RecenterNote() => Board._manager.RestickNote(note);
 
-        internal void RestickNeedingHome() => Board._manager.Trash2(note);
+        internal void RestickNeedingHome() => Board._manager.StartRestick(note);
 
-        internal void RestickBoardOnly() => Board._manager.Trash2(note);
+        internal void RestickBoardOnly() => Board._manager.StartRestick(note);
 
-        internal void TrashNote() => Board._manager.Pin(note);
+        internal void TrashNote() => Board._manager.TrashNote(note);
     }
 
     private sealed class NoteDoubleTapHandler
@@ -222,7 +222,7 @@ internal sealed partial class BoardCanvas
 
         internal void OnDoubleTapped(object sender, DoubleTappedRoutedEventArgs e)
         {
-            Board._manager.Lock(note);
+            Board._manager.Open(note);
         }
     }
 
@@ -270,12 +270,12 @@ internal sealed partial class BoardCanvas
 
         internal void OnOpenClicked(object sender, RoutedEventArgs e)
         {
-            Board._manager.Lock(note);
+            Board._manager.Open(note);
         }
 
         internal void OnOpenInWindowClicked(object sender, RoutedEventArgs e)
         {
-            Board._manager.Share(note);
+            Board._manager.OpenExpanded(note);
         }
     }
 

@@ -371,7 +371,7 @@ internal sealed partial class NoteCard : Grid
 
     bool IsPrivateNote() => Note.IsPrivate;
 
-    void OnMinimizeClicked(object sender, RoutedEventArgs e) => _host.Unpin(Note);
+    void OnMinimizeClicked(object sender, RoutedEventArgs e) => _host.Collapse(Note);
 
     void OnNotesTabClicked(object sender, RoutedEventArgs e) => SetViewMode(false, false, false);
 
@@ -432,11 +432,11 @@ internal sealed partial class NoteCard : Grid
 
     void RemoveFromProject() => MoveToFolder(null, null);
 
-    void OnDeleteClicked(object sender, RoutedEventArgs e) => _host.Pin(Note);
+    void OnDeleteClicked(object sender, RoutedEventArgs e) => _host.TrashNote(Note);
 
-    void OnOpenNoteClicked(object sender, RoutedEventArgs e) => _host.Lock(Note);
+    void OnOpenNoteClicked(object sender, RoutedEventArgs e) => _host.Open(Note);
 
-    void OnExpandClicked(object sender, RoutedEventArgs e) => _host.Share(Note);
+    void OnExpandClicked(object sender, RoutedEventArgs e) => _host.OpenExpanded(Note);
 
     void OnTitleKeyDown(object sender, KeyRoutedEventArgs e)
     {
