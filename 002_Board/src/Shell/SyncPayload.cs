@@ -19,5 +19,3 @@ internal sealed class SyncPayload
     public List<TackNote.Note> Notes { get; set; } = new();
     public List<TackNote.Tombstone> Tombstones { get; set; } = new();
 } }
-
-namespace TackNote { public sealed class Tombstone { public Guid Id { get; set; } public DateTime DeletedAt { get; set; } } }
