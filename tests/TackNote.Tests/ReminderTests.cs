@@ -10,7 +10,7 @@ public class ReminderTests
     static DateTime? Next(string? repeat, DateTime? localAt)
     {
         var note = new Note { ReminderRepeat = repeat, ReminderAt = localAt?.ToUniversalTime() };
-        return GripPlacement.GetNextReminderTime(note)?.ToLocalTime();
+        return ReminderNotifier.GetNextReminderTime(note)?.ToLocalTime();
     }
 
     static DateTime Upcoming(DayOfWeek day)
@@ -46,7 +46,7 @@ public class ReminderTests
     [Fact]
     public void OneOffOrUnsetReminder_HasNoNextTime()
     {
-        Assert.Null(GripPlacement.GetNextReminderTime(new Note { ReminderAt = DateTime.UtcNow.AddHours(-1) }));
+        Assert.Null(ReminderNotifier.GetNextReminderTime(new Note { ReminderAt = DateTime.UtcNow.AddHours(-1) }));
         Assert.Null(Next("hourly", DateTime.Now.AddHours(-1)));
         Assert.Null(Next(StringTable.CachedString240(), null));
     }
@@ -57,11 +57,11 @@ public class ReminderTests
         var fired = new DateTime(2025, 3, 3, 9, 0, 0);   // a Monday
         var now = new DateTime(2025, 3, 5, 10, 0, 0);
 
-        Assert.Equal(now.AddHours(1), GripPlacement.ComputeSnoozeTime(StringTable.Lf(), fired, now));
-        Assert.Equal(new DateTime(2025, 3, 6, 9, 0, 0), GripPlacement.ComputeSnoozeTime(StringTable.LG(), fired, now));
-        Assert.Equal(new DateTime(2025, 3, 4, 9, 0, 0), GripPlacement.ComputeSnoozeTime(StringTable.LG(), fired, fired.AddMinutes(5)));
-        Assert.Equal(new DateTime(2025, 3, 10, 9, 0, 0), GripPlacement.ComputeSnoozeTime(StringTable.Lg(), fired, now));
-        Assert.Equal(now.AddMinutes(15), GripPlacement.ComputeSnoozeTime(null, fired, now));
-        Assert.Equal(now.AddMinutes(15), GripPlacement.ComputeSnoozeTime("soon", fired, now));
+        Assert.Equal(now.AddHours(1), ReminderNotifier.ComputeSnoozeTime(StringTable.Lf(), fired, now));
+        Assert.Equal(new DateTime(2025, 3, 6, 9, 0, 0), ReminderNotifier.ComputeSnoozeTime(StringTable.LG(), fired, now));
+        Assert.Equal(new DateTime(2025, 3, 4, 9, 0, 0), ReminderNotifier.ComputeSnoozeTime(StringTable.LG(), fired, fired.AddMinutes(5)));
+        Assert.Equal(new DateTime(2025, 3, 10, 9, 0, 0), ReminderNotifier.ComputeSnoozeTime(StringTable.Lg(), fired, now));
+        Assert.Equal(now.AddMinutes(15), ReminderNotifier.ComputeSnoozeTime(null, fired, now));
+        Assert.Equal(now.AddMinutes(15), ReminderNotifier.ComputeSnoozeTime("soon", fired, now));
     }
 }

@@ -23,7 +23,7 @@ public sealed class App : Application, IXamlMetadataProvider
     private MouseHook _mouse = null!;
     private HotkeyTracker _tracker = null!;
     private NoteManager _manager = null!;
-    private GripPlacement _reminders = null!;
+    private ReminderNotifier _reminders = null!;
     private NoteSyncService _sync = null!;
     private BoardCanvas? _board;
     private SettingsWindow? _settings;
@@ -109,7 +109,7 @@ public sealed class App : Application, IXamlMetadataProvider
         _ = CheckForUpdatesAsync();
         dailyCheck.Start();
         _manager.RestoreWindows();
-        _reminders = new GripPlacement(_manager, queue);
+        _reminders = new ReminderNotifier(_manager, queue);
         _sync = new NoteSyncService(_manager, queue);
         _tray.SyncOn = () => _sync.Enabled;
         _sync.StartSync();

@@ -1860,7 +1860,7 @@ internal sealed class NoteManager : INoteActions
         note.ReminderFired = true;
         // For a recurring reminder the next time replaces the old one, and the fired flag stays
         // set.
-        if (GripPlacement.GetNextReminderTime(note) is { } next) note.ReminderAt = next;
+        if (ReminderNotifier.GetNextReminderTime(note) is { } next) note.ReminderAt = next;
         note.Touch();
         _store.RestartSaveTimer();
         StackWindow? w = WindowOf(note);

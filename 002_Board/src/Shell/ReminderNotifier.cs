@@ -13,7 +13,7 @@ using Windows.UI.Notifications;
 
 namespace Shell;
 
-internal sealed class GripPlacement : IDisposable
+internal sealed class ReminderNotifier : IDisposable
 {
    static bool Register()
    {
@@ -33,7 +33,7 @@ internal sealed class GripPlacement : IDisposable
    // when registration failed, no notification is shown.
    bool _registered;
 
-   public GripPlacement(NoteManager manager, DispatcherQueue queue)
+   public ReminderNotifier(NoteManager manager, DispatcherQueue queue)
    {
       _manager = manager;
       _queue = queue;
