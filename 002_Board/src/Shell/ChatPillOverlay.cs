@@ -50,34 +50,34 @@ internal sealed class ChatPillOverlay
 		return list;
 	}
 
-	private static nint FindTitledWindow(TackNote.Note p, List<(nint Hwnd, string Bundle, string Title)> wins)
+	private static nint FindTitledWindow(TackNote.Note note, List<(nint Hwnd, string Bundle, string Title)> wins)
 	{
 		foreach (var w in wins)
 		{
-			if (!string.Equals(w.Bundle, p.BundleID, StringComparison.OrdinalIgnoreCase)) continue;
-			if (p.AppScoped || NoteManager.MatchesTitle(p.BoundTitle, new ForegroundTarget(w.Hwnd, w.Bundle, w.Title))) return w.Hwnd;
+			if (!string.Equals(w.Bundle, note.BundleID, StringComparison.OrdinalIgnoreCase)) continue;
+			if (note.AppScoped || NoteManager.MatchesTitle(note.BoundTitle, new ForegroundTarget(w.Hwnd, w.Bundle, w.Title))) return w.Hwnd;
 		}
 		return 0;
 	}
 
 	// A chat note that stopped matching its chat still wants to say where the
 	// chat went, so matching falls back to any window of the same app.
-	private static nint FindChatAppWindow(TackNote.Note p, List<(nint Hwnd, string Bundle, string Title)> wins)
+	private static nint FindChatAppWindow(TackNote.Note note, List<(nint Hwnd, string Bundle, string Title)> wins)
 	{
-		if (p.AppScoped || !ChatApps.Contains(p.BundleID)) return 0;
+		if (note.AppScoped || !ChatApps.Contains(note.BundleID)) return 0;
 		foreach (var w in wins)
-			if (string.Equals(w.Bundle, p.BundleID, StringComparison.OrdinalIgnoreCase)) return w.Hwnd;
+			if (string.Equals(w.Bundle, note.BundleID, StringComparison.OrdinalIgnoreCase)) return w.Hwnd;
 		return 0;
 	}
 
-	public void UpdatePills(IReadOnlyList<StackWindow> p, nint q, bool r)
+	public void UpdatePills(IReadOnlyList<StackWindow> stacks, nint anchorHwnd, bool showPills)
 	{
 		var groups = new Dictionary<nint, (int, string)>();
 
-		if (r)
+		if (showPills)
 		{
 			List<(nint Hwnd, string Bundle, string Title)>? wins = null;
-			foreach (var n in p)
+			foreach (var n in stacks)
 			{
 				if (n.IsShown || n.Resticking || n.Anchor.Anchorless || n.Anchor.Homeless) continue;
 				// Windows are listed only once, and only if some note needs a target.
@@ -88,7 +88,7 @@ internal sealed class ChatPillOverlay
 				if (hwnd == 0) hwnd = FindChatAppWindow(n.Anchor, wins);
 				// The panel's anchor window isn't somewhere to *send* them to,
 				// and a hint there'd be the pin you're already looking at.
-				else if (hwnd == q) continue;
+				else if (hwnd == anchorHwnd) continue;
 				if (hwnd == 0) continue;
 				// Counts add up per window, and the first note's colour stays for the group.
 				groups[hwnd] = groups.TryGetValue(hwnd, out var g) ? (g.Item1 + n.Notes.Count, g.Item2) : (n.Notes.Count, n.Anchor.ColorHex);
@@ -108,16 +108,16 @@ internal sealed class ChatPillOverlay
 			pill.ShowPill(TackNote.Loc.Plural("Screen_TargetAppPinned", g.Item1), g.Item2, hwnd);
 		}
 
-		UpdateRowPills(p, r);
+		UpdateRowPills(stacks, showPills);
 	}
 
-	private void UpdateRowPills(IReadOnlyList<StackWindow> p, bool q)
+	private void UpdateRowPills(IReadOnlyList<StackWindow> stacks, bool showPills)
 	{
 		var rows = new Dictionary<nint, Dictionary<string, (int, string)>>();
-		if (q)
+		if (showPills)
 		{
 			List<(nint Hwnd, string Bundle, string Title)>? wins = null;
-			foreach (var n in p)
+			foreach (var n in stacks)
 			{
 				if (n.IsShown || n.Resticking || n.Anchor.Anchorless || n.Anchor.Homeless || n.Anchor.AppScoped) continue;
 				if (!ChatApps.Contains(n.Anchor.BundleID)) continue;
@@ -169,31 +169,31 @@ internal sealed class ChatPillOverlay
 		SetWheelHook(_rowPills.Count > 0);
 	}
 
-	private TreeRowScanner.TreeSnapshot? GetSidebar(nint p, HashSet<string> q)
+	private TreeRowScanner.TreeSnapshot? GetSidebar(nint hwnd, HashSet<string> names)
 	{
 		// Sorting makes the key independent of set order, so {"b","a"} and {"a","b"} both give
 		// "a|b".
-		var key = string.Join("|", q.OrderBy(x => x));
-		_sidebars.TryGetValue(p, out var w);
+		var key = string.Join("|", names.OrderBy(x => x));
+		_sidebars.TryGetValue(hwnd, out var w);
 		// A rescan starts when the wanted row names change or the snapshot is over a second old.
 		// _reading allows one scan per window at a time, and the cached snapshot is returned
 		// meanwhile, so the first call for a window yields null.
-		if ((w.Key != key || System.DateTime.UtcNow - w.At > System.TimeSpan.FromSeconds(1)) && _reading.Add(p))
+		if ((w.Key != key || System.DateTime.UtcNow - w.At > System.TimeSpan.FromSeconds(1)) && _reading.Add(hwnd))
 		{
 			var queue = DispatcherQueue.GetForCurrentThread();
 			Task.Run(() =>
 			{
-				var win = TreeRowScanner.ScanTreeRows(p, q);
+				var win = TreeRowScanner.ScanTreeRows(hwnd, names);
 				// The scan result is applied on the captured UI queue, since the dictionaries are
 				// only touched from that thread.
 				queue.TryEnqueue(() =>
 				{
-					_reading.Remove(p);
-					var was = _sidebars.TryGetValue(p, out var w) ? w.Win : null;
-					_sidebars[p] = (System.DateTime.UtcNow, key, win);
+					_reading.Remove(hwnd);
+					var was = _sidebars.TryGetValue(hwnd, out var w) ? w.Win : null;
+					_sidebars[hwnd] = (System.DateTime.UtcNow, key, win);
 					// Rows that read the same as last time mean the scroll has settled.
-					if (_scrolling && win is { } win2 && was is { } was2 && RowSignature(win2) == RowSignature(was2)) _scrolling = false;
-					else if (_scrolling) _sidebars[p] = (System.DateTime.MinValue, key, win); // arrived mid-scroll; read again once it's presumed settled
+					if (_scrolling && win is { } fresh && was is { } last && RowSignature(fresh) == RowSignature(last)) _scrolling = false;
+					else if (_scrolling) _sidebars[hwnd] = (System.DateTime.MinValue, key, win); // arrived mid-scroll; read again once it's presumed settled
 					RequestUpdate?.Invoke();
 				});
 			});
@@ -205,11 +205,11 @@ internal sealed class ChatPillOverlay
 	/// For rows with tops 10, 42 and 74 the signature is "10|42|74"; equal signatures mean nothing
 	/// moved.
 	/// </summary>
-	private static string RowSignature(TreeRowScanner.TreeSnapshot p) => string.Join(((char)124).ToString(), p.Rows.Select(r => r.RowRect.Top));
+	private static string RowSignature(TreeRowScanner.TreeSnapshot snapshot) => string.Join("|", snapshot.Rows.Select(r => r.RowRect.Top));
 
-	private void SetWheelHook(bool p)
+	private void SetWheelHook(bool on)
 	{
-		if (p && _wheelHook == 0)
+		if (on && _wheelHook == 0)
 		{
 			// The delegate is kept in a field so the garbage collector cannot reclaim it while
 			// native code still holds the hook pointer.
@@ -218,26 +218,26 @@ internal sealed class ChatPillOverlay
 			// reaches this process without touching the chat app.
 			_wheelHook = WindowInterop.SetWindowsHookEx(14, _wheelProc, 0, 0);
 		}
-		else if (!p && _wheelHook != 0 && !_scrolling)
+		else if (!on && _wheelHook != 0 && !_scrolling)
 		{
 			WindowInterop.UnhookWindowsHookEx(_wheelHook);
 			_wheelHook = 0;
 		}
 	}
 
-	private nint WheelHookProc(int p, nint q, nint r)
+	private nint WheelHookProc(int code, nint wParam, nint lParam)
 	{
 		// 0x20A and 0x20E are the vertical and horizontal wheel messages; a negative code must be
 		// passed on untouched.
-		if (p >= 0 && (q == (nint)0x20A || q == (nint)0x20E))
+		if (code >= 0 && (wParam == 0x20A || wParam == 0x20E))
 		{
 			// Only the X and Y at the start of the hook structure are read, in screen coordinates,
 			// to test against the list rectangles.
-			var pt = Marshal.PtrToStructure<WindowInterop.MonitorWorkArea>(r);
+			var pt = Marshal.PtrToStructure<WindowInterop.MonitorWorkArea>(lParam);
 			if (_lists.Any(l => pt.X >= l.Left && pt.X < l.Right && pt.Y >= l.Top && pt.Y < l.Bottom))
 				OnWheel();
 		}
-		return WindowInterop.CallNextHookEx(_wheelHook, p, q, r);
+		return WindowInterop.CallNextHookEx(_wheelHook, code, wParam, lParam);
 	}
 
 	// Wheel input over a chat list hides the row pills until the rows have
@@ -261,11 +261,11 @@ internal sealed class ChatPillOverlay
 		}));
 	}
 
-	private static void BringToFront(nint p)
+	private static void BringToFront(nint hwnd)
 	{
-		if (!WindowInterop.IsWindow(p)) return;
-		if (WindowInterop.IsIconic(p)) WindowInterop.ShowWindow(p, 9 /*SW_RESTORE*/);
-		WindowInterop.SetForegroundWindow(p);
+		if (!WindowInterop.IsWindow(hwnd)) return;
+		if (WindowInterop.IsIconic(hwnd)) WindowInterop.ShowWindow(hwnd, 9 /*SW_RESTORE*/);
+		WindowInterop.SetForegroundWindow(hwnd);
 	}
 
 	public void Reset()
