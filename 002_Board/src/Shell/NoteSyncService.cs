@@ -33,7 +33,7 @@ namespace Shell
         public List<string> OtherDevices { get; } = new();
         public event Action? StatusChanged;
 
-        static string SyncDir(string p) => Path.Combine(p, StringTable.NL()); // the sync folder under the chosen folder
+        static string SyncDir(string folder) => Path.Combine(folder, StringTable.NL()); // the sync folder under the chosen folder
         private readonly TackNote.Desktop.NoteManager _manager;
         private readonly DispatcherQueue _queue;
         private readonly DispatcherQueueTimer _writeTimer;
@@ -141,7 +141,7 @@ namespace Shell
         /// </summary>
         private static readonly PropertyInfo[] NoteProps = Enumerable.ToArray(Enumerable.Where(typeof(TackNote.Note).GetProperties(), p => p.CanWrite));
         private static readonly HashSet<string> Placement = new() { StringTable.Ny(), StringTable.NZ(), StringTable.Nz(), StringTable.nA(), StringTable.na() };
-        private void SetStatus(string p) { Status = p; StatusChanged?.Invoke(); }
+        private void SetStatus(string status) { Status = status; StatusChanged?.Invoke(); }
 
         private void OnStoreSaved() { if (Enabled) { _writeTimer.Stop(); _writeTimer.Start(); } }
 
@@ -183,13 +183,13 @@ namespace Shell
         }
 
         // what this device announces as deleted: its tombstones plus its private notes (the newest per id wins)
-        internal static List<TackNote.Tombstone> MergeTombstones(IEnumerable<TackNote.Tombstone> p, IEnumerable<TackNote.Note> q)
+        internal static List<TackNote.Tombstone> MergeTombstones(IEnumerable<TackNote.Tombstone> tombstones, IEnumerable<TackNote.Note> notes)
         {
             var map = new Dictionary<Guid, TackNote.Tombstone>();
             // Each private note is announced as deleted at its last edit time, or now if it has
             // none, so other devices drop their copy; where an id occurs twice the later deletion
             // wins.
-            foreach (var t in p.Concat(q.Where(n => n.IsPrivate).Select(n => new TackNote.Tombstone { Id = n.Id, DeletedAt = n.UpdatedAt ?? DateTime.UtcNow }))) { if (!map.TryGetValue(t.Id, out var e) || t.DeletedAt > e.DeletedAt) map[t.Id] = t; }
+            foreach (var t in tombstones.Concat(notes.Where(n => n.IsPrivate).Select(n => new TackNote.Tombstone { Id = n.Id, DeletedAt = n.UpdatedAt ?? DateTime.UtcNow }))) { if (!map.TryGetValue(t.Id, out var e) || t.DeletedAt > e.DeletedAt) map[t.Id] = t; }
             return map.Values.ToList();
         }
 
@@ -197,35 +197,35 @@ namespace Shell
         /// A private note is never deleted by an incoming tombstone, and a note with no edit time
         /// loses to any tombstone.
         /// </summary>
-        internal static bool IsTombstoneNewer(TackNote.Note p, TackNote.Tombstone q) => !p.IsPrivate && q.DeletedAt > (p.UpdatedAt ?? DateTime.MinValue);
+        internal static bool IsTombstoneNewer(TackNote.Note note, TackNote.Tombstone tombstone) => !note.IsPrivate && tombstone.DeletedAt > (note.UpdatedAt ?? DateTime.MinValue);
 
-        internal static List<TackNote.Note> SyncableNotes(IEnumerable<TackNote.Note> p) => Enumerable.Where(p, n => !n.IsPrivate && !n.IsBoard).ToList();
+        internal static List<TackNote.Note> SyncableNotes(IEnumerable<TackNote.Note> notes) => Enumerable.Where(notes, n => !n.IsPrivate && !n.IsBoard).ToList();
 
         /// <summary>
         /// A note counts as placed on a board if it has any board flag, position, collapse state,
         /// link, arrow, label or style.
         /// </summary>
-        internal static bool HasLayoutData(TackNote.Note p) => p.IsBoard || p.BoardID is not null || p.BoardX is not null || p.BranchCollapsed || p.Links.Count > 0 || p.ArrowsTo.Count > 0 || p.LinkLabels.Count > 0 || p.LinkStyles.Count > 0;
+        internal static bool HasLayoutData(TackNote.Note note) => note.IsBoard || note.BoardID is not null || note.BoardX is not null || note.BranchCollapsed || note.Links.Count > 0 || note.ArrowsTo.Count > 0 || note.LinkLabels.Count > 0 || note.LinkStyles.Count > 0;
 
         /// <summary>
         /// Layout is only copied onto the target when the target carries none of its own, so
         /// incoming layout is never overwritten; lists and dictionaries are copied so the two notes
         /// share no collection.
         /// </summary>
-        internal static void CopyLayout(TackNote.Note p, TackNote.Note q) { if (HasLayoutData(q)) return; q.IsBoard = p.IsBoard; q.BoardID = p.BoardID; q.BoardX = p.BoardX; q.BoardY = p.BoardY; q.BranchCollapsed = p.BranchCollapsed; q.Links = p.Links.ToList(); q.ArrowsTo = p.ArrowsTo.ToList(); q.LinkLabels = new(p.LinkLabels); q.LinkStyles = new(p.LinkStyles); }
+        internal static void CopyLayout(TackNote.Note source, TackNote.Note target) { if (HasLayoutData(target)) return; target.IsBoard = source.IsBoard; target.BoardID = source.BoardID; target.BoardX = source.BoardX; target.BoardY = source.BoardY; target.BranchCollapsed = source.BranchCollapsed; target.Links = source.Links.ToList(); target.ArrowsTo = source.ArrowsTo.ToList(); target.LinkLabels = new(source.LinkLabels); target.LinkStyles = new(source.LinkStyles); }
 
         // prune image/voice files no synced note references any more (in-use files are left)
-        private void PruneAttachments(string root, IEnumerable<TackNote.Note> keep, List<TackNote.Note> all)
+        private void PruneAttachments(string root, IEnumerable<TackNote.Note> localOnly, List<TackNote.Note> synced)
         {
             var attachDir = Path.Combine(root, StringTable.No());
             // A file still named by any synced note is kept even if a local-only note also names
             // it.
-            var referenced = all.SelectMany(AttachmentNames).ToHashSet();
-            foreach (var fn in keep.SelectMany(AttachmentNames))
+            var referenced = synced.SelectMany(AttachmentNames).ToHashSet();
+            foreach (var fn in localOnly.SelectMany(AttachmentNames))
             {
                 if (referenced.Contains(fn)) continue;
-                var p = App.Markdown.PathHelpers.CombinePath(attachDir, fn);
-                if (p is not null && File.Exists(p)) { try { File.Delete(p); Board.Logger.WriteLine(StringTable.Nt()); } catch (Exception ex) { Board.Logger.WriteLine(StringTable.NU() + ex.Message + StringTable.CachedString124()); } }
+                var path = App.Markdown.PathHelpers.CombinePath(attachDir, fn);
+                if (path is not null && File.Exists(path)) { try { File.Delete(path); Board.Logger.WriteLine(StringTable.Nt()); } catch (Exception ex) { Board.Logger.WriteLine(StringTable.NU() + ex.Message + StringTable.CachedString124()); } }
             }
         }
 
@@ -310,7 +310,7 @@ namespace Shell
                     // A newer incoming edit brings the note back, removing our tombstone and any
                     // copy in the trash so the id exists only once.
                     if (tomb is not null) store.Tombstones.Remove(tomb);
-                    var instored0 = store.Trash.FirstOrDefault(n => n.Id == incoming.Id); if (instored0 is not null) store.Trash.Remove(instored0);
+                    var trashed = store.Trash.FirstOrDefault(n => n.Id == incoming.Id); if (trashed is not null) store.Trash.Remove(trashed);
                     FetchAttachments(root, incoming);
                     created.Add(incoming);
                     continue;
@@ -341,13 +341,13 @@ namespace Shell
         }
 
         // copy the other device's whole-note state onto ours, minus (on a cross-platform pair) the platform-specific placement
-        private static void CopyNoteState(TackNote.Note p, TackNote.Note q, bool r) { foreach (var pr in NoteProps) { if (r && Placement.Contains(pr.Name)) continue; pr.SetValue(p, pr.GetValue(q)); } }
+        private static void CopyNoteState(TackNote.Note target, TackNote.Note source, bool crossPlatform) { foreach (var pr in NoteProps) { if (crossPlatform && Placement.Contains(pr.Name)) continue; pr.SetValue(target, pr.GetValue(source)); } }
 
         // fetch each referenced attachment we don't have yet from the sync folder and decrypt it
-        private void FetchAttachments(string root, TackNote.Note p)
+        private void FetchAttachments(string root, TackNote.Note note)
         {
             var attachDir = Path.Combine(root, StringTable.No());
-            foreach (var (dir, fn) in p.Images.Select(i => (Board.ProjectFiles.ImagesDir, i.Filename)).Concat(p.VoiceMemos.Select(v => (Board.ProjectFiles.VoiceDir, v.Filename))))
+            foreach (var (dir, fn) in note.Images.Select(i => (Board.ProjectFiles.ImagesDir, i.Filename)).Concat(note.VoiceMemos.Select(v => (Board.ProjectFiles.VoiceDir, v.Filename))))
             {
                 // Attachments already present locally are never replaced.
                 if (Board.ProjectFiles.FileExists(dir, fn)) continue;
@@ -364,7 +364,7 @@ namespace Shell
         /// Every character other than a letter, digit, hyphen or underscore becomes an underscore,
         /// so "a.b/c" becomes "a_b_c".
         /// </summary>
-        private static string SafeFileName(string p) => string.Concat(p.Select(c => char.IsLetterOrDigit(c) || c is '-' or '_' ? c : '_'));
+        private static string SafeFileName(string name) => string.Concat(name.Select(c => char.IsLetterOrDigit(c) || c is '-' or '_' ? c : '_'));
 
         public void Dispose() { StopSync(); _manager.Store.Saved -= OnStoreSaved; }
     }
