@@ -148,21 +148,21 @@ sealed class PillWindow
 	}
 
 	/// <summary>
-	/// Paints <paramref name="text"/> on the top edge of <paramref name="selfHwnd"/>, right-aligned
+	/// Paints <paramref name="text"/> on the top edge of <paramref name="targetHwnd"/>, right-aligned
 	/// and kept left of its caption buttons. Hidden when the window is too narrow for it or
 	/// under 60 px tall; moved inside the window when its top edge is above the work area.
 	/// </summary>
-	public void ShowPill(string text, string color, nint selfHwnd)
+	public void ShowPill(string text, string color, nint targetHwnd)
 	{
 		// After Close the handle is destroyed, so every show call does nothing.
 		if(_closed) return;
-		var bounds = WindowInterop.GetExtendedFrameBounds(selfHwnd);
-		var dpi = WindowInterop.GetDpiScale(selfHwnd);
+		var bounds = WindowInterop.GetExtendedFrameBounds(targetHwnd);
+		var dpi = WindowInterop.GetDpiScale(targetHwnd);
 		var pad = (int)Math.Round(5 * dpi);
 		var fontEm = (int)Math.Round(18 * dpi);
 		// Redraws only when the text, colour or scale changed, or after a hide. Otherwise the last
 		// size is reused.
-		var size = Measure(text, color, dpi) != _lastKey || !_visible
+		var size = PillKey(text, color, dpi) != _lastKey || !_visible
 			? DrawLayered(text, color, dpi, pad, fontEm)
 			: _lastSize;
 		// This is the pill width without the shadow margin. At scale 1, text 40 px wide gives pad
@@ -185,8 +185,8 @@ sealed class PillWindow
 		var maxRight = bounds.Right - (int)Math.Round(138 * dpi);
 		// A result of 0 is success. The button bounds are added to frame.Left, so they are taken
 		// as relative to the window rect.
-		if(WindowInterop.DwmGetWindowAttribute(selfHwnd, 5 /* DWMWA_CAPTION_BUTTON_BOUNDS */, out WindowInterop.WindowRect buttons, Marshal.SizeOf<WindowInterop.WindowRect>()) == 0
-			&& buttons.Right > buttons.Left && WindowInterop.GetWindowRect(selfHwnd, out var frame))
+		if(WindowInterop.DwmGetWindowAttribute(targetHwnd, 5 /* DWMWA_CAPTION_BUTTON_BOUNDS */, out WindowInterop.WindowRect buttons, Marshal.SizeOf<WindowInterop.WindowRect>()) == 0
+			&& buttons.Right > buttons.Left && WindowInterop.GetWindowRect(targetHwnd, out var frame))
 			maxRight = frame.Left + buttons.Left;
 		// Keeps the pill's right end at least 10 logical px left of the buttons.
 		x = Math.Min(x, maxRight - lw - (int)Math.Round(10 * dpi));
@@ -198,11 +198,11 @@ sealed class PillWindow
 		{
 			y = bounds.Top + (int)Math.Round(4 * dpi);
 			// For this one window class the label moves a further 120 logical px left.
-			if(WindowInterop.GetClassName(selfHwnd) == StringTable.CachedString1662())
+			if(WindowInterop.GetClassName(targetHwnd) == StringTable.CachedString1662())
 				x -= (int)Math.Round(120 * dpi);
 		}
 		// Directly above the named window in Z-order, skipping other labels.
-		var owner = WindowInterop.GetWindow(selfHwnd, GW_HWNDPREV);
+		var owner = WindowInterop.GetWindow(targetHwnd, GW_HWNDPREV);
 		// Labels are skipped so that one label is never placed relative to another label.
 		while(owner != 0 && Live.ContainsKey(owner))
 			owner = WindowInterop.GetWindow(owner, GW_HWNDPREV);
@@ -294,16 +294,16 @@ sealed class PillWindow
 					buf[(py * width + px) * 4 + 3] = 0xff;
 		Marshal.Copy(buf, 0, bits, buf.Length);
 
-		WindowPoint winPtr = default, srcPos = default;
+		WindowPoint winPos = default, srcPos = default;
 		WindowSize size = new() { Width = width, Height = height };
 		// Format 1 (AC_SRC_ALPHA) uses the per-pixel premultiplied alpha. Alpha 255 adds no
 		// overall fade.
 		BlendOptions blend = new() { Op = 0, Flags = 0, Alpha = 255, Format = 1 };
 		// Keeps the window where it is. Placement happens afterwards in SetWindowPos.
 		WindowInterop.GetWindowRect(Hwnd, out var winRect);
-		winPtr.X = winRect.Left; winPtr.Y = winRect.Top;
+		winPos.X = winRect.Left; winPos.Y = winRect.Top;
 		// Flag 2 is ULW_ALPHA.
-		UpdateLayeredWindow(Hwnd, screenDc, ref winPtr, ref size, dc, ref srcPos, 0, ref blend, 2);
+		UpdateLayeredWindow(Hwnd, screenDc, ref winPos, ref size, dc, ref srcPos, 0, ref blend, 2);
 
 		// The original objects are selected back first, because GDI will not delete an object
 		// still selected into a DC.
@@ -314,7 +314,7 @@ sealed class PillWindow
 		DeleteDC(dc);
 		ReleaseDC(0, screenDc);
 		// The key is recorded only after a completed draw.
-		_lastKey = Measure(label, colorHex, dpi);
+		_lastKey = PillKey(label, colorHex, dpi);
 		_lastSize = size;
 		return size;
 	}
@@ -331,7 +331,7 @@ sealed class PillWindow
 		return Math.Sqrt((x - qx) * (x - qx) + (y - qy) * (y - qy)) - r;
 	}
 	/// <summary>The key of a drawn pill: its text, colour and scale.</summary>
-	static string Measure(string text, string color, double dpi) => $"{text}{StringTable.CachedString480()}{color}{StringTable.CachedString480()}{dpi}";
+	static string PillKey(string text, string color, double dpi) => $"{text}{StringTable.CachedString480()}{color}{StringTable.CachedString480()}{dpi}";
 
 	/// <summary>Toggles click-through (WS_EX_TRANSPARENT) on the label.</summary>
 	public bool ClickThrough {set
@@ -342,19 +342,19 @@ sealed class PillWindow
 	}}
 
 	/// <summary>Paints <paramref name="text"/> just right of <paramref name="rect"/>, centred vertically on it.</summary>
-	public void ShowPillBeside(string text, string color, nint selfHwnd, WindowInterop.WindowRect rect)
+	public void ShowPillBeside(string text, string color, nint targetHwnd, WindowInterop.WindowRect rect)
 	{
 		if(_closed) return;
-		var dpi = WindowInterop.GetDpiScale(selfHwnd);
+		var dpi = WindowInterop.GetDpiScale(targetHwnd);
 		var pad = (int)Math.Round(5 * dpi);
 		var fontEm = (int)Math.Round(18 * dpi);
-		if(Measure(text, color, dpi) != _lastKey || !_visible)
+		if(PillKey(text, color, dpi) != _lastKey || !_visible)
 			DrawLayered(text, color, dpi, pad, fontEm);
 		// 8 logical px right of the rectangle. Unlike ShowPill, there is no size or work-area
 		// check.
 		var x = rect.Right + (int)Math.Round(8 * dpi);
 		var y = (rect.Top + rect.Bottom) / 2 - fontEm / 2;
-		var owner = WindowInterop.GetWindow(selfHwnd, GW_HWNDPREV);
+		var owner = WindowInterop.GetWindow(targetHwnd, GW_HWNDPREV);
 		while(owner != 0 && Live.ContainsKey(owner))
 			owner = WindowInterop.GetWindow(owner, GW_HWNDPREV);
 		WindowInterop.SetWindowPos(Hwnd, owner == 0 ? 0 : owner, x - pad, y - pad, 0, 0, SWP_SHOW_NOACTIVATE);
