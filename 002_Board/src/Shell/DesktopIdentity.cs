@@ -53,24 +53,24 @@ static partial class DesktopIdentity
         else note.Extra.Remove(Key);
     }
 
-    private static IDesktopNativeApi? _manager;
+    private static IVirtualDesktopManager? _manager;
     private static bool _failed;
     private const string Key = "winDesktopID";
 
-    private static IDesktopNativeApi? Manager
+    private static IVirtualDesktopManager? Manager
     {
         get
         {
             // A failed creation is remembered, so the COM object is tried only once per process.
             if (_manager != null || _failed) return _manager;
-            try { _manager = (IDesktopNativeApi)new DesktopManagerClass(); }
+            try { _manager = (IVirtualDesktopManager)new VirtualDesktopManager(); }
             catch (Exception ex) { _failed = true; Logger.WriteLine("MicDesktop: " + ex.Message); }
             return _manager;
         }
     }
 
     [ComImport, Guid("A5CD92FF-29BE-454C-8D04-D82879FB3F1B"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-    private interface IDesktopNativeApi
+    private interface IVirtualDesktopManager
     {
         /// <summary>
         /// PreserveSig returns the HRESULT instead of throwing, so callers check for 0 themselves.
@@ -82,7 +82,7 @@ static partial class DesktopIdentity
 
     /// <summary>The shell's VirtualDesktopManager coclass, which implements the interface above.</summary>
     [ComImport, Guid("AA509086-5CA9-4C25-8F95-589D3C07B48A")]
-    private class DesktopManagerClass
+    private class VirtualDesktopManager
     {
     }
 }
