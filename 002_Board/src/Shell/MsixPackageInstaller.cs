@@ -72,7 +72,7 @@ internal static class MsixPackageInstaller
     /// Returns the package full name, not a path; RemovePackage passes it straight to
     /// RemovePackageAsync, and null means no package is registered for this user.
     /// </summary>
-    private static string? ReadLocation(PackageManager pm) => FindPackage(pm)?.Id.FullName;
+    private static string? ReadFullName(PackageManager pm) => FindPackage(pm)?.Id.FullName;
 
     /// <summary>
     /// Launch hook — ensures the installed sparse package matches the running
@@ -174,7 +174,7 @@ internal static class MsixPackageInstaller
                 return;
 
             var pm = new PackageManager();
-            var fullName = ReadLocation(pm);
+            var fullName = ReadFullName(pm);
             if (fullName is null)
             {
                 Logger.WriteLine("[TackNoteWidgets] " + reason + ": nothing to remove (not installed)");
@@ -207,7 +207,7 @@ internal static class MsixPackageInstaller
     /// <summary>
     /// Logs when the current process runs with package identity.
     /// </summary>
-    public static void HasPackageIdentity()
+    public static void LogPackageIdentity()
     {
         try
         {

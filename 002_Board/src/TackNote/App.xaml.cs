@@ -124,7 +124,7 @@ public sealed class App : Application, IXamlMetadataProvider
         });
         ProtocolHandler.RegisterProtocol();
         MsixPackageInstaller.StartBackgroundUpdate();
-        MsixPackageInstaller.HasPackageIdentity();
+        MsixPackageInstaller.LogPackageIdentity();
         var pending = PendingLink;
         // The link captured at process start is handled only now, because HandleLink needs
         // _manager, the store and the board window to exist.
