@@ -69,7 +69,7 @@ static class CredentialPrompt
 	/// <summary>
 	/// Whether <paramref name="id"/> is the running process's own identity.
 	/// </summary>
-	static bool Theirs(SecurityIdentifier? id) => id is not null && id == WindowsIdentity.GetCurrent().User;
+	static bool IsProcessUser(SecurityIdentifier? id) => id is not null && id == WindowsIdentity.GetCurrent().User;
 	/// <summary>
 	/// Whether <paramref name="account"/> in <paramref name="domain"/> (the local machine when empty) is the account running this process.
 	/// </summary>
@@ -80,7 +80,7 @@ static class CredentialPrompt
 		{
 			// An empty domain, or the one matching this string-table value, is replaced by the
 			// machine name.
-			return Theirs((SecurityIdentifier?)new NTAccount(domain.Length == 0 || domain == StringTable.CachedString3() ? Environment.MachineName + StringTable.CachedString1642() + account : domain + StringTable.CachedString1642() + account).Translate(typeof(SecurityIdentifier)));
+			return IsProcessUser((SecurityIdentifier?)new NTAccount(domain.Length == 0 || domain == StringTable.CachedString3() ? Environment.MachineName + StringTable.CachedString1642() + account : domain + StringTable.CachedString1642() + account).Translate(typeof(SecurityIdentifier)));
 		}
 		catch { return false; }
 	}
@@ -128,7 +128,7 @@ static class CredentialPrompt
 						// WindowsIdentity duplicates the token, so the handle is closed in finally
 						// even if this throws.
 						using var id = new WindowsIdentity(token);
-						mine = Theirs(id.User);
+						mine = IsProcessUser(id.User);
 					}
 					finally { CloseHandle(token); }
 					// A correct password for another account counts as a failed attempt.
@@ -156,7 +156,7 @@ static class CredentialPrompt
 				password.Clear();
 				// Appending Capacity NULs overwrites every slot of the current buffer before it is
 				// cleared.
-				for(var i2 = 0; i2 < password.Capacity; password.Append((char)0), ++i2);
+				for(var j = 0; j < password.Capacity; password.Append((char)0), ++j);
 				password.Clear();
 				if(outBuf != 0)
 				{
