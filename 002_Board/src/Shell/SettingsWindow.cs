@@ -78,12 +78,12 @@ sealed class SettingsWindow
         // Suspend only while all three hold: a box is recording, this window has focus, and it is
         // still open. Switching to another window mid-recording gives the global hotkeys back
         // until focus returns.
-        var p = _recording != null && _active && !_closed;
+        var suspend = _recording != null && _active && !_closed;
         // Acting only on a change keeps the suspend and re-register callbacks paired, so repeated
         // focus events don't call either one twice in a row.
-        if (p == _suspended) return;
-        _suspended = p;
-        if (p) _suspendHotkeys();
+        if (suspend == _suspended) return;
+        _suspended = suspend;
+        if (suspend) _suspendHotkeys();
         else _hotkeysChanged();
     }
     private void Arm(Control box) { _recording = box; Reconcile(); }
@@ -258,7 +258,7 @@ sealed class SettingsWindow
         panel.Children.Add(Toggle(Loc.Localize(StringTable.SettingsConfirmEmptyTrash()), Prefs.Current.ConfirmEmptyTrash, v => { Prefs.Current.ConfirmEmptyTrash = v; Prefs.Current.Save(); }));
 
         panel.Children.Add(Section(Loc.Localize(StringTable.SettingsHelp())));
-        var a = new WrapPanel { HorizontalSpacing = 8, VerticalSpacing = 8 };
+        var helpButtons = new WrapPanel { HorizontalSpacing = 8, VerticalSpacing = 8 };
         var welcome = new Button { Content = Loc.Localize(StringTable.CachedString360()) };
         welcome.Click += (_, _) => _showWelcome();
         var reset = new Button { Content = Loc.Localize(StringTable.ResetSettingsButton()) };
@@ -272,9 +272,9 @@ sealed class SettingsWindow
             _hotkeysChanged();
             ToastPopup.Show(Loc.Localize(StringTable.Restored()), null, null, 5);
         };
-        a.Children.Add(welcome);
-        a.Children.Add(reset);
-        panel.Children.Add(a);
+        helpButtons.Children.Add(welcome);
+        helpButtons.Children.Add(reset);
+        panel.Children.Add(helpButtons);
 
         panel.Children.Add(Section(Loc.Localize(StringTable.SettingsSoftware())));
         var updateStatus = new TextBlock { FontSize = 12, Opacity = 0.7, TextWrapping = TextWrapping.Wrap };
