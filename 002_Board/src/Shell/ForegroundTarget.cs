@@ -29,5 +29,5 @@ sealed record ForegroundTarget(nint Hwnd, string Exe, string Title)
 	public string TitleKey => IsBrowser ? TitleMatcher.NormalizeTitle(Title) : ExecutableTitles.ApplyRule(Exe, Title);
 
 	/// <summary>Snapshots one window's identity.</summary>
-	public static ForegroundTarget FromHandle(nint p) => new(p, WindowInterop.GetExeName(p), WindowInterop.GetWindowTitle(p));
+	public static ForegroundTarget FromHandle(nint hwnd) => new(hwnd, WindowInterop.GetExeName(hwnd), WindowInterop.GetWindowTitle(hwnd));
 }

@@ -149,7 +149,7 @@ internal static class VoiceRecorder
     /// if that memo isn't the current playback track.</summary>
     public static double? GetPlaybackPosition(VoiceMemo memo) => _playing == memo.Id && _player != null
         ? _player.PlaybackSession.Position.TotalSeconds
-        : (double?)null;
+        : null;
 
     public static void StopPlayback()
     {
