@@ -148,14 +148,14 @@ internal sealed record ColorPalette(
         {
                 // Ruled lines start at y=64 and repeat every 22 px. A height of 200 gives 7 lines,
                 // the last at 196. The margin rule is a separate Line at x=30.
-                for (double c = 64; c < height; c += 22)
+                for (double y = 64; y < height; y += 22)
                    
                     {
 geo.Children.Add(
   new LineGeometry
   {
-      StartPoint = new Point(0, c),
-      EndPoint = new Point(width, c),
+      StartPoint = new Point(0, y),
+      EndPoint = new Point(width, y),
   }
 );
                     }
@@ -167,25 +167,25 @@ geo.Children.Add(
         {
                 // A square grid at a 16 px pitch, with horizontal and vertical lines in one
                 // geometry.
-                for (double b = 16; b < height; b += 16)
+                for (double y = 16; y < height; y += 16)
                    
                     {
 geo.Children.Add(
   new LineGeometry
   {
-      StartPoint = new Point(0, b),
-      EndPoint = new Point(width, b),
+      StartPoint = new Point(0, y),
+      EndPoint = new Point(width, y),
   }
 );
                     }
-                for (double d = 16; d < width; d += 16)
+                for (double x = 16; x < width; x += 16)
                    
                     {
 geo.Children.Add(
   new LineGeometry
   {
-      StartPoint = new Point(d, 0),
-      EndPoint = new Point(d, height),
+      StartPoint = new Point(x, 0),
+      EndPoint = new Point(x, height),
   }
 );
                     }
@@ -193,14 +193,14 @@ geo.Children.Add(
         }
         else if (pattern == StringTable.CachedString1428())
         {
-                for (double c = 16; c < height; c += 18)
-                for (double d = 16; d < width; d += 18)
+                for (double y = 16; y < height; y += 18)
+                for (double x = 16; x < width; x += 18)
                    
                     {
 geo.Children.Add(
   new EllipseGeometry
   {
-      Center = new Point(d, c),
+      Center = new Point(x, y),
       RadiusX = 1.1,
       RadiusY = 1.1,
   }
@@ -214,25 +214,25 @@ geo.Children.Add(
         else if (pattern == StringTable.CachedString1429())
         {
                 // A 4 px cross-hatch, kept faint by an alpha of 16.
-                for (double e = 3; e < height; e += 4)
+                for (double y = 3; y < height; y += 4)
                    
                     {
 geo.Children.Add(
   new LineGeometry
   {
-      StartPoint = new Point(0, e),
-      EndPoint = new Point(width, e),
+      StartPoint = new Point(0, y),
+      EndPoint = new Point(width, y),
   }
 );
                     }
-                for (double f = 3; f < width; f += 4)
+                for (double x = 3; x < width; x += 4)
                    
                     {
 geo.Children.Add(
   new LineGeometry
   {
-      StartPoint = new Point(f, 0),
-      EndPoint = new Point(f, height),
+      StartPoint = new Point(x, 0),
+      EndPoint = new Point(x, height),
   }
 );
                     }
@@ -261,16 +261,16 @@ geo.Children.Add(
         }
         else if (pattern == StringTable.CachedString1430())
         {
-                // Dot rows alternate their start x by row index g / 9. Row g=6 (index 0) starts at
-                // 6.0 and row g=15 (index 1) at 10.5, which staggers the dots half a step.
-                for (double g = 6; g < height; g += 9)
-                for (double px2 = ((int)(g / 9) % 2 == 0 ? 6.0 : 10.5); px2 < width; px2 += 9)
+                // Dot rows alternate their start x by row index y / 9. Row y=6 (index 0) starts at
+                // 6.0 and row y=15 (index 1) at 10.5, which staggers the dots half a step.
+                for (double y = 6; y < height; y += 9)
+                for (double x = ((int)(y / 9) % 2 == 0 ? 6.0 : 10.5); x < width; x += 9)
                    
                     {
 geo.Children.Add(
   new EllipseGeometry
   {
-      Center = new Point(px2, g),
+      Center = new Point(x, y),
       RadiusX = 1.6,
       RadiusY = 1.6,
   }
