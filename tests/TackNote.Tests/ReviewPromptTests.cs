@@ -16,18 +16,18 @@ public class ReviewPromptTests
     [Fact]
     public void PromptIsDue_OnlyWhenEveryUsageGateIsOpen()
     {
-        Assert.Null(ReviewPrompt.ChoosePrompt(Ready));
-        Assert.Null(ReviewPrompt.ChoosePrompt(Ready with { SiteReviewAskedAt = Now.AddDays(-15) }));
+        Assert.Null(ReviewPrompt.BlockingReason(Ready));
+        Assert.Null(ReviewPrompt.BlockingReason(Ready with { SiteReviewAskedAt = Now.AddDays(-15) }));
 
-        Assert.Equal(StringTable.CachedString1366(), ReviewPrompt.ChoosePrompt(Ready with { FirstSeen = null }));
-        Assert.Equal(StringTable.CachedString1366(), ReviewPrompt.ChoosePrompt(Ready with { FirstSeen = Now.AddDays(-6) }));
-        Assert.Equal(StringTable.CachedString1367(), ReviewPrompt.ChoosePrompt(Ready with { UsedDays = 3 }));
-        Assert.Equal(StringTable.CachedString1368(), ReviewPrompt.ChoosePrompt(Ready with { Notes = 2 }));
-        Assert.Equal(StringTable.CachedString1369(), ReviewPrompt.ChoosePrompt(Ready with { TrialExpired = true }));
-        Assert.Equal(StringTable.CachedString1370(), ReviewPrompt.ChoosePrompt(Ready with { LaunchedAt = Now.AddSeconds(-59) }));
-        Assert.Equal(StringTable.CachedString1371(), ReviewPrompt.ChoosePrompt(Ready with { ModalOpen = true }));
-        Assert.Equal(StringTable.CachedString1372(), ReviewPrompt.ChoosePrompt(Ready with { Recording = true }));
-        Assert.Equal(StringTable.CachedString1373(), ReviewPrompt.ChoosePrompt(Ready with { SiteReviewAskedAt = Now.AddDays(-13) }));
+        Assert.Equal(StringTable.CachedString1366(), ReviewPrompt.BlockingReason(Ready with { FirstSeen = null }));
+        Assert.Equal(StringTable.CachedString1366(), ReviewPrompt.BlockingReason(Ready with { FirstSeen = Now.AddDays(-6) }));
+        Assert.Equal(StringTable.CachedString1367(), ReviewPrompt.BlockingReason(Ready with { UsedDays = 3 }));
+        Assert.Equal(StringTable.CachedString1368(), ReviewPrompt.BlockingReason(Ready with { Notes = 2 }));
+        Assert.Equal(StringTable.CachedString1369(), ReviewPrompt.BlockingReason(Ready with { TrialExpired = true }));
+        Assert.Equal(StringTable.CachedString1370(), ReviewPrompt.BlockingReason(Ready with { LaunchedAt = Now.AddSeconds(-59) }));
+        Assert.Equal(StringTable.CachedString1371(), ReviewPrompt.BlockingReason(Ready with { ModalOpen = true }));
+        Assert.Equal(StringTable.CachedString1372(), ReviewPrompt.BlockingReason(Ready with { Recording = true }));
+        Assert.Equal(StringTable.CachedString1373(), ReviewPrompt.BlockingReason(Ready with { SiteReviewAskedAt = Now.AddDays(-13) }));
     }
 
     [Fact]
@@ -35,14 +35,14 @@ public class ReviewPromptTests
     {
         string never = StringTable.CachedString1305(), rated = StringTable.CachedString1362(), later = StringTable.CachedString151();
 
-        Assert.Equal(StringTable.CachedString1363() + never, ReviewPrompt.ChoosePrompt(Ready with { Answer = never }));
-        Assert.Equal(StringTable.CachedString1363() + rated, ReviewPrompt.ChoosePrompt(Ready with { Answer = rated, AskedAt = Now.AddYears(-2) }));
+        Assert.Equal(StringTable.CachedString1363() + never, ReviewPrompt.BlockingReason(Ready with { Answer = never }));
+        Assert.Equal(StringTable.CachedString1363() + rated, ReviewPrompt.BlockingReason(Ready with { Answer = rated, AskedAt = Now.AddYears(-2) }));
 
         var snoozed = Ready with { Answer = later, AskedVersion = "1.0.0" };
-        Assert.Equal(StringTable.CachedString1364(), ReviewPrompt.ChoosePrompt(snoozed));
-        Assert.Equal(StringTable.CachedString1364(), ReviewPrompt.ChoosePrompt(snoozed with { AskedAt = Now.AddDays(-119) }));
-        Assert.Null(ReviewPrompt.ChoosePrompt(snoozed with { AskedAt = Now.AddDays(-120) }));
-        Assert.Equal(StringTable.CachedString1365(), ReviewPrompt.ChoosePrompt(snoozed with { AskedAt = Now.AddDays(-200), AskedVersion = "2.0.0" }));
+        Assert.Equal(StringTable.CachedString1364(), ReviewPrompt.BlockingReason(snoozed));
+        Assert.Equal(StringTable.CachedString1364(), ReviewPrompt.BlockingReason(snoozed with { AskedAt = Now.AddDays(-119) }));
+        Assert.Null(ReviewPrompt.BlockingReason(snoozed with { AskedAt = Now.AddDays(-120) }));
+        Assert.Equal(StringTable.CachedString1365(), ReviewPrompt.BlockingReason(snoozed with { AskedAt = Now.AddDays(-200), AskedVersion = "2.0.0" }));
     }
 
     [Fact]

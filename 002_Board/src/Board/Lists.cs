@@ -191,7 +191,7 @@ internal sealed class ChecklistView : Grid {
             // A rebuild is needed because done items move below the caption or disappear,
             // depending on _showCompleted.
             Rebuild();
-            if (ReviewPrompt.HasUsageWithoutNotes(remainingBefore, RemainingCount))
+            if (ReviewPrompt.IsListFinished(remainingBefore, RemainingCount))
                 ListFinished?.Invoke();
         };
         box.TextChanged += delegate {

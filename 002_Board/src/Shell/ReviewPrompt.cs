@@ -39,7 +39,7 @@ static class ReviewPrompt
     public const string Rated = "rated";
 
     /// <summary>Returns why no prompt is due now, or null when it may be shown.</summary>
-    public static string? ChoosePrompt(in PromptState c)
+    public static string? BlockingReason(in PromptState c)
     {
         // Answer checks run before every usage check, so a final answer blocks the prompt whatever
         // the other fields hold.
@@ -125,5 +125,5 @@ static class ReviewPrompt
     }
 
     /// <summary>True when the first count is positive and the second is zero.</summary>
-    public static bool HasUsageWithoutNotes(int notes, int notesCreatedToday) => notes > 0 && notesCreatedToday == 0;
+    public static bool IsListFinished(int remainingBefore, int remainingAfter) => remainingBefore > 0 && remainingAfter == 0;
 }

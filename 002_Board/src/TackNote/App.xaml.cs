@@ -268,7 +268,7 @@ public sealed class App : Application, IXamlMetadataProvider
             VoiceRecorder.IsRecording, prefs.StoreRatingAnswer, prefs.StoreRatingAskedAt,
             prefs.StoreRatingAskedVersion, version, prefs.ReviewAskedAt);
         // A non-null result is the reason for not asking; it is logged and nothing else changes.
-        string? reason = ReviewPrompt.ChoosePrompt(in state);
+        string? reason = ReviewPrompt.BlockingReason(in state);
         if (reason is not null)
         {
             Logger.WriteLine(StringTable.CachedString150() + reason + StringTable.CachedString124());
