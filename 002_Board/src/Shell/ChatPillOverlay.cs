@@ -135,15 +135,15 @@ internal sealed class ChatPillOverlay
 
 		var show = new Dictionary<(nint Hwnd, string Name), (WindowInterop.WindowRect Bounds, int Count, string Color, nint Owner)>();
 		_lists.Clear();
-		foreach (var (hwnd, rbs) in rows)
+		foreach (var (hwnd, wanted) in rows)
 		{
-			var key = GetSidebar(hwnd, rbs.Keys.ToHashSet());
-			if ((key?.List) is { } list)
+			var sidebar = GetSidebar(hwnd, wanted.Keys.ToHashSet());
+			if ((sidebar?.List) is { } list)
 			{
 				_lists.Add(list);
-				foreach (var (name, (count, color)) in rbs)
+				foreach (var (name, (count, color)) in wanted)
 				{
-					var row = key.Rows.FirstOrDefault(r => r.Name == name);
+					var row = sidebar.Rows.FirstOrDefault(r => r.Name == name);
 					// A pill is placed only on an uncovered row lying fully inside the list. It
 					// takes the name's horizontal span and the row's full height.
 					if (row is { Covered: false } && row.RowRect.Top >= list.Top && row.RowRect.Bottom <= list.Bottom) show[(hwnd, name)] = (row.NameRect with { Top = row.RowRect.Top, Bottom = row.RowRect.Bottom }, count, color, hwnd);
