@@ -23,7 +23,7 @@ public sealed class App : Application, IXamlMetadataProvider
     private MouseHook _mouse = null!;
     private ForegroundTracker _tracker = null!;
     private NoteManager _manager = null!;
-    private GripPlacement _reminders = null!;
+    private ReminderNotifier _reminders = null!;
     private NoteSyncService _sync = null!;
     private BoardCanvas? _board;
     private SettingsWindow? _settings;
@@ -109,7 +109,7 @@ public sealed class App : Application, IXamlMetadataProvider
         _ = CheckForUpdatesAsync();
         dailyCheck.Start();
         _manager.RestoreWindows();
-        _reminders = new GripPlacement(_manager, queue);
+        _reminders = new ReminderNotifier(_manager, queue);
         _sync = new NoteSyncService(_manager, queue);
         _tray.SyncOn = () => _sync.Enabled;
         _sync.StartSync();
@@ -124,7 +124,7 @@ public sealed class App : Application, IXamlMetadataProvider
         });
         ProtocolHandler.RegisterProtocol();
         MsixPackageInstaller.StartBackgroundUpdate();
-        MsixPackageInstaller.HasPackageIdentity();
+        MsixPackageInstaller.LogPackageIdentity();
         var pending = PendingLink;
         // The link captured at process start is handled only now, because HandleLink needs
         // _manager, the store and the board window to exist.
@@ -268,7 +268,7 @@ public sealed class App : Application, IXamlMetadataProvider
             VoiceRecorder.IsRecording, prefs.StoreRatingAnswer, prefs.StoreRatingAskedAt,
             prefs.StoreRatingAskedVersion, version, prefs.ReviewAskedAt);
         // A non-null result is the reason for not asking; it is logged and nothing else changes.
-        string? reason = ReviewPrompt.ChoosePrompt(in state);
+        string? reason = ReviewPrompt.BlockingReason(in state);
         if (reason is not null)
         {
             Logger.WriteLine(StringTable.CachedString150() + reason + StringTable.CachedString124());
