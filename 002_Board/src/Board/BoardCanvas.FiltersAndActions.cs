@@ -29,11 +29,11 @@ internal sealed partial class BoardCanvas
     /// <summary>
     /// async void means an exception thrown after the await cannot be caught by the caller.
     /// </summary>
-    async void PickProjectFile() => ShowNotice(await FilePickers.ImportFileAsync(windowHandle, _manager));
+    async void ImportFile() => ShowNotice(await FilePickers.ImportFileAsync(windowHandle, _manager));
 
-    async void PickProjectFiles() => ShowNotice(await FilePickers.ImportFilesAsync(windowHandle, _manager));
+    async void ImportFiles() => ShowNotice(await FilePickers.ImportFilesAsync(windowHandle, _manager));
 
-    async void PickProjectFolder() => ShowNotice(await FilePickers.ExportToFolderAsync(windowHandle, _manager));
+    async void ExportToFolder() => ShowNotice(await FilePickers.ExportToFolderAsync(windowHandle, _manager));
 
     async Task OnCreateProject()
     {

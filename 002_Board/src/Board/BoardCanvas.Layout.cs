@@ -34,9 +34,9 @@ internal sealed partial class BoardCanvas
 		var file = new MenuBarItem { Title = Loc.Localize(StringTable.CachedString363()) };
 		file.Items.Add(AddKeyboardAccelerator(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString364()), CreateNoteAtCursor, StringTable.CachedString365(), true), VirtualKey.N));
 		file.Items.Add(new MenuFlyoutSeparator());
-		file.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString366()), PickProjectFile, null, true));
-		file.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString367()), PickProjectFiles, null, true));
-		file.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString368()), PickProjectFolder, null, true));
+		file.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString366()), ImportFile, null, true));
+		file.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString367()), ImportFiles, null, true));
+		file.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString368()), ExportToFolder, null, true));
 		file.Items.Add(new MenuFlyoutSeparator());
 		file.Items.Add(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString369()), CachedDelegates.Instance.OpenDataFolder, null, true));
 		file.Items.Add(AddKeyboardAccelerator(UiHelpers.CreateMenuItem(Loc.Localize(StringTable.CachedString370()), CloseWindow, null, true), VirtualKey.W));

@@ -54,7 +54,7 @@ internal sealed partial class BoardCanvas
 		_selection.IntersectWith(_order);
 		foreach (var (id, card) in _cardBorders)
 			SetCardSelected(card, _selection.Contains(id));
-		_selectionCount.Text = Loc.Plural(BoardText.SelectedCount, _selection.Count);
+		_selectionCount.Text = Loc.Plural(BoardStrings.SelectedCount, _selection.Count);
 		_selectionBar.Visibility = _selection.Count > 0 ? Visibility.Visible : Visibility.Collapsed;
 		DrawLinks();
 	}
@@ -66,21 +66,21 @@ internal sealed partial class BoardCanvas
 	{
 		_selectionCount = new TextBlock { VerticalAlignment = VerticalAlignment.Center,
 			FontWeight = FontWeights.SemiBold, Margin = new Thickness(4, 0, 8, 0) };
-		var fileBtn = new DropDownButton { Content = Loc.Localize(BoardText.Files) };
+		var fileBtn = new DropDownButton { Content = Loc.Localize(BoardStrings.Files) };
 		var fileMenu = new MenuFlyout();
 		var files = new FileMenuBuilder { fileMenu = fileMenu, Board = this };
 		// The Files submenu is rebuilt on each open, so it always reflects the selection at that
 		// moment.
 		fileMenu.Opening += files.BuildItems;
 		fileBtn.Flyout = fileMenu;
-		var colorBtn = new DropDownButton { Content = Loc.Localize(BoardText.Color) };
+		var colorBtn = new DropDownButton { Content = Loc.Localize(BoardStrings.Color) };
 		var colors = new MenuFlyout();
 		foreach (var (name, hex) in NoteColors.Presets)
 			colors.Items.Add(UiHelpers.CreateMenuItem(name, new ColorChangeHandler { hex = hex, Builder = files }.ApplyColor, null, true));
 		colorBtn.Flyout = colors;
-		var deleteBtn = new Button { Content = Loc.Localize(BoardText.Delete) };
+		var deleteBtn = new Button { Content = Loc.Localize(BoardStrings.Delete) };
 		deleteBtn.Click += files.DeleteSelection;
-		var clearBtn = new Button { Content = Loc.Localize(BoardText.DeselectAll) };
+		var clearBtn = new Button { Content = Loc.Localize(BoardStrings.DeselectAll) };
 		clearBtn.Click += files.ClearSelection;
 		var panel = new StackPanel { Orientation = Orientation.Horizontal, Spacing = 8 };
 		panel.Children.Add(_selectionCount);
@@ -99,7 +99,7 @@ internal sealed partial class BoardCanvas
 			Translation = new System.Numerics.Vector3(0, 0, 32),
 			Shadow = new ThemeShadow()
 		};
-		ToolTipService.SetToolTip(_selectionCount, Loc.Localize(BoardText.BoardPickTip));
+		ToolTipService.SetToolTip(_selectionCount, Loc.Localize(BoardStrings.BoardPickTip));
 		return _selectionBar;
 	}
 
@@ -115,10 +115,10 @@ internal sealed partial class BoardCanvas
 	{
 		// A private note shows placeholder text until the app lock is open.
 		bool locked = note.IsPrivate && !AppLock.Unlocked;
-		string title = locked ? Loc.Localize(BoardText.PrivateNote) : note.DisplayTitle;
+		string title = locked ? Loc.Localize(BoardStrings.PrivateNote) : note.DisplayTitle;
 		// For real task lists the body shows at most the first 5 checkbox items, each as its mark
 		// and text, joined by " · ".
-		string body  = locked ? BoardText.PrivateBody
+		string body  = locked ? BoardStrings.PrivateBody
 				: note.HasRealTasks ? string.Join(" · ", System.Linq.Enumerable.Select(
 					System.Linq.Enumerable.Take(System.Linq.Enumerable.Where(note.Checklist, t => t.IsCheckbox), 5),
 					CachedDelegates.Instance.ChecklistLabel)) : note.Text;
@@ -136,7 +136,7 @@ internal sealed partial class BoardCanvas
 		var foot = new StackPanel { Orientation = Orientation.Horizontal, Spacing = 8 };
 		foot.Children.Add(new TextBlock
 		{
-			Text = note.Anchorless ? Loc.Localize(BoardText.Unanchored)
+			Text = note.Anchorless ? Loc.Localize(BoardStrings.Unanchored)
 				: ((note.IsBrowser ? BrowserUrlReader.ExtractHost(note.Url) : null) ?? note.AppName),
 			FontSize = 11, Opacity = 0.6
 		});
@@ -156,7 +156,7 @@ internal sealed partial class BoardCanvas
 			Translation = new System.Numerics.Vector3(0, 0, 12),
 			Shadow = new ThemeShadow()
 		};
-		ToolTipService.SetToolTip(border, Loc.Localize(BoardText.OpenCardTip));
+		ToolTipService.SetToolTip(border, Loc.Localize(BoardStrings.OpenCardTip));
 		border.DoubleTapped += new NoteDoubleTapHandler { Board = this, note = note }.OnDoubleTapped;
 		border.ContextFlyout = BuildCardMenu(note);
 		ApplyChaosTilt(border, note);
@@ -174,7 +174,7 @@ internal sealed partial class BoardCanvas
 		menu.Opening += (_, _) =>
 		{
 			menu.Items.Clear();
-			foreach (var (label, edge) in new[] { (BoardText.EdgeLeft, "left"), (BoardText.EdgeTop, "top"), (BoardText.EdgeBottom, "bottom"), (BoardText.EdgeRight, "right") })
+			foreach (var (label, edge) in new[] { (BoardStrings.EdgeLeft, "left"), (BoardStrings.EdgeTop, "top"), (BoardStrings.EdgeBottom, "bottom"), (BoardStrings.EdgeRight, "right") })
 				menu.Items.Add(UiHelpers.CreateToggleMenuItem(Loc.Localize(label), Prefs.Current.BoardStashEdge == edge, _ =>
 				{
 					// The edge is saved before Stash so the board hides to the newly chosen edge.
@@ -254,7 +254,7 @@ internal sealed partial class BoardCanvas
 		// the stash edge changes.
 		if (_tab is null)
 		{
-			_tab = new Window { Title = Loc.Localize(BoardText.BoardTitle) };
+			_tab = new Window { Title = Loc.Localize(BoardStrings.BoardTitle) };
 			var presenter = OverlappedPresenter.Create();
 			// The tab is a small borderless always-on-top sliver of the screen edge.
 			presenter.SetBorderAndTitleBar(false, false);
@@ -266,7 +266,7 @@ internal sealed partial class BoardCanvas
 			_tab.AppWindow.IsShownInSwitchers = false;
 			var grab = new Grid { Background = UiHelpers.CreateBrushFromHex(Prefs.Current.FlagColor ?? ColorPalette.Current.Resolve(App.Resources.StringTable.FlagColorKey())),
 				Children = { new FontIcon { Glyph = "⇱", FontFamily = UiHelpers.IconFont, Foreground = new SolidColorBrush(UiHelpers.InkColor), FontSize = 16 } } };
-			ToolTipService.SetToolTip(grab, Loc.Localize(BoardText.BoardTabTip));
+			ToolTipService.SetToolTip(grab, Loc.Localize(BoardStrings.BoardTabTip));
 			grab.PointerEntered += OnPointerPressed;                   // HOVER pops the board open
 			grab.Tapped += OnTapped;                                    // on touch screens there is no hover — a tap pops it too
 			_tab.Content = grab;
@@ -300,7 +300,7 @@ internal sealed partial class BoardCanvas
 		// nothing leaves the area blank.
 		if (_manager.Trash.Count == 0)
 		{
-			_content.Children.Add(BuildEmptyMessage(Loc.Localize(BoardText.TrashEmpty)));
+			_content.Children.Add(BuildEmptyMessage(Loc.Localize(BoardStrings.TrashEmpty)));
 			return;
 		}
 		var wrap = new WrapPanel { HorizontalSpacing = 18, VerticalSpacing = 18 };
@@ -311,12 +311,12 @@ internal sealed partial class BoardCanvas
 			grid.RowSpacing = 6;
 			UiHelpers.AddToGrid(grid, new TextBlock
 			{
-				Text = note.IsPrivate ? Loc.Localize(BoardText.PrivateTitle) : note.DisplayTitle,
+				Text = note.IsPrivate ? Loc.Localize(BoardStrings.PrivateTitle) : note.DisplayTitle,
 				FontWeight = FontWeights.SemiBold, FontSize = 15, TextTrimming = TextTrimming.CharacterEllipsis
 			}, 0, 0, 1, 1);
 			UiHelpers.AddToGrid(grid, new TextBlock
 			{
-				Text = note.IsPrivate ? BoardText.PrivateBody : note.Text,
+				Text = note.IsPrivate ? BoardStrings.PrivateBody : note.Text,
 				TextWrapping = TextWrapping.Wrap, TextTrimming = TextTrimming.CharacterEllipsis,
 				Opacity = 0.8, FontSize = 13
 			}, 1, 0, 1, 1);
@@ -325,12 +325,12 @@ internal sealed partial class BoardCanvas
 			foot.ColumnSpacing = 6;
 			UiHelpers.AddToGrid(foot, new TextBlock
 			{
-				Text = note.AppName + BoardText.MetaSeparator + UiHelpers.FormatTimeAgo(note.UpdatedAt),
+				Text = note.AppName + BoardStrings.MetaSeparator + UiHelpers.FormatTimeAgo(note.UpdatedAt),
 				FontSize = 11, Opacity = 0.6, VerticalAlignment = VerticalAlignment.Center
 			}, 0, 0, 1, 1);
-			var restoreBtn = new Button { Content = Loc.Localize(BoardText.Restore) };
+			var restoreBtn = new Button { Content = Loc.Localize(BoardStrings.Restore) };
 			restoreBtn.Click += (_, _) => _manager.RestoreFromTrash(note);
-			var deleteBtn = new Button { Content = Loc.Localize(BoardText.Delete) };
+			var deleteBtn = new Button { Content = Loc.Localize(BoardStrings.Delete) };
 			// Purge deletes for good; unlike the selection bar's delete there is no undo path.
 			deleteBtn.Click += (_, _) => _manager.PurgeNote(note);
 			UiHelpers.AddToGrid(foot, restoreBtn, 0, 1, 1, 1);

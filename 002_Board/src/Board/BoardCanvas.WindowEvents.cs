@@ -48,11 +48,11 @@ internal sealed partial class BoardCanvas
     /// <summary>
     /// Each entry's label is localized when the entry is constructed, not when the menu is shown.
     /// </summary>
-    sealed record AllNotesFilter() : SidebarFilter(Loc.Localize(BoardTexts.FilterAll));
-    sealed record OpenTasksFilter() : SidebarFilter(Loc.Localize(BoardTexts.FilterOpenTasks));
-    sealed record RemindersFilter() : SidebarFilter(Loc.Localize(BoardTexts.FilterReminders));
-    sealed record ImagesFilter() : SidebarFilter(Loc.Localize(BoardTexts.FilterPictures));
-    sealed record NeedsHomeFilter() : SidebarFilter(Loc.Localize(BoardTexts.FilterNeedsHome));
+    sealed record AllNotesFilter() : SidebarFilter(Loc.Localize(SidebarStrings.FilterAll));
+    sealed record OpenTasksFilter() : SidebarFilter(Loc.Localize(SidebarStrings.FilterOpenTasks));
+    sealed record RemindersFilter() : SidebarFilter(Loc.Localize(SidebarStrings.FilterReminders));
+    sealed record ImagesFilter() : SidebarFilter(Loc.Localize(SidebarStrings.FilterPictures));
+    sealed record NeedsHomeFilter() : SidebarFilter(Loc.Localize(SidebarStrings.FilterNeedsHome));
     sealed partial record ProjectScope(string Project, string? Sub) : SidebarFilter(Project + (Sub == null ? "" : " · " + Sub));
     void OnStashClicked(object? sender, RoutedEventArgs e) => Stash();
     /// The board's compact/expanded switch; same setting for every window (Prefs.BoardCompact) and
@@ -67,7 +67,7 @@ internal sealed partial class BoardCanvas
     {
         var n = _manager.ReturnWindowsToDisplays();
         // A count of zero shows the "nothing" message instead of a plural with 0.
-        ToastPopup.Show(n == 0 ? Loc.Localize(BoardTexts.AllOnScreen) : Loc.Plural(BoardTexts.ReturnedToScreen, n), null, null, 4);
+        ToastPopup.Show(n == 0 ? Loc.Localize(SidebarStrings.AllOnScreen) : Loc.Plural(SidebarStrings.ReturnedToScreen, n), null, null, 4);
     }
     void OnSettingsClicked(object sender, RoutedEventArgs e) => _app.Settings();
     void OnViewChanged(object sender, ScrollViewerViewChangedEventArgs e)
@@ -155,7 +155,7 @@ internal sealed partial class BoardCanvas
     void ReturnWindowsFromMenuBar()
     {
         var n = _manager.ReturnWindowsToDisplays();
-        ToastPopup.Show(n == 0 ? Loc.Localize(BoardTexts.AllOnScreen) : Loc.Plural(BoardTexts.ReturnedToScreen, n), null, null, 4);
+        ToastPopup.Show(n == 0 ? Loc.Localize(SidebarStrings.AllOnScreen) : Loc.Plural(SidebarStrings.ReturnedToScreen, n), null, null, 4);
     }
     void MinimizeWindow()
     {

@@ -1,7 +1,7 @@
 namespace Board;
 
 /// <summary>The open board's texts (selection bar, cards, stash tab, trash), as the English keys Loc looks up.</summary>
-internal static class BoardText
+internal static class BoardStrings
 {
     public const string SelectedCount = "{0} selected";
     public const string Files = "Files";

@@ -1,7 +1,7 @@
 namespace TackNote.Resources;
 
 /// <summary>The board's sidebar filter texts and the texts for notes moved back on screen, as the English keys Loc looks up.</summary>
-internal static class BoardTexts
+internal static class SidebarStrings
 {
     public const string FilterAll = "All notes";
     public const string FilterOpenTasks = "Open tasks";
