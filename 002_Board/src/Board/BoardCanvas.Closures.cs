@@ -736,7 +736,7 @@ private sealed class MoreMenuBuilder
 {
 public MenuFlyout moreMenu;
 
-public Grid barScroll;
+public Grid bar;
 
 public StackPanel actions;
 
@@ -757,7 +757,7 @@ internal void OnBarSizeChanged(object sender, global::Microsoft.UI.Xaml.SizeChan
 {
 // Room left for the picker is the bar width less padding, two column gaps, the actions panel and
 // 220 reserved. For example, 1000 - 10 - 10 - 16 - 300 - 220 = 444. It is never below 120.
-double available = e!.NewSize.Width - barScroll!.Padding.Left - barScroll!.Padding.Right - 2.0 * barScroll!.ColumnSpacing - actions!.ActualWidth - 220.0;
+double available = e!.NewSize.Width - bar!.Padding.Left - bar!.Padding.Right - 2.0 * bar!.ColumnSpacing - actions!.ActualWidth - 220.0;
 pickerScroll!.MaxWidth = Math.Max(120.0, available);
 }
 }

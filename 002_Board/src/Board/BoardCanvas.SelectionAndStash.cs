@@ -267,7 +267,7 @@ internal sealed partial class BoardCanvas
 			var grab = new Grid { Background = UiHelpers.CreateBrushFromHex(Prefs.Current.FlagColor ?? ColorPalette.Current.Resolve(App.Resources.StringTable.FlagColorKey())),
 				Children = { new FontIcon { Glyph = "⇱", FontFamily = UiHelpers.IconFont, Foreground = new SolidColorBrush(UiHelpers.InkColor), FontSize = 16 } } };
 			ToolTipService.SetToolTip(grab, Loc.Localize(BoardStrings.BoardTabTip));
-			grab.PointerEntered += OnPointerPressed;                   // HOVER pops the board open
+			grab.PointerEntered += OnTabPointerEntered;                   // HOVER pops the board open
 			grab.Tapped += OnTapped;                                    // on touch screens there is no hover — a tap pops it too
 			_tab.Content = grab;
 			_tab.Closed += ClearTabWindow;

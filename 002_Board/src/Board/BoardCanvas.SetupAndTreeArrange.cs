@@ -195,14 +195,14 @@ internal sealed partial class BoardCanvas
         {
             more.actions.Children.Add(action);
         }
-        more.barScroll = UiHelpers.CreateColumnGrid(new GridLength(1.0, GridUnitType.Star), GridLength.Auto, GridLength.Auto);
-        more.barScroll.ColumnSpacing = 8.0;
-        _bar = more.barScroll;
-        more.barScroll.Padding = new Thickness(24.0, 14.0, Gap, 10.0);
-        UiHelpers.AddToGrid(more.barScroll, _search, 0, 0, 1, 1);
-        UiHelpers.AddToGrid(more.barScroll, more.pickerScroll, 0, 1, 1, 1);
-        UiHelpers.AddToGrid(more.barScroll, more.actions, 0, 2, 1, 1);
-        more.barScroll.SizeChanged += more.OnBarSizeChanged;
+        more.bar = UiHelpers.CreateColumnGrid(new GridLength(1.0, GridUnitType.Star), GridLength.Auto, GridLength.Auto);
+        more.bar.ColumnSpacing = 8.0;
+        _bar = more.bar;
+        more.bar.Padding = new Thickness(24.0, 14.0, Gap, 10.0);
+        UiHelpers.AddToGrid(more.bar, _search, 0, 0, 1, 1);
+        UiHelpers.AddToGrid(more.bar, more.pickerScroll, 0, 1, 1, 1);
+        UiHelpers.AddToGrid(more.bar, more.actions, 0, 2, 1, 1);
+        more.bar.SizeChanged += more.OnBarSizeChanged;
         _scroll = new ScrollViewer
         {
             Content = _content,
@@ -217,7 +217,7 @@ internal sealed partial class BoardCanvas
         _scroll.ViewChanged += OnViewChanged;
         _scroll.SizeChanged += OnSizeChanged;
         _main = UiHelpers.CreateRowGrid(UiHelpers.Auto, UiHelpers.Auto, UiHelpers.Star);
-        UiHelpers.AddToGrid(_main, more.barScroll, 0, 0, 1, 1);
+        UiHelpers.AddToGrid(_main, more.bar, 0, 0, 1, 1);
         UiHelpers.AddToGrid(_main, _headerHost, 1, 0, 1, 1);
         UiHelpers.AddToGrid(_main, _scroll, 2, 0, 1, 1);
         UiHelpers.AddToGrid(_main, _overlay, 2, 0, 1, 1);

@@ -163,7 +163,7 @@ internal sealed partial class BoardCanvas
         // is.
         if (_window.AppWindow.Presenter is OverlappedPresenter presenter) presenter.Minimize();
     }
-    void OnPointerPressed(object sender, PointerRoutedEventArgs e) => Peek();
+    void OnTabPointerEntered(object sender, PointerRoutedEventArgs e) => Peek();
     void OnTapped(object sender, TappedRoutedEventArgs e) => Peek();
     /// <summary>
     /// Dropping the reference stops the closing handler from closing this tab window a second time.
